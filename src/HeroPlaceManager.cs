@@ -1,0 +1,41 @@
+using UnityEngine;
+
+public class HeroPlaceManager
+{
+  private short _heroPlace;
+
+  public short BestPlace { get; protected set; }
+
+  public HeroPlaceManager()
+  {
+    ResetBestPlace();
+  }
+
+  public short HeroPlace
+  {
+    get
+    {
+      // A stored 99 means no real place, so it reads back as a random place from 20 to 97.
+      if (this._heroPlace >= 99)
+        return (short) Random.Range(20, 98);
+      return this._heroPlace;
+    }
+    set
+    {
+      if ((int) value < 99)
+        this._heroPlace = value;
+      else
+        this._heroPlace = (short) 99;
+      // Best only moves down: a best of 5 with a place of 12 stays 5.
+      if ((int) this.BestPlace <= (int) this._heroPlace)
+        return;
+      this.BestPlace = this._heroPlace;
+    }
+  }
+
+  public void ResetBestPlace()
+  {
+    this.BestPlace = (short) 99;
+    this.HeroPlace = (short) 99;
+  }
+}
