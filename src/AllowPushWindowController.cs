@@ -70,7 +70,7 @@ public class AllowPushWindowController : Singleton<AllowPushWindowController>
 	public void OnCloseButton()
 	{
 		Hide();
-		UIManager.StartGameWindowShow();
+		UIManager.Instance.ShowWindow<StartGameWindow>();
 	}
 	public void OnAllowButton()
 	{

@@ -64,7 +64,7 @@ public class AvatarManager : Singleton<AvatarManager>
 
         public bool NeedToHaveVip()
         {
-            return IsVip && !ServerAPIMng.GetIsVipActive();
+            return IsVip && !Singleton<PlayerModelManager>.Instance.vipStatusModel.GetIsVipActive();
         }
 
         public bool NeedHigherLevel()

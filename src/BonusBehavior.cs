@@ -1,4 +1,5 @@
 using System;
+using Assets.Scripts;
 
 public class BonusBehavior : Behavior
 {
@@ -12,7 +13,7 @@ public class BonusBehavior : Behavior
     {
         Model.Position = data.Position;
         ItemOwner = data.ItemOwner;
-        Type = data.Type;
+        Type = (long)data.Type;
         // The minimum level comes from the bonus config for the type just received, so Type must
         // be set first.
         minLevel = BonusConfigMng.GetBonusConfig(Type).minLevel;

@@ -160,7 +160,7 @@ public class BoosterPanelController : Singleton<BoosterPanelController>
     private void UpdateChests()
     {
         // Outside a level the flag clears, so the quest is set up again on the next level.
-        if (LifeCycleManager.Instance.State == LifeCycleManager.LifeCycleState.NoneLevel)
+        if (LifeCycleManager.Instance.State == LifeCycleManager.GameState.gameLobby)
         {
             NGUITools.SetActive(chestsRootGO, false);
             isSetupChestInfo = false;

@@ -74,12 +74,12 @@ public class BotMng : Singleton<BotMng>
     void StartGame()
     {
         Singleton<StartGameWindowController>.Instance.GenerateRandomPlayerName();
-        Singleton<LifeCycleManager>.Instance.TryStartGame(new ServerSyncManager.StartGameParams());
+        Singleton<LifeCycleManager>.Instance.TryStartRound();
     }
 
     void RestartGame()
     {
-        Singleton<LifeCycleManager>.Instance.OnRestartButtonPressed();
+        Singleton<UIManager>.Instance.ShowWindow<StartGameWindow>();
     }
 
     public void OnFinishGame()

@@ -40,30 +40,30 @@ public class BuyAvatarContoller : Singleton<BuyAvatarContoller>
 	public void OnClose()
 	{
 		Hide();
-		UIManager.StartGameWindowShow();
+		UIManager.Instance.ShowWindow<StartGameWindow>();
 	}
 
 	public void OnBuy()
 	{
 		if (Singleton<Hero>.Instance.CanBuy(_pack.Price))
 		{
-			ServerAPIMng.RequestBuyItem("skin_packs", $"{(int)_pack.PackId}", delegate(bool v)
+			ServerAPIMng.Instance.buyAvatarsPackRequest.RequestBuyAvatarsPack($"{(int)_pack.PackId}", delegate(BuyItemServerRequestArgs v)
 			{
-				if (v)
+				if (v.isSuccess)
 				{
 					OnClose();
-					UIManager.InGameWindowShow(UIManager.InGameWindowType.innapSucceded, null);
+					UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.innapSucceded, null);
 				}
 				else
 				{
-					UIManager.InGameWindowShow(UIManager.InGameWindowType.innapFailed, null);
+					UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.innapFailed, null);
 				}
 			});
 		}
 		else
 		{
 			Hide();
-			UIManager.ShowShopWindow(ShopWindowController.SenderType.buyAvatars);
+			UIManager.Instance.ShowWindow<ShopWindow>();
 		}
 	}
 

@@ -73,7 +73,7 @@ public class BuyVipWindowController : Singleton<BuyVipWindowController>
 		// Otherwise they are filled right away.
 		if (PriceDay1 == 0 || PriceDay7 == 0 || PriceDay30==0)
 		{
-			ServerAPIMng.RequestLoginInfo((bool v)=>
+			ServerAPIMng.Instance.loginRequest.RequestLoginInfo((ServerRequestArgs v)=>
 			{
 				SetupCoinsPrice();
 			});
@@ -103,11 +103,11 @@ public class BuyVipWindowController : Singleton<BuyVipWindowController>
 		// while it is active.
 		if (Singleton<BuyVipWindowController>.Instance.IsWinActive())
 		{
-			if (ServerAPIMng.VipLenght == 0)
+			if (Singleton<PlayerModelManager>.Instance.vipStatusModel.vipLenght == 0)
 			{
 				TextActive.text = string.Empty;
 			}
-			else if (ServerAPIMng.VipLenght > 518400000)
+			else if (Singleton<PlayerModelManager>.Instance.vipStatusModel.vipLenght > 518400000)
 			{
 				LangStorage.Translate("[buyVipWindow_vipForever]", delegate(string v)
 				{
@@ -122,11 +122,11 @@ public class BuyVipWindowController : Singleton<BuyVipWindowController>
 					// The day and month order of the expiry date depends on the language.
 					if (LangStorage.IsRussia())
 					{
-						TextActive.text = string.Format("{0} {1:dd.MM H:mm}", v, ServerAPIMng.VipUntil);
+						TextActive.text = string.Format("{0} {1:dd.MM H:mm}", v, Singleton<PlayerModelManager>.Instance.vipStatusModel.vipUntil);
 					}
 					else
 					{
-						TextActive.text = string.Format("{0} {1:MM.dd H:mm}", v, ServerAPIMng.VipUntil);
+						TextActive.text = string.Format("{0} {1:MM.dd H:mm}", v, Singleton<PlayerModelManager>.Instance.vipStatusModel.vipUntil);
 					}
 				});
 			}
@@ -155,7 +155,7 @@ public class BuyVipWindowController : Singleton<BuyVipWindowController>
 		HideLoading();
 		TextActive.text = string.Empty;
 
-		ServerAPIMng.RequestLoginInfo((bool v) =>
+		ServerAPIMng.Instance.loginRequest.RequestLoginInfo((ServerRequestArgs v) =>
 		{
 			UpdateUntilText();
 		});
@@ -170,7 +170,7 @@ public class BuyVipWindowController : Singleton<BuyVipWindowController>
 	public void OnCloseButton()
 	{
 		Hide();
-		UIManager.StartGameWindowShow();
+		UIManager.Instance.ShowWindow<StartGameWindow>();
 	}
 	public void OnBuyButton1()
 	{
@@ -193,19 +193,19 @@ public class BuyVipWindowController : Singleton<BuyVipWindowController>
 		// sender.
 		if (Hero.Instance.CanBuy(price))
 		{
-			ServerAPIMng.RequestBuyItem("vip", id_, (bool v) =>
+			ServerAPIMng.Instance.buyItemRequest.RequestBuyItem(BuyItemRequest.BuyItemTypes.vip, id_, (BuyItemServerRequestArgs v) =>
 			{
-				if (v)
+				if (v.isSuccess)
 				{
-					UIManager.InGameWindowShow(UIManager.InGameWindowType.innapSucceded);
+					UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.innapSucceded);
 				}
 				else
 				{
-					UIManager.InGameWindowShow(UIManager.InGameWindowType.innapFailed);
+					UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.innapFailed);
 				}
 				// Login info is requested again after either result, so the expiry text shows the
 				// server state.
-				ServerAPIMng.RequestLoginInfo((bool s) =>
+				ServerAPIMng.Instance.loginRequest.RequestLoginInfo((ServerRequestArgs s) =>
 				{
 					Singleton<BuyVipWindowController>.Instance.UpdateUntilText();
 				});
@@ -214,13 +214,13 @@ public class BuyVipWindowController : Singleton<BuyVipWindowController>
 		else
 		{
 			Hide();
-			UIManager.ShowShopWindow(ShopWindowController.SenderType.buyVip);
+			UIManager.Instance.ShowWindow<ShopWindow>();
 		}
 	}
 
 	public void OnBuyForever()
 	{
-		InnapMng.ProcessBuy(ShopWindowController.VisualInnapType.vip_forever);
+		InnapMng.ProcessBuy(InnapMng.InnapSKUType.vip_forever);
 	}
 
 	/// <summary>
@@ -232,8 +232,8 @@ public class BuyVipWindowController : Singleton<BuyVipWindowController>
 		if (Singleton<BuyVipWindowController>.Instance.IsWinActive())
 		{
 			Singleton<BuyVipWindowController>.Instance.HideLoading();
-			UIManager.InGameWindowShow(UIManager.InGameWindowType.innapSucceded);
-			ServerAPIMng.RequestLoginInfo((bool v) =>
+			UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.innapSucceded);
+			ServerAPIMng.Instance.loginRequest.RequestLoginInfo((ServerRequestArgs v) =>
 			{
 				Singleton<BuyVipWindowController>.Instance.UpdateUntilText();
 			});
@@ -245,8 +245,8 @@ public class BuyVipWindowController : Singleton<BuyVipWindowController>
 		if (Singleton<BuyVipWindowController>.Instance.IsWinActive())
 		{
 			Singleton<BuyVipWindowController>.Instance.HideLoading();
-			UIManager.InGameWindowShow(UIManager.InGameWindowType.innapFailed);
-			ServerAPIMng.RequestLoginInfo((bool v) =>
+			UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.innapFailed);
+			ServerAPIMng.Instance.loginRequest.RequestLoginInfo((ServerRequestArgs v) =>
 			{
 				Singleton<BuyVipWindowController>.Instance.UpdateUntilText();
 			});

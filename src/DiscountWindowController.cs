@@ -41,7 +41,7 @@ public class DiscountWindowController : Singleton<DiscountWindowController>
         // the delay after hiding.
         if (Singleton<DiscountWindowController>.Instance.IsWinActive())
         {
-            UIManager.InGameWindowShow(UIManager.InGameWindowType.innapSucceded, null);
+            UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.innapSucceded, null);
             Singleton<DiscountWindowController>.Instance.OnClose(true);
         }
     }
@@ -50,13 +50,13 @@ public class DiscountWindowController : Singleton<DiscountWindowController>
     {
         if (Singleton<DiscountWindowController>.Instance.IsWinActive())
         {
-            UIManager.InGameWindowShow(UIManager.InGameWindowType.innapFailed, null);
+            UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.innapFailed, null);
         }
     }
 
     public void OnInnap(ShopWindowController.VisualInnapType t_)
     {
-        InnapMng.ProcessBuy(t_);
+        InnapMng.ProcessBuy((InnapMng.InnapSKUType)t_);
     }
 
     void OnShow()
@@ -78,8 +78,8 @@ public class DiscountWindowController : Singleton<DiscountWindowController>
 
         if (!InnapMng.InnapInfoGetted)
         {
-            // The callback ignores its success flag and fills from whatever InnapMng.Innaps holds.
-            ServerAPIMng.RequestLoginInfo((bool v) =>
+            // The callback ignores its success flag and fills from whatever AppConfigManager.Innaps holds.
+            ServerAPIMng.Instance.loginRequest.RequestLoginInfo((ServerRequestArgs v) =>
             {
                 FillInnapInfo();
             });
@@ -101,13 +101,13 @@ public class DiscountWindowController : Singleton<DiscountWindowController>
 
     public void FillInnapInfo()
     {
-        foreach (var pair in InnapMng.Innaps)
+        foreach (var pair in Singleton<AppConfigManager>.Instance.Innaps)
         {
             foreach (var item in _innaps)
             {
                 // Each entry fills the first slot of the same type. Slots with no matching entry
                 // stay reset.
-                if(item._type == pair._type)
+                if((int)item._type == (int)pair._type)
                 {
                     item._item.SetupInfo(pair._coins, pair._benefit, pair._price);
                     // A non-empty discount id marks a discounted item. Its old price is looked up
@@ -138,20 +138,20 @@ public class DiscountWindowController : Singleton<DiscountWindowController>
             {
                 if (_sender == ShopWindowController.SenderType.mainMenu)
                 {
-                    UIManager.StartGameWindowShow();
+                    UIManager.Instance.ShowWindow<StartGameWindow>();
                 }
                 if (_sender == ShopWindowController.SenderType.buyAvatars)
                 {
-                    UIManager.ShowBuyAvatar(null);
+                    UIManager.Instance.ShowWindow<InventoryWindow>(new InventoryWindowOpenArgs(InventoryWindow.InventoryWindowShowState.Avatars));
                 }
                 if (_sender == ShopWindowController.SenderType.buyVip)
                 {
-                    UIManager.VipWindowShow();
+                    UIManager.Instance.ShowWindow<VipWindow>();
                 }
             }
             else
             {
-                UIManager.ShowShopWindow(_sender);
+                UIManager.Instance.ShowWindow<ShopWindow>();
             }
         }
     }
@@ -222,6 +222,6 @@ public class DiscountWindowController : Singleton<DiscountWindowController>
 
     public void DebugT1()
     {
-        UIManager.ShowDiscountWindow(ShopWindowController.SenderType.mainMenu);
+        UIManager.Instance.ShowWindow<DiscountWindow>();
     }
 }

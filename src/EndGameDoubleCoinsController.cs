@@ -199,6 +199,6 @@ public class EndGameDoubleCoinsController : Singleton<EndGameDoubleCoinsControll
 
     public void DebugT1()
     {
-        UIManager.ShowEndGameDoubleCoins();
+        UIManager.Instance.ShowWindow<DoubleCoinsWindow>();
     }
 }

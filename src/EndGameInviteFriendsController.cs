@@ -295,7 +295,7 @@ public class EndGameInviteFriendsController : Singleton<EndGameInviteFriendsCont
                 }
             case SenderType.freeCoins:
                 {
-                    UIManager.StartGameWindowShow();
+                    UIManager.Instance.ShowWindow<StartGameWindow>();
                     break;
                 }
         }
@@ -408,7 +408,7 @@ public class EndGameInviteFriendsController : Singleton<EndGameInviteFriendsCont
                 }
                 else if (all < MinFBFriendsInvite)
                 {
-                    UIManager.InGameWindowShow(UIManager.InGameWindowType.fbNotEnouthUserInvited);
+                    UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.fbNotEnouthUserInvited);
                 }
                 else
                 {
@@ -498,6 +498,6 @@ public class EndGameInviteFriendsController : Singleton<EndGameInviteFriendsCont
 
     public void DebugT1()
     {
-        UIManager.ShowEndGameInviteFriends(SenderType.endRoundCoins);
+        UIManager.Instance.ShowWindow<InviteFriendsWindow>(new BaseWindowOpenArgsInteger((int)InviteFriendsWindow.InviteType.forCoins));
     }
 }

@@ -47,18 +47,18 @@ public class FBShareMng : Singleton<FBShareMng>
 			_type = t;
 			if(_type == ShareType.share )
 			{
-				_message = ServerAPIMng.DecodeUTF(v_data.GetField("message").str);
-				_title = ServerAPIMng.DecodeUTF(v_data.GetField("title").str);
-				_link = ServerAPIMng.DecodeUTF(v_data.GetField("link").str);
-				_caption = ServerAPIMng.DecodeUTF(v_data.GetField("caption").str);
-				_picture = ServerAPIMng.DecodeUTF(v_data.GetField("attachment").str);
+				_message = Utils.DecodeUTF(v_data.GetField("message").str);
+				_title = Utils.DecodeUTF(v_data.GetField("title").str);
+				_link = Utils.DecodeUTF(v_data.GetField("link").str);
+				_caption = Utils.DecodeUTF(v_data.GetField("caption").str);
+				_picture = Utils.DecodeUTF(v_data.GetField("attachment").str);
 
 			}
 			if(_type ==ShareType.request)
 			{
-				_title = ServerAPIMng.DecodeUTF(v_data.GetField("title").str);
-				_message = ServerAPIMng.DecodeUTF(v_data.GetField("message").str);
-				_data  = ServerAPIMng.DecodeUTF(v_data.GetField("data").str);
+				_title = Utils.DecodeUTF(v_data.GetField("title").str);
+				_message = Utils.DecodeUTF(v_data.GetField("message").str);
+				_data  = Utils.DecodeUTF(v_data.GetField("data").str);
 
 			}
 

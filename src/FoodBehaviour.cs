@@ -1,3 +1,5 @@
+using Assets.Scripts;
+
 public class FoodBehaviour : Behavior
 {
     public void OnRecieveDataFromServer(FoodNetworkData data)

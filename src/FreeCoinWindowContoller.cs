@@ -99,11 +99,11 @@ public class FreeCoinWindowContoller : Singleton<FreeCoinWindowContoller>
     Hide();
     if (SocialManager.GetIsSocialAuthed())
     {
-      UIManager.ShowEndGameInviteFriends(EndGameInviteFriendsController.SenderType.freeCoins);
+      UIManager.Instance.ShowWindow<InviteFriendsWindow>(new BaseWindowOpenArgsInteger((int)InviteFriendsWindow.InviteType.forCoins));
     }
     else
     {
-      UIManager.ShowNoSocialWindow(EndGameInviteFriendsController.SenderType.freeCoins);
+      UIManager.Instance.ShowWindow<NoSocialWindow>();
     }
   }
 
@@ -114,14 +114,14 @@ public class FreeCoinWindowContoller : Singleton<FreeCoinWindowContoller>
       if (success)
       {
         SocialInviteManager.HandleAdsCoins(GetAdsPrice());
-        UIManager.InGameWindowShow(UIManager.InGameWindowType.freeCoinsAdsAdded, null);
+        UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.freeCoinsAdsAdded, null);
         // The count rises only after the reward is paid, so the view made at a count of 4 still
         // pays 3.
         PlayerProfile.AddFreeCoinsAdsShowdTime();
       }
       else
       {
-        UIManager.InGameWindowShow(UIManager.InGameWindowType.freeCoinAdsNotAdeed, null);
+        UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.freeCoinAdsNotAdeed, null);
       }
 
       HandleCheckAds();
@@ -131,7 +131,7 @@ public class FreeCoinWindowContoller : Singleton<FreeCoinWindowContoller>
   public void OnClose()
   {
     Hide();
-    UIManager.StartGameWindowShow();
+    UIManager.Instance.ShowWindow<StartGameWindow>();
   }
 
   #region state

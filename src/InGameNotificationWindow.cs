@@ -32,7 +32,10 @@ public class InGameNotificationWindow : BaseWindow
 		vkError,
 		userNameEmpty,
 		featureNotImplemented,
-		socialInvited
+		socialInvited,
+		pikabuActivated,
+		fbNotEnouthUserInvited,
+		serverRestart
 	}
 
 	private const int _maxLenght = 60;
@@ -203,6 +206,18 @@ public class InGameNotificationWindow : BaseWindow
 			{
 				SetupMessage("[inGame_cannotBonus2_desc]");
 			}
+			break;
+		case InGameWindowType.pikabuActivated:
+			SetupMessage("[inGameNotify_pikabuActivated_Desc]");
+			break;
+		case InGameWindowType.fbNotEnouthUserInvited:
+			SetupMessage("[fb_notEnoughUserInvited_bot]");
+			break;
+		case InGameWindowType.serverRestart:
+			LangStorage.Translate("[inGameNotify_serverRestart_Desc]", delegate(string botMsg)
+			{
+				SetupMessage(botMsg.Replace("#value", args.Objects[1].ToString()));
+			});
 			break;
 		default:
 			break;

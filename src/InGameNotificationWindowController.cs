@@ -257,15 +257,15 @@ public class InGameNotificationWindowController : Singleton<InGameNotificationWi
 
 	public void debugT1()
 	{
-		UIManager.InGameWindowShow(UIManager.InGameWindowType.vkError);
+		UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.vkError);
 	}
 	public void debugT2()
 	{
-		UIManager.InGameWindowShow(UIManager.InGameWindowType.serverRestart, 1, 2);
+		UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.serverRestart, new object[] { 1, 2 });
 	}
 	public void debugT3()
 	{
-		UIManager.InGameWindowShow(UIManager.InGameWindowType.serverRestart, 1, 2);
+		UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.serverRestart, new object[] { 1, 2 });
 	}
 
 	#endregion

@@ -249,9 +249,9 @@ public class InventoryBoostersTab : BaseWindowTab {
             // Ten-pack price is soldPrice times the page size, e.g. 15 coins gives 150.
             _infoPrice10.text = string.Format("{0}", type.soldPrice * _onPage);
             _infoPrice100.text = string.Format("{0}", type.soldPrice * 100);
-            _infoPriceSprite1.spriteName = type.soldType == BonusConfigMng.SoldType.coin ? _spriteCoin : _spriteDiamond;
-            _infoPriceSprite10.spriteName = type.soldType == BonusConfigMng.SoldType.coin ? _spriteCoin : _spriteDiamond;
-            _infoPriceSprite100.spriteName = type.soldType == BonusConfigMng.SoldType.coin ? _spriteCoin : _spriteDiamond;
+            _infoPriceSprite1.spriteName = type.soldType == BonusConfigMng.SoldType.coins ? _spriteCoin : _spriteDiamond;
+            _infoPriceSprite10.spriteName = type.soldType == BonusConfigMng.SoldType.coins ? _spriteCoin : _spriteDiamond;
+            _infoPriceSprite100.spriteName = type.soldType == BonusConfigMng.SoldType.coins ? _spriteCoin : _spriteDiamond;
         }
         
         // Картинки
@@ -278,11 +278,11 @@ public class InventoryBoostersTab : BaseWindowTab {
         bool isLocked = currentLevelNum < _currentInfo.minLevel;
 
         if (isLocked) {
-            Singleton<UIManager>.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.cannotBuySlotLevel, _currentInfo.minLevel);
+            Singleton<UIManager>.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.cannotBuySlotLevel, new object[] { _currentInfo.minLevel });
             return;
         }
 
-        if (_currentInfo.soldType == BonusConfigMng.SoldType.coin && !Singleton<Hero>.Instance.CanBuy(_currentInfo.soldPrice * amount)) {
+        if (_currentInfo.soldType == BonusConfigMng.SoldType.coins && !Singleton<Hero>.Instance.CanBuy(_currentInfo.soldPrice * amount)) {
             Singleton<UIManager>.Instance.ShowWindow<ShopWindow>();
             return;
         }

@@ -248,7 +248,7 @@ public class InventoryWindowSlot: MonoBehaviour
 			// the purchase.
 			if (hero_level < CurrentSlot.level)
 			{
-				Singleton<UIManager>.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.cannotBuySlotLevel, CurrentSlot.level);
+				Singleton<UIManager>.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.cannotBuySlotLevel, new object[] { CurrentSlot.level });
 				return;
 			}
 

@@ -204,7 +204,7 @@ public class InventoryWindowSlotItem: MonoBehaviour
 		{
 			if (hero_level < CurrentSlot.level)
 			{
-				Singleton<UIManager>.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.cannotBuySlotLevel, CurrentSlot.level);
+				Singleton<UIManager>.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.cannotBuySlotLevel, new object[] { CurrentSlot.level });
 				return;
 			}
 

@@ -28,7 +28,7 @@ public class JoystickManager : Singleton <JoystickManager>
 		{
 				// While the life cycle is in Start, input is ignored and the first-tap flag is
 				// cleared.
-				if (LifeCycleManager.Instance.State == LifeCycleManager.States.Start) {
+				if (LifeCycleManager.Instance.State == LifeCycleManager.GameState.gameLobby) {
 						_isFirstTaped = false;
 						SetupVisibility (false);
 						return;

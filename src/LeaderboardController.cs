@@ -89,7 +89,7 @@ public class LeaderboardController : Singleton<LeaderboardController>
 			}
 		}
 
-		bool isVipHero = ServerAPIMng.GetIsVipActive();
+		bool isVipHero = Singleton<PlayerModelManager>.Instance.vipStatusModel.GetIsVipActive();
 		_leaderboardExtraCrow1.SetActive(false);
 		_leaderboardExtraCrow2.SetActive(false);
 		_leaderboardExtraCrow3.SetActive(false);

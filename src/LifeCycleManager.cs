@@ -1,4 +1,5 @@
 using Core;
+using Debug = UnityEngine.Debug;
 using System.Collections;
 using UnityEngine;
 
@@ -109,7 +110,7 @@ public class LifeCycleManager : Singleton<LifeCycleManager>
         Singleton<JoystickManager>.Instance.OnGameStarted();
         Singleton<PlayerModelManager>.Instance.scoreModel.ResetScoreOnGameStart();
         Singleton<LeaderboardWindow>.Instance.ResetLeaderboard();
-        Singleton<RoundControls>.Instance.HandleShow();
+        Singleton<RoundControls>.Instance.HandleShow(false);
         Singleton<Hero>.Instance.OnStartGame();
         Singleton<TurboButtonController>.Instance.OnGameStarted();
         // The same booster call is made on start and finish.

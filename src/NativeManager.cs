@@ -96,7 +96,7 @@ public class NativeManager : Singleton<NativeManager> {
 		switch (msg) {
 		case "error":
 			Singleton<UIManager>.Instance.HidePopup<LoadingWindow>();
-			Singleton<UIManager>.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.vkError, LastVkActionCode);
+			Singleton<UIManager>.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.vkError, new object[] { LastVkActionCode });
 
 			SocialManager.OnSocialAuth(false);
 			SocialManager.OnSocialMsg(SocialManager.SocialMsgType.error);

@@ -26,7 +26,7 @@ public class PikabuButtonController : MonoBehaviour {
 		// whenever this component is recreated.
 		if (_pikabuCounter >= 10) {
 			PlayerProfile.SetIsActivatedPikabuSkin ();
-			UIManager.InGameWindowShow (UIManager.InGameWindowType.pikabuActivated);
+			UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.pikabuActivated);
 			gameObject.SetActive (false);
 			return;
 		}

@@ -25,7 +25,7 @@ public class RateAppController : Singleton<RateAppController>
 
 		// Both differences are in seconds, so the minute settings below are multiplied by 60, e.g.
 		// 15 minutes becomes 900 seconds.
-		var lastGameSessionLengthSec = PlayerProfile.GetCurrentTime() - LifeCycleManager.LastGameStartedTime; // seconds
+		var lastGameSessionLengthSec = PlayerProfile.GetCurrentTime() - LifeCycleManager.Instance.LastGameStartedTime; // seconds
 		var allTimeLengthSec = PlayerProfile.GetCurrentTime() - PlayerProfile.GetFirstLaunchTime(); // seconds
 		
 		var isWindowNeverShown = !PlayerProfile.GetRateAppWindowShown();
@@ -54,7 +54,7 @@ public class RateAppController : Singleton<RateAppController>
 	}
 
 	public void ShowNextWindow() {
-		UIManager.StartGameWindowShow();
+		UIManager.Instance.ShowWindow<StartGameWindow>();
 	}
 
 	public void HideRateAppWindow() {
@@ -124,7 +124,7 @@ public class RateAppController : Singleton<RateAppController>
 	}
 
 	public void debugT1() {
-		UIManager.ShowRateAppWindow();
+		UIManager.Instance.ShowWindow<RateWindow>();
 	}
 
 }

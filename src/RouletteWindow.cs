@@ -151,7 +151,7 @@ public class RouletteWindow : BaseWindow
 
         if (!args.isSuccess || wheelData == null)
         {
-            Singleton<UIManager>.Instance.HideWindow<RouletteWindow>(animating: false);
+            Singleton<UIManager>.Instance.HideWindow<RouletteWindow>(withoutShowing: false);
         }
         else
         {
@@ -238,7 +238,7 @@ private IEnumerator RemoveOldItems()
 
     void OnButtonClose()
     {
-        Singleton<UIManager>.Instance.HideWindow<RouletteWindow>(animating: false);
+        Singleton<UIManager>.Instance.HideWindow<RouletteWindow>(withoutShowing: false);
     }
 
     void OnButtonPlay()
@@ -246,7 +246,7 @@ private IEnumerator RemoveOldItems()
         // With no tickets, the purchase window opens instead of a spin.
         if (_tickets == 0)
         {
-            Singleton<UIManager>.Instance.ShowWindow<RouletteTicketsWindow>(null, animating: false);
+            Singleton<UIManager>.Instance.ShowWindow<RouletteTicketsWindow>(null, withoutClose: false);
             return;
         }
 
@@ -441,7 +441,7 @@ private IEnumerator RemoveOldItems()
             _waitngTimer -= Time.deltaTime;
             if (_waitngTimer < 0.0d)
             {
-                Singleton<UIManager>.Instance.HideWindow<RouletteWindow>(animating: false);
+                Singleton<UIManager>.Instance.HideWindow<RouletteWindow>(withoutShowing: false);
                 StopWaitingResult();
             }
         }

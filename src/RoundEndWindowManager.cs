@@ -1,5 +1,6 @@
 using UnityEngine;
 using Core;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// After each round walks an ordered list of promo and social windows, shows the first allowed one

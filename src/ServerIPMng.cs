@@ -84,7 +84,7 @@ public class ServerIPMng : Singleton<ServerIPMng>
     {
         if (NeedUpdateIpAdresses())
         {
-            ServerAPIMng.RequestLoginInfo((v) =>
+            ServerAPIMng.Instance.loginRequest.RequestLoginInfo((v) =>
             {
                 AddIPsToHandler();
             });

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using Assets.Scripts;
 using Random = UnityEngine.Random;
 
 
@@ -245,6 +246,12 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
     {
         public bool startWithMass200;
         public bool startWithMass400;
+    }
+
+    public struct GameFinishedInfo
+    {
+        public int Place;
+        public int Score;
     }
     public OnEventDelegate OnChangeStartStatus;
     public OnEventDelegate OnConnectedEvent;
@@ -947,7 +954,7 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
                     {
                         Id = id,
                         Position = new Vector2(x, y),
-                        Type = spored
+                        Type = (BonusType)spored
                     };
                     // Add throws on a duplicate id in the same way the food queue does.
                     BonusNetworkQueue.Add(id, bd);

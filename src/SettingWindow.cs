@@ -65,7 +65,7 @@ public class SettingWindow : BaseWindow
 
     void OnButtonClose()
     {
-        Singleton<UIManager>.Instance.HideWindow<SettingWindow>(animating : false);
+        Singleton<UIManager>.Instance.HideWindow<SettingWindow>(withoutShowing: false);
     }
 
     void OnButtonSound()
@@ -146,7 +146,7 @@ public class SettingWindow : BaseWindow
         }
         else
         {
-            Singleton<UIManager>.Instance.ShowWindow<VipWindow>(null, animating: false);
+            Singleton<UIManager>.Instance.ShowWindow<VipWindow>(null, withoutClose: false);
         }
         ConfigureWindow();
     }

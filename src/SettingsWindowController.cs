@@ -107,13 +107,13 @@ public class SettingsWindowController : Singleton<SettingsWindowController> {
 		// only when the login callback runs.
 		NativeManager.InnapRestorePurchase ();
 
-		ServerAPIMng.RequestLoginInfo (delegate(bool iAmPremium) {
+		ServerAPIMng.Instance.loginRequest.RequestLoginInfo (delegate(ServerRequestArgs iAmPremium) {
 			HideLoading();
 			// An empty server user id means no support id exists yet, so the support fields remain
 			// hidden.
-			if(ServerAPIMng._serverUserId.Length > 0)
+			if(Singleton<AppConfigManager>.Instance.serverUserId.Length > 0)
 			{
-				_supportId.text = ServerAPIMng._serverUserId; 
+				_supportId.text = Singleton<AppConfigManager>.Instance.serverUserId; 
 				_supportDesc.gameObject.SetActive(true);
 				_supportId.gameObject.SetActive(true);
 			}
@@ -154,8 +154,8 @@ public class SettingsWindowController : Singleton<SettingsWindowController> {
 
 	public void OnCloseButtonClicked() 
 	{
-		UIManager.SettingsWindowHide ();
-		UIManager.StartGameWindowShow ();
+		UIManager.Instance.HideWindow<SettingWindow> ();
+		UIManager.Instance.ShowWindow<StartGameWindow> ();
 	}
 
 	public void OnEjectOptionValueChanged(bool value)

@@ -11,7 +11,12 @@ public class ShopWindow : BaseWindow {
 	#endregion
 	
 	#region Types and enums
-	
+	public enum RouletteTicketsItemType
+	{
+		ticket5,
+		ticket25,
+		ticket130
+	}
 	#endregion
 	
 	#region Variables

@@ -54,19 +54,19 @@ public class ShopWindowController : Singleton<ShopWindowController>
     /// </summary>
     public static void OnPurchaseSucceded() {
         if (Singleton<ShopWindowController>.Instance.IsWinActive()) {
-            UIManager.InGameWindowShow(UIManager.InGameWindowType.innapSucceded);
+            UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.innapSucceded);
             Singleton<ShopWindowController>.Instance.OnClose();
         }
     }
 
     public static void OnPurchaseFailed() {
         if (Singleton<ShopWindowController>.Instance.IsWinActive()) {
-            UIManager.InGameWindowShow(UIManager.InGameWindowType.innapFailed);
+            UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.innapFailed);
         }
     }
 
     public void OnInnap(VisualInnapType t_) {
-        InnapMng.ProcessBuy(t_);
+        InnapMng.ProcessBuy((InnapMng.InnapSKUType)t_);
     }
 
     /// <summary>
@@ -76,7 +76,7 @@ public class ShopWindowController : Singleton<ShopWindowController>
     private void OnShow() {
         ResetInnapInfo();
         if (InnapMng.InnapInfoGetted == false) {
-            ServerAPIMng.RequestLoginInfo((v) => {
+            ServerAPIMng.Instance.loginRequest.RequestLoginInfo((v) => {
                 FillInnapInfo();
             });
         }
@@ -96,9 +96,9 @@ public class ShopWindowController : Singleton<ShopWindowController>
     /// item are skipped.
     /// </summary>
     public void FillInnapInfo() {
-        foreach (var inn__ in InnapMng.Innaps) {
+        foreach (var inn__ in Singleton<AppConfigManager>.Instance.Innaps) {
             foreach (var pair__ in _innaps) {
-                if (pair__._type == inn__._type) {
+                if ((int)pair__._type == (int)inn__._type) {
                     pair__._item.SetupInfo(
                         inn__._coins, inn__._benefit, inn__._price);
                     break;
@@ -113,13 +113,13 @@ public class ShopWindowController : Singleton<ShopWindowController>
     public void OnClose() {
         Hide();
         if (_sender == SenderType.mainMenu) {
-            UIManager.StartGameWindowShow();
+            UIManager.Instance.ShowWindow<StartGameWindow>();
         }
         if (_sender == SenderType.buyAvatars) {
-            UIManager.ShowBuyAvatar();
+            UIManager.Instance.ShowWindow<InventoryWindow>(new InventoryWindowOpenArgs(InventoryWindow.InventoryWindowShowState.Avatars));
         }
         if (_sender == SenderType.buyVip) {
-            UIManager.VipWindowShow();
+            UIManager.Instance.ShowWindow<VipWindow>();
         }
     }
 

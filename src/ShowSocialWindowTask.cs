@@ -59,25 +59,25 @@ public class ShowSocialWindowTask : SubscribableTask<ShowSocialWindowTask>
         {
             case Type.vkInvite:
                 {
-                    Singleton<UIManager>.Instance.ShowWindow<SocialRequestWindow>(new BaseWindowOpenArgsInteger((int)SocialRequestWindow.RequestType.clanInvite));
+                    Singleton<UIManager>.Instance.ShowWindow<SocialRequestWindow>(new BaseWindowOpenArgsInteger((int)SocialRequestWindow.RequestType.invite));
                 }
                 break;
 
             case Type.vkRequest:
                 {
-                    Singleton<UIManager>.Instance.ShowWindow<SocialRequestWindow>(new BaseWindowOpenArgsInteger((int)SocialRequestWindow.RequestType.hourGift));
+                    Singleton<UIManager>.Instance.ShowWindow<SocialRequestWindow>(new BaseWindowOpenArgsInteger((int)SocialRequestWindow.RequestType.request));
                 }
                 break;
 
             case Type.inviteForCoins:
                 {
-                    Singleton<UIManager>.Instance.ShowWindow<InviteFriendsWindow>(new BaseWindowOpenArgsInteger((int)InviteFriendsWindow.InviteType.hourGift));
+                    Singleton<UIManager>.Instance.ShowWindow<InviteFriendsWindow>(new BaseWindowOpenArgsInteger((int)InviteFriendsWindow.InviteType.forCoins));
                 }
                 break;
 
             case Type.inviteForMass:
                 {
-                    Singleton<UIManager>.Instance.ShowWindow<InviteFriendsWindow>(new BaseWindowOpenArgsInteger((int)InviteFriendsWindow.InviteType.massInvite));
+                    Singleton<UIManager>.Instance.ShowWindow<InviteFriendsWindow>(new BaseWindowOpenArgsInteger((int)InviteFriendsWindow.InviteType.forMass));
                 }
                 break;
 

@@ -52,7 +52,7 @@ public class SocialInviteManager : Singleton<SocialInviteManager>  {
         }
 
         if (DiscountWindowController.CanShowAfterRound()) {
-            UIManager.ShowDiscountWindow(ShopWindowController.SenderType.afterRound);
+            UIManager.Instance.ShowWindow<DiscountWindow>();
             return;
         }
 
@@ -80,17 +80,14 @@ public class SocialInviteManager : Singleton<SocialInviteManager>  {
     }
 
     public void ShowResultWindow() {
-        UIManager.HandleGameRoundFinish();
         // Result values come only from the last HandleEndGame call; if none was stored, no
         // end-game window opens.
         if (_lastGameInfo != null) {
-            UIManager.EndGameWindowShow(_lastGameInfo.Value.Place, _lastGameInfo.Value.Score);
+            UIManager.Instance.ShowWindow<GameResultWindow>();
         }
     }
 
     private void ShowDoubleCoinsWindow() {
-        UIManager.HandleGameRoundFinish();
-
         var localExp = Singleton<Hero>.Instance.LocalExperience;
         var gameExp = Singleton<Hero>.Instance.GameRoundExperience;
 
@@ -115,7 +112,7 @@ public class SocialInviteManager : Singleton<SocialInviteManager>  {
                     localExp.GetValue(),
                     currentLevel.MaxLocalExp);
 
-            UIManager.ShowEndGameDoubleCoins();
+            UIManager.Instance.ShowWindow<DoubleCoinsWindow>();
         }
         else {
             ShowResultWindow();
@@ -123,9 +120,8 @@ public class SocialInviteManager : Singleton<SocialInviteManager>  {
     }
 
     private void ShowInviteFriendsWindow(EndGameInviteFriendsController.SenderType s_) {
-        UIManager.HandleGameRoundFinish();
         if (SocialManager.GetIsSocialAuthed()) {
-            UIManager.ShowEndGameInviteFriends(s_);
+            UIManager.Instance.ShowWindow<InviteFriendsWindow>(new BaseWindowOpenArgsInteger((int)(s_ == EndGameInviteFriendsController.SenderType.endRoundMass ? InviteFriendsWindow.InviteType.forMass : InviteFriendsWindow.InviteType.forCoins)));
         }
         else {
             ShowNoSocialWindow(s_);
@@ -134,9 +130,8 @@ public class SocialInviteManager : Singleton<SocialInviteManager>  {
 
     private void ShowNoSocialWindow(EndGameInviteFriendsController.SenderType s_) {
         // Falls back to the result window while the no-social window is in its show cooldown.
-        if (Singleton<NoSocialWindow>.Instance.CanShowTime()) {
-            UIManager.HandleGameRoundFinish();
-            UIManager.ShowNoSocialWindow(s_);
+        if (Singleton<AppConfigManager>.Instance.NoSocialWinCanShowTime()) {
+            UIManager.Instance.ShowWindow<NoSocialWindow>();
         }
         else {
             ShowResultWindow();
@@ -150,12 +145,12 @@ public class SocialInviteManager : Singleton<SocialInviteManager>  {
         if (SocialManager.IsVkontakte()) {
             // Loads the login info first if the VK social data has not been parsed yet.
             if (!VKShareMng.VkSocialInfoParsed) {
-                ServerAPIMng.RequestLoginInfo((v) => {
-                    VKShareMng.HandleInviteVKUser(i_, t_);
+                ServerAPIMng.Instance.loginRequest.RequestLoginInfo((v) => {
+                    VKShareMng.HandleInviteVKUser(i_, (InviteFriendsWindow.InviteType)t_);
                 });
             }
             else {
-                VKShareMng.HandleInviteVKUser(i_, t_);
+                VKShareMng.HandleInviteVKUser(i_, (InviteFriendsWindow.InviteType)t_);
             }
         }
     }
@@ -175,23 +170,23 @@ public class SocialInviteManager : Singleton<SocialInviteManager>  {
     public static void HandleCoinsForFriends(int friendsCouns_) {
         Debug.Log("HandleCoinsForFriends real: " + friendsCouns_);
         int coinsForFriend = EndGameInviteFriendsController.CoinsForFriend;
-        ServerAPIMng.GetSalt((salt) => {
-            ServerAPIMng.RequestAddCoins(
-                friendsCouns_ * coinsForFriend, "invite", salt, (v) => { });
+        ServerAPIMng.Instance.getSaltRequest.GetSalt((salt) => {
+            ServerAPIMng.Instance.addCoinsRequest.RequestAddCoins(
+                friendsCouns_ * coinsForFriend, "invite", salt.salt, (v) => { });
         });
     }
 
     public static void HandleDoubleCoins(int coinsToAdd_) {
-        ServerAPIMng.GetSalt((salt) => {
-            ServerAPIMng.RequestAddCoins(
-                coinsToAdd_, "double_coins", salt, (v) => { });
+        ServerAPIMng.Instance.getSaltRequest.GetSalt((salt) => {
+            ServerAPIMng.Instance.addCoinsRequest.RequestAddCoins(
+                coinsToAdd_, "double_coins", salt.salt, (v) => { });
         });
     }
 
     public static void HandleAdsCoins(int p_) {
-        ServerAPIMng.GetSalt((salt) => {
-            ServerAPIMng.RequestAddCoins(
-                p_, "adv", salt, (v) => { });
+        ServerAPIMng.Instance.getSaltRequest.GetSalt((salt) => {
+            ServerAPIMng.Instance.addCoinsRequest.RequestAddCoins(
+                p_, "adv", salt.salt, (v) => { });
         });
     }
 

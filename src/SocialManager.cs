@@ -271,6 +271,15 @@ public class SocialManager : Singleton<SocialManager>
     {
         _socialMsgsCallback.Remove(c_);
     }
+    // The social layer talks to VKontakte only (every call goes through NativeManager's VK methods).
+    public static bool IsVkontakte()
+    {
+        return true;
+    }
+    public static bool IsFacebook()
+    {
+        return false;
+    }
     public static bool GetIsSocialAuthed()
     {
         return NativeManager.Instance.VKIsAuthed();

@@ -69,7 +69,7 @@ public class SocialRequestWindowItem : MonoBehaviour {
     if (_friend.Avatar.Length > 0 && GameObjectExtensions.GetActive(gameObject))
       StartCoroutine(LoadPlayerAvatarVkontakte(_friend.Avatar));
 
-    if (type == SocialRequestWindow.RequestType.gift) {
+    if (type == SocialRequestWindow.RequestType.invite) {
       LangStorage.Translate("[vkRequest_invite_btn]", v => {
         _textButton.text = v;
       });
@@ -153,11 +153,11 @@ public class SocialRequestWindowItem : MonoBehaviour {
   /// shown here is hidden in OnSocialRequestResult or OnServerResult.
   /// </summary>
   void OnButtonSend() {
-    LangStorage.Translate(_type == SocialRequestWindow.RequestType.gift ? "[vkRequestText_invite]" : "[vkRequestText_request]", s => {
+    LangStorage.Translate(_type == SocialRequestWindow.RequestType.invite ? "[vkRequestText_invite]" : "[vkRequestText_request]", s => {
       s = s.Replace("#name", _friend.Name);
       s = s.Replace("#id", _friend.Id);
       Singleton<UIManager>.Instance.ShowPopup<LoadingWindow>();
-      NativeManager.vkSendRequest(_friend.Id, s, _type == SocialRequestWindow.RequestType.gift ? "invite" : "request", OnSocialRequestResult);
+      NativeManager.vkSendRequest(_friend.Id, s, _type == SocialRequestWindow.RequestType.invite ? "invite" : "request", OnSocialRequestResult);
     });
   }
 
@@ -176,7 +176,7 @@ public class SocialRequestWindowItem : MonoBehaviour {
       Singleton<ServerAPIMng>.Instance.vkSocialOnTakeRequest.RequestVKSocialOnTake(_type, _friend.Id, OnServerResult);
     } else {
       Singleton<UIManager>.Instance.HidePopup<LoadingWindow>();
-      Singleton<UIManager>.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.vkError, 15);
+      Singleton<UIManager>.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.vkError, new object[] { 15 });
     }
   }
 
@@ -198,7 +198,7 @@ public class SocialRequestWindowItem : MonoBehaviour {
         _onRequestDone();
     }
 
-    if (_type == SocialRequestWindow.RequestType.gift) {
+    if (_type == SocialRequestWindow.RequestType.invite) {
       Singleton<UIManager>.Instance.ShowWindow<SocialRequestPrizeWindow>();
     }
   }

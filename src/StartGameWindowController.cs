@@ -98,8 +98,8 @@ public class StartGameWindowController : Singleton<StartGameWindowController>, I
 			return;
 		}
 
-        UIManager.SettingsWindowShow();
-		UIManager.StartGameWindowFastHide ();
+        UIManager.Instance.ShowWindow<SettingWindow>();
+		UIManager.Instance.HideWindow<StartGameWindow> (true);
     }
 
 	public void OnVipVButton() {
@@ -108,8 +108,8 @@ public class StartGameWindowController : Singleton<StartGameWindowController>, I
 			return;
 		}
 
-		UIManager.VipWindowShow();
-		UIManager.StartGameWindowFastHide ();
+		UIManager.Instance.ShowWindow<VipWindow>();
+		UIManager.Instance.HideWindow<StartGameWindow> (true);
 		
 	}
 
@@ -119,8 +119,8 @@ public class StartGameWindowController : Singleton<StartGameWindowController>, I
 			return;
 		}
 		
-        UIManager.TutorialWindowShow();
-		UIManager.StartGameWindowFastHide ();
+        UIManager.Instance.ShowWindow<TutorialWindow>();
+		UIManager.Instance.HideWindow<StartGameWindow> (true);
     }
 
     public void OnShopButton() {
@@ -129,8 +129,8 @@ public class StartGameWindowController : Singleton<StartGameWindowController>, I
 			return;
 		}
 
-        UIManager.ShowShopWindow(ShopWindowController.SenderType.mainMenu);
-		UIManager.StartGameWindowFastHide ();
+        UIManager.Instance.ShowWindow<ShopWindow>();
+		UIManager.Instance.HideWindow<StartGameWindow> (true);
     }
 
 	public void OnFreeCoins() {
@@ -139,8 +139,8 @@ public class StartGameWindowController : Singleton<StartGameWindowController>, I
 			return;
 		}
 		
-		UIManager.ShowFreeCoins();
-		UIManager.StartGameWindowFastHide ();
+		UIManager.Instance.ShowWindow<FreeCoinsWindow>();
+		UIManager.Instance.HideWindow<StartGameWindow> (true);
 	}
 
     private void Awake()
@@ -238,7 +238,7 @@ public class StartGameWindowController : Singleton<StartGameWindowController>, I
 		if (isValid) {
 			_toggleStartWithMass.isOn = true;
 		} else {
-			_toggleStartWithMass.isOn = ServerAPIMng.GetIsVipActive();
+			_toggleStartWithMass.isOn = Singleton<PlayerModelManager>.Instance.vipStatusModel.GetIsVipActive();
 		}
 	}
 
@@ -249,9 +249,10 @@ public class StartGameWindowController : Singleton<StartGameWindowController>, I
 		}
 
 		// сначала ask push
-		var isAskPushShown = UIManager.AskPushWindowShow ();
+		var isAskPushShown = AppConfigManager.Instance.NotificationWindowCanShow ();
 
 		if (isAskPushShown) {
+			UIManager.Instance.ShowPopup<NotificationWindow> (new BaseWindowOpenArgsCloseCallback (null));
 			return;
 		}
 
@@ -261,19 +262,20 @@ public class StartGameWindowController : Singleton<StartGameWindowController>, I
 			if (SettupVipRequed () || _avatarsForChoose [CurrentSkinIndex].Pack.IsVip) {
 				OnVipVButton ();
 			} else if (_avatarsForChoose [CurrentSkinIndex].Pack.NeedToBePurchased ()) {
-				UIManager.StartGameWindowFastHide (); // блокируем экран и беспокоим пользователя моделью покупки (если она есть)
-				UIManager.ShowBuyAvatar (_avatarsForChoose [CurrentSkinIndex].Pack);
+				UIManager.Instance.HideWindow<StartGameWindow> (true); // блокируем экран и беспокоим пользователя моделью покупки (если она есть)
+				UIManager.Instance.ShowWindow<InventoryWindow> (new InventoryWindowOpenArgs (InventoryWindow.InventoryWindowShowState.Avatars));
 			} else if (_avatarsForChoose [CurrentSkinIndex].Pack.NeedHigherLevel ()) {
-				UIManager.InGameWindowShow (UIManager.InGameWindowType.notEnoughLevel);
+				UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.notEnoughLevel);
 			}
 		} else {
-			Singleton<LifeCycleManager>.Instance.TryStartGame (GetStartParams ());
+			GetStartParams (); // stores the mass toggle in PlayerProfile, which the round start reads
+			Singleton<LifeCycleManager>.Instance.TryStartRound ();
 		}
     }
 
 	private bool SettupVipRequed ()
 	{
-		return LifeCycleManager.IsCurrentSettupVIP (GetStartParams ()) && !ServerAPIMng.GetIsVipActive ();
+		return GetStartParams ().startWithMass200 && !Singleton<PlayerModelManager>.Instance.vipStatusModel.GetIsVipActive();
 	}
 
 	public void UpdateAvatarInfoState() 
@@ -385,7 +387,7 @@ public class StartGameWindowController : Singleton<StartGameWindowController>, I
 
 		// Turning the toggle on for a VIP-only setup without active VIP opens the VIP window right
 		// away.
-		if (LifeCycleManager.IsCurrentSettupVIP (GetStartParams ()) && !ServerAPIMng.GetIsVipActive () && _toggleStartWithMass.isOn) {
+		if (GetStartParams ().startWithMass200 && !Singleton<PlayerModelManager>.Instance.vipStatusModel.GetIsVipActive() && _toggleStartWithMass.isOn) {
 			OnVipVButton ();
 		}
 	}

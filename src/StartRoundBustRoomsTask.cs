@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Core;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Tries the chosen room first, then every other known room in list order, until one round start

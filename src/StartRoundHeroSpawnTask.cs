@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Core;
+using Debug = UnityEngine.Debug;
 using System;
 
 public class StartRoundHeroSpawnTask : Core.SubscribableTask<StartRoundHeroSpawnTask>
@@ -119,8 +120,8 @@ public class StartRoundHeroSpawnTask : Core.SubscribableTask<StartRoundHeroSpawn
     private void OnChangeStartStatusEvent(System.Object data)
     {
         Debug.Log("OnChangeStartStatusEvent: " + (ServerSyncManager.StartStatus)data);
-        // Only HERO_WAIT_RESPONSE counts as success; any other status fails the spawn.
-        if ((int)data == (int)ServerSyncManager.StartStatus.HERO_WAIT_RESPONSE)
+        // Only gameRunning counts as success; any other status fails the spawn.
+        if ((int)data == (int)ServerSyncManager.StartStatus.gameRunning)
         {
             Complete();
         }else

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Core;
+using Debug = UnityEngine.Debug;
 
 public class StartRoundRoomConnectTask : Core.SubscribableTask<StartRoundRoomConnectTask>
 {

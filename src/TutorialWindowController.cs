@@ -243,7 +243,7 @@ public class TutorialWindowController : Singleton<TutorialWindowController> {
             callback_(true);
         }
         else {
-            UIManager.StartGameWindowShow();
+            UIManager.Instance.ShowWindow<StartGameWindow>();
         }
         callback_ = null;
     }

@@ -4,6 +4,8 @@ using System;
 using System.Linq;
 
 public class UIManager : Singleton<UIManager> {
+    public enum YesNoType { none, interruptRound }
+
     [SerializeField]
     private List<GameObject> uiWindowsGOLobby;
 

@@ -115,11 +115,11 @@ public class UpdateWindowContoller : Singleton<UpdateWindowContoller> {
     }
 
     public void debugT1() {
-        UIManager.ShowUpdateWindow();
+        UIManager.Instance.ShowWindow<UpdateWindow>();
     }
 
     public void debugT2() {
-        UIManager.ShowAlertWindow(
+        ShowCustomWindow(
             UnityEngine.Random.Range(0, 1000).ToString(),
             UnityEngine.Random.Range(0f, 10000000000f).ToString());
     }

@@ -112,7 +112,7 @@ public class VKShareMng : Singleton<VKShareMng>
         NativeManager.VKPostWall(tr[0], tr[1], VKShareMng.vk_coins2xWnd_wall.GetFriends());
     }
     /// <summary>
-    /// Unsubscribes only on postOk or postCancel; any other message leaves the listener subscribed.
+    /// Unsubscribes only on postOk or error; any other message leaves the listener subscribed.
     /// </summary>
     public void InviteUserForDoubleCoinsListener(SocialManager.SocialMsgType msg)
     {
@@ -124,7 +124,7 @@ public class VKShareMng : Singleton<VKShareMng>
                 _inviteUserForDoubleCoinCallback(true);
                 SocialManager.RemoveSocialMsgListener(InviteUserForDoubleCoinsListener);
             }
-            else if (msg == SocialManager.SocialMsgType.postCancel)
+            else if (msg == SocialManager.SocialMsgType.error)
             {
                 _inviteUserForDoubleCoinCallback(false);
                 SocialManager.RemoveSocialMsgListener(InviteUserForDoubleCoinsListener);

@@ -22,7 +22,7 @@ public class VKSocialInviteRequest : BaseServerRequest<ServerRequestArgs>
 		extraData.Add("serverKey", Singleton<AppConfigManager>.Instance.serverKey);
 		extraData.Add("vkIds", ids);
 		// Invites and requests go to different progress endpoints.
-		SendRequestEncode(type == SocialRequestWindow.RequestType.invate ? "mobile/invite/progress" : "mobile/request/progress", extraData, _callback);
+		SendRequestEncode(type == SocialRequestWindow.RequestType.invite ? "mobile/invite/progress" : "mobile/request/progress", extraData, _callback);
 	}
 
 	protected override void ParceServerAnswer(string jsonResponce)
@@ -30,7 +30,7 @@ public class VKSocialInviteRequest : BaseServerRequest<ServerRequestArgs>
         Debug.Log("RequestVKSocialInvite v_data " + jsonResponce);
 	    // Invites succeed whenever the answer deserializes; requests also need success equal to 1.
 	    // Other types raise no callback.
-	    if (_type == SocialRequestWindow.RequestType.invate)
+	    if (_type == SocialRequestWindow.RequestType.invite)
 	    {
 		    Singleton<PlayerModelManager>.Instance.friendInviteModel =
 			    Newtonsoft.Json.JsonConvert.DeserializeObject<FriendInviteModel>(jsonResponce);

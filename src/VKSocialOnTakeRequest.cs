@@ -24,7 +24,7 @@ public class VKSocialOnTakeRequest : BaseServerRequest<ServerRequestArgs>
         extraData.Add("vkId", id);
 
         // Invites claim an invite reward; requests report the sent request.
-        SendRequestEncode(type == SocialRequestWindow.RequestType.invate ? "mobile/invite/reward" : "mobile/request/after-sent", extraData, _callback);
+        SendRequestEncode(type == SocialRequestWindow.RequestType.invite ? "mobile/invite/reward" : "mobile/request/after-sent", extraData, _callback);
     }
 
     protected override void ParceServerAnswer(string jsonResponce)
@@ -33,7 +33,7 @@ public class VKSocialOnTakeRequest : BaseServerRequest<ServerRequestArgs>
         JSONObject responce = new JSONObject(jsonResponce);
         // A reward is read only for invites. For any type, success equal to 1 instead refreshes
         // the player data.
-        if (_type == SocialRequestWindow.RequestType.invate && responce.HasField("reward"))
+        if (_type == SocialRequestWindow.RequestType.invite && responce.HasField("reward"))
         {
             SocialFriendRequestPrizeModel requestPrizeModelmodel = Newtonsoft.Json.JsonConvert.DeserializeObject<SocialFriendRequestPrizeModel>(jsonResponce);
             Singleton<PlayerModelManager>.Instance.friendRequestPrizeModel = requestPrizeModelmodel;

@@ -31,8 +31,8 @@ public class YesNoWindowController : Singleton<YesNoWindowController> {
             // Leaving the round waits for the ad attempt to end; the callback runs whether or not
             // the ad was shown.
             Singleton<AdsManager>.Instance.HandleAdsShow((bool shown) => {
-                UIManager.StartGameWindowShow();
-                Singleton<LifeCycleManager>.Instance.OnYesButtonInInterreptRound();
+                UIManager.Instance.ShowWindow<StartGameWindow>();
+                Singleton<LifeCycleManager>.Instance.TryFinishRound();
                 HideYesNoWindow();
             });
         }
@@ -42,8 +42,8 @@ public class YesNoWindowController : Singleton<YesNoWindowController> {
         // Declining resumes the round: game controls come back and the game state returns to
         // round.
         if (CurrentType == UIManager.YesNoType.interruptRound) {
-            UIManager.GameControlsShow(true);
-            LifeCycleManager.SetGameStateRound();
+            Singleton<RoundControls>.Instance.HandleShow(true);
+            LifeCycleManager.Instance.State = LifeCycleManager.GameState.gameRound;
         }
 
         HideYesNoWindow();
@@ -55,8 +55,8 @@ public class YesNoWindowController : Singleton<YesNoWindowController> {
     /// </summary>
     public void ShowInteraptRoundWindow() {
         _animator.Play(_windowShow, 0, 0.00001f);
-        UIManager.GameControlsHide();
-        LifeCycleManager.SetGameStateUI();
+        Singleton<RoundControls>.Instance.HandleHide();
+        LifeCycleManager.Instance.State = LifeCycleManager.GameState.gameLobby;
     }
 
     public bool IsWinActive() {
@@ -93,7 +93,7 @@ public class YesNoWindowController : Singleton<YesNoWindowController> {
     }
 
     public void debugT1() {
-        UIManager.YesNoWindowShow(UIManager.YesNoType.interruptRound);
+        UIManager.Instance.ShowWindow<StopRoundWindow>();
     }
 
 }

@@ -21,9 +21,9 @@ namespace Core
             try
             {
                 WWWForm form = new WWWForm();
-                form.AddField("user_id", NativeManager.GetUserIdentity());
+                form.AddField("user_id", DeviceId.GetId());
                 form.AddField("platform", NativeManager.GetPlatformStringIdentity());
-                form.AddField("support_id", ServerAPIMng._serverUserId);
+                form.AddField("support_id", Singleton<AppConfigManager>.Instance.serverUserId);
                 form.AddField("time", PlayerProfile.GetCurrentTime().ToString());
                 form.AddField("type", type);
                 form.AddField("msg", msg);

@@ -32,7 +32,7 @@ namespace Assets.Scripts
             {
                 _roomSize = value;
                 // Every assignment moves the walls immediately, so it needs WallManager to exist.
-                Singleton<WallManager>.Instance.UpdateWallPositions(value);
+                Singleton<WallManager>.Instance.UpdateWallPositions(new Rect(0, 0, value, value));
             }
         }
         public float CeilSize { get; private set; }
@@ -175,7 +175,7 @@ namespace Assets.Scripts
                 // is accepted.
                 if (protocolVersion > protocolVersion_self)
                 {
-                    UIManager.ShowUpdateWindow();
+                    UIManager.Instance.ShowWindow<UpdateWindow>();
                 }
             }
             if (propertiesThatChanged.ContainsKey((byte)93))

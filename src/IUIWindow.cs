@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a UI window controller.
+/// </summary>
+public interface IUIWindow
+{
+}

@@ -1,0 +1,10 @@
+public enum ModelType
+{
+	Food,
+	Wall,
+	Microbe,
+	Spike,
+	Burp,
+	Bonus,
+	Bullet,
+}

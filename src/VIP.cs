@@ -1,0 +1,9 @@
+/// <summary>
+/// VIP status: Unknown until the server or the cache has said.
+/// </summary>
+public enum VIP
+{
+	Unknown,
+	No,
+	Yes,
+}

@@ -1,0 +1,23 @@
+// Stand-in for NGUI's UIProgressBar and UISlider: a value in 0..1, with onChange run when it changes.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIProgressBar : MonoBehaviour
+{
+	[SerializeField] float mValue = 1f;
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+
+	public float value
+	{
+		get => mValue;
+		set
+		{
+			float v = Mathf.Clamp01(value);
+			if (v == mValue) return;
+			mValue = v;
+			EventDelegate.Execute(onChange);
+		}
+	}
+}
+
+public class UISlider : UIProgressBar { }
