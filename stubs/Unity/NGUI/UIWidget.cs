@@ -10,8 +10,8 @@ public class UIWidget : UIRect
 
 	public Color color { get => mColor; set => mColor = value; }
 	public override float alpha { get => mColor.a; set => mColor.a = value; }
-	public int width { get => mWidth; set => mWidth = Mathf.Max(value, 2); }
-	public int height { get => mHeight; set => mHeight = Mathf.Max(value, 2); }
+	public int width { get => mWidth; set => mWidth = value; }
+	public int height { get => mHeight; set => mHeight = value; }
 	public int depth { get => mDepth; set => mDepth = value; }
 
 	public void SetDimensions(int w, int h) { width = w; height = h; }

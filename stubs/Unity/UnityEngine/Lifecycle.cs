@@ -358,6 +358,14 @@ namespace UnityEngine
 					var nd = (IDictionary)Activator.CreateInstance(d.GetType());
 					foreach (DictionaryEntry e in d) nd[e.Key] = Remap(e.Value, map);
 					return nd;
+				case object p when p.GetType().IsClass && p.GetType().IsSerializable && !(p is string) && p.GetType().Assembly != typeof(object).Assembly:
+					// a [Serializable] plain class is saved by value, as the engine does: copy it, references remapped
+					var np = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(p.GetType());
+					for (var t = p.GetType(); t != null && t != typeof(object); t = t.BaseType)
+						foreach (var f in t.GetFields(Declared))
+							if (!f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute), false) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+								f.SetValue(np, Remap(f.GetValue(p), map));
+					return np;
 				default: return v;
 			}
 		}
