@@ -14,8 +14,8 @@ namespace GameServer.Room
 	{
 		public uint Id;
 		public float X, Y, Mass, Vx, Vy;
-		public RoomPlayer Owner;          // null: ejected mass
-		public long MergeTick;        // own cells: may merge from; ejected mass: may be eaten from
+		public RoomPlayer Owner;    // null: ejected mass
+		public long MergeTick;      // own cells: may merge from; ejected mass: may be eaten from
 		public ushort Color;
 		public float Size => 10f * MathF.Sqrt(Mass);   // the client's mass = size^2 / 100
 	}
@@ -24,7 +24,7 @@ namespace GameServer.Room
 	{
 		public uint Id;
 		public float X, Y;
-		public byte Kind;             // 0 food, else the bonus type (31 diamond, 32 coin)
+		public byte Kind;    // 0 food, else the bonus type (31 diamond, 32 coin)
 		public ushort Color;
 	}
 

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.WebSockets;
 using Microsoft.Extensions.DependencyInjection;
@@ -85,17 +84,15 @@ namespace GameServer.Room
 					arena.Handle(player, message.ToArray());
 					message.SetLength(0);
 				}
-				if (socket.State == WebSocketState.CloseReceived)
-					await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
 			}
 			catch (Exception) { }
-			finally
-			{
-				arena.Leave(player);
-				player.Out.Writer.TryComplete();
-				await sender;
-				if (stopping.IsCancellationRequested) socket.Abort();
-			}
+			arena.Leave(player);
+			player.Out.Writer.TryComplete();
+			await sender;
+			// The close handshake is answered once the queued frames are out (one send at a time).
+			if (socket.State == WebSocketState.CloseReceived && !stopping.IsCancellationRequested)
+				await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+			else socket.Abort();
 		}
 	}
 }
