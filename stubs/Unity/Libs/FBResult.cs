@@ -1,3 +1,4 @@
+// The Facebook SDK 6.x FBResult that came vendored with the game, moved here beside the FB stand-in it belongs to.
 using System;
 using UnityEngine;
 
