@@ -18,6 +18,7 @@ public class AppConfigManager : Singleton<AppConfigManager>
 	public string USER_SOCIAL_INFO_URL = string.Empty;
 	public string SocialRequestVKConnectURL = string.Empty;
 	public string SocialRequestVKJoinGroupURL = string.Empty;
+	public string serverLogURL = string.Empty;
 	public string VKGroupId = string.Empty;
 	public string VKGroupIdExtra = string.Empty;
 	public string _twitterShareIntent = string.Empty;

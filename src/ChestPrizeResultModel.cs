@@ -5,9 +5,9 @@ public class ChestPrizeResultModel
 {
 	public string id;
 	/// <summary>
-	/// Read from the JSON key "title".
+	/// Read from the JSON key "i", the chest's small image as in ChestModel.
 	/// </summary>
-	[JsonProperty ("title")]
+	[JsonProperty ("i")]
 	public string image_small;
 	[JsonProperty ("message")]
 	public string message;

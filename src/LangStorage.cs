@@ -92,8 +92,8 @@ public class LangStorage : Singleton<LangStorage>
     }
 
     /// <summary>
-    /// The callback gets the translation, or the key when none exists; the return value is always
-    /// empty. Before init, each callback can be queued only once, since the queue is keyed by it.
+    /// The callback gets the translation, or the key when none exists; so does the return value once
+    /// loaded (empty before). Before init, each callback can be queued only once, since the queue is keyed by it.
     /// </summary>
     public static string Translate(string key_, Action<string> call_)
     {
@@ -106,6 +106,7 @@ public class LangStorage : Singleton<LangStorage>
             }
 
             call_(val);
+            return val;
         }
         else
         {

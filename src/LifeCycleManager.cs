@@ -37,8 +37,10 @@ public class LifeCycleManager : Singleton<LifeCycleManager>
 
     public void TryFinishRound()
     {
-        // The server is told first, then local microbes are cleared before the round-end flow
-        // runs.
+        // The round state is left first, so the disconnect and finish events raised by telling
+        // the server do not end the round again; then local microbes are cleared before the
+        // round-end flow runs.
+        State = GameState.gameLobby;
         Singleton<ServerSyncManager>.Instance.InterruptRoundOnServer();
         Singleton<GameObjectFactory>.Instance.PlayerMicrobes.Clear();
         OnRoundFinished();

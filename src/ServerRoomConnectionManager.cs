@@ -125,6 +125,8 @@ public class ServerRoomConnectionManager : Singleton<ServerRoomConnectionManager
             m_Socket.Close();
         m_Socket = null;
         currentConnectionState = ConnectionState.Disconnected;
+        // A new connection is judged afresh, 5 s after it opens.
+        checkConnectionTimer = 0f;
         if(OnDisconnect != null)
             OnDisconnect();
     }
@@ -194,6 +196,8 @@ public class ServerRoomConnectionManager : Singleton<ServerRoomConnectionManager
                 while (m_Messages.Count > 0)
                 {
                     tmpMessage = m_Messages.Dequeue();
+                    currentDelay = TimeManager.Timestamp - activeServerTimestamp;
+                    activeServerTimestamp = TimeManager.Timestamp;
                     if (OnMessage != null)
                         OnMessage(tmpMessage);
                 }

@@ -81,10 +81,9 @@ public class ShowSocialWindowTask : SubscribableTask<ShowSocialWindowTask>
                 }
                 break;
 
-            // Shows nothing, and nothing here calls Complete, so the task stays open unless
-            // NoSocialWindow closes without auth.
+            // Authorisation was all this type asked for: nothing more to show.
             case Type.simpleAuth:
-
+                Complete();
                 break;
             default:
                 throw new ArgumentOutOfRangeException();

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// Caches Unix seconds so repeated reads within one frame cost a single clock query.
+/// Caches Unix milliseconds so repeated reads within one frame cost a single clock query.
 /// </summary>
 public class TimeManager : MonoBehaviour 
 {
@@ -15,8 +15,9 @@ public class TimeManager : MonoBehaviour
 		{
 			if(_needUpdate)
 			{
-				// The int cast holds seconds up to 2^31-1, past which it overflows.
-				_timestamp = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+				// Milliseconds, as every reader takes them. They wrap around in an int, so only the
+				// difference of two readings means anything.
+				_timestamp = (int)(long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
 				_needUpdate = false;
 			}
 			

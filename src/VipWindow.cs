@@ -55,7 +55,7 @@ public class VipWindow : BaseWindow {
 
   protected override void OnHide() {
     InnapMng.RemoveOnSucceded(OnPurchaseSucceded);
-    InnapMng.RemoveOnSucceded(OnPurchaseFailed);
+    InnapMng.RemoveOnFailed(OnPurchaseFailed);
     UnSubscribeToEvent(_btnForever, _btnForever.onClick, OnBuyForever);
     UnSubscribeToEvent(_btnVip1, _btnVip1.onClick, OnBuyButton1);
     UnSubscribeToEvent(_btnVip7, _btnVip7.onClick, OnBuyButton7);

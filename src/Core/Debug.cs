@@ -27,7 +27,7 @@ namespace Core
                 form.AddField("time", PlayerProfile.GetCurrentTime().ToString());
                 form.AddField("type", type);
                 form.AddField("msg", msg);
-                Request request = new Request("post", "http://game.example/mobile/debug", form);
+                Request request = new Request("post", Singleton<AppConfigManager>.Instance.serverLogURL, form);
                 // The empty callback means the response, success or failure, is ignored.
                 request.Send((request_) =>
                     {

@@ -68,9 +68,8 @@ namespace Logger {
         }
         public List<string> GetLogFilePaths() {
             var paths = new List<string>();
-            // Only files 1 through the current index are listed, and file 0 is left out.
-            for (int i = 0; i < currentLogFileIndex; i++) {
-                paths.Add(GetLogPath(i + 1));
+            for (int i = 0; i <= currentLogFileIndex; i++) {
+                paths.Add(GetLogPath(i));
             }
             return paths;
         }

@@ -33,6 +33,7 @@ namespace GameServer
 			MapShop(app, s);
 			MapRewards(app, s);
 			MapSocial(app, s);
+			MapVkApi(app, s);
 			// Images under serverStaticURL (configurations.staticServer): a blank PNG for any name.
 			app.MapGet("/static/{**name}", () => Results.Bytes(BlankPng, "image/png"));
 			// Core.Debug.ServerLog: fire and forget.

@@ -27,7 +27,7 @@ namespace GameServer
 
 	public class Player
 	{
-		public string UserId, DeviceId, ServerKey, VkId = "", Locale = "";
+		public string UserId, DeviceId, ServerKey, VkId = "", Locale = "", PushToken = "";
 		public int Coins, Diamonds, Exp, Tickets;
 		public long VipTill;
 		public Dictionary<string, int> Hats = new Dictionary<string, int>();

@@ -20,7 +20,11 @@ namespace GameServer
 				o.Merge(PlayerData(s, c.P));
 				return o;
 			});
-			Lobby(app, s, "mobile/device/token", c => new JObject { ["result"] = 1 });
+			Lobby(app, s, "mobile/device/token", c =>
+			{
+				c.P.PushToken = c["token"];
+				return new JObject { ["result"] = 1 };
+			});
 			Lobby(app, s, "mobile/gotvkbonus", c =>
 			{
 				// The VK sign-in bonus: once per player, only with a VK id.

@@ -1,7 +1,8 @@
-// Stand-in for the game's lobby server: VK friend invites, requests with progress reward, and gifts between players.
+// Stand-in for the game's lobby server: VK friend invites, requests with progress reward, gifts between players; and for the VK web API's getProfiles.
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -66,6 +67,28 @@ namespace GameServer
 				c.P.Gifts.RemoveAt(0);
 				GrantSocial(s, c.P, gift.Reward);
 				return Ok(new JObject { ["balloon"] = 1, ["vkId"] = gift.FromVkId, ["reward"] = gift.Reward.DeepClone() });
+			});
+		}
+
+		/// <summary>
+		/// The VK web API's getProfiles (the client GETs it by a fixed host, which the Player points here):
+		/// {"response":[{uid, first_name, last_name, photo_medium, photo_100}]} for the profiles of config vk.users.
+		/// </summary>
+		static void MapVkApi(WebApplication app, LobbyState s)
+		{
+			app.MapGet("/api.vkontakte.ru/method/getProfiles", (HttpRequest r) =>
+			{
+				var list = new JArray();
+				foreach (var uid in r.Query["uid"].ToString().Split(',').Where(u => s.Config["vk.users." + u] != null))
+				{
+					var u = (JObject)s.Config["vk.users." + uid].DeepClone();
+					u["uid"] = long.Parse(uid);
+					u["photo_medium"] = s.BaseUrl + "static/vk/" + uid + "_medium.jpg";
+					u["photo_100"] = s.BaseUrl + "static/vk/" + uid + "_100.jpg";
+					list.Add(u);
+				}
+				var o = list.Count > 0 ? new JObject { ["response"] = list } : new JObject { ["error"] = new JObject { ["error_code"] = 113, ["error_msg"] = "Invalid user id" } };
+				return Results.Text(o.ToString(Newtonsoft.Json.Formatting.None), "application/json");
 			});
 		}
 

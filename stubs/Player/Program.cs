@@ -18,7 +18,7 @@ namespace Player
 		/// with the configuration file --server-config FILE or GAMESERVER_CONFIG, default its built-in one);
 		/// --data DIR or PLAYER_DATA (Application.persistentDataPath, default ./playerdata);
 		/// --lang ru|en or PLAYER_LANG (the device language, default en).
-		/// Commands on stdin: click &lt;ObjectName&gt;, windows, labels, quit. Stops on quit, Ctrl+C or the end of stdin.
+		/// Commands on stdin: click &lt;ObjectName&gt;, type &lt;ObjectName&gt; &lt;text&gt;, windows, labels, quit. Stops on quit, Ctrl+C or the end of stdin.
 		/// </summary>
 		public static int Main(string[] args)
 		{
@@ -54,7 +54,7 @@ namespace Player
 			}) { IsBackground = true };
 
 			SceneBuilder.Build(new PlayerSettings { LobbyUrl = lobby });
-			Console.WriteLine("[player] lobby " + lobby + ", data " + Application.persistentDataPath + "; commands: click <ObjectName>, windows, labels, quit");
+			Console.WriteLine("[player] lobby " + lobby + ", data " + Application.persistentDataPath + "; commands: click <ObjectName>, type <ObjectName> <text>, windows, labels, quit");
 			input.Start();
 			var clock = Stopwatch.StartNew();
 			string shown = null;
@@ -94,8 +94,15 @@ namespace Player
 					Console.WriteLine(go != null ? "[click] " + go.name : "[click] no active object " + parts[1].Trim());
 					go?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 					break;
+				case "type" when parts.Length == 2 && parts[1].Trim().Contains(' '):
+					// as a keyboard does: the edit field's value is the text
+					var at = parts[1].Trim().Split(new[] { ' ' }, 2);
+					var field = UiView.Find(at[0])?.GetComponent<UIInput>();
+					Console.WriteLine(field != null ? "[type] " + at[0] + " = " + at[1] : "[type] no active edit field " + at[0]);
+					if (field != null) field.value = at[1];
+					break;
 				default:
-					Console.WriteLine("[player] commands: click <ObjectName>, windows, labels, quit");
+					Console.WriteLine("[player] commands: click <ObjectName>, type <ObjectName> <text>, windows, labels, quit");
 					break;
 			}
 		}

@@ -16,15 +16,18 @@ namespace Player
 		/// <summary>More AppConfigManager fields by name (string, int or bool), e.g. VKGroupId.</summary>
 		public Dictionary<string, string> Config = new Dictionary<string, string>();
 
+		internal string Base => LobbyUrl.EndsWith("/") ? LobbyUrl : LobbyUrl + "/";
+
 		internal IEnumerable<KeyValuePair<string, string>> Fields()
 		{
-			string b = LobbyUrl.EndsWith("/") ? LobbyUrl : LobbyUrl + "/";
+			string b = Base;
 			yield return new KeyValuePair<string, string>("AppVersion", AppVersion);
 			yield return new KeyValuePair<string, string>("lobbyServerURL", b);
 			yield return new KeyValuePair<string, string>("serverStaticURL", b + "static/");
 			yield return new KeyValuePair<string, string>("USER_SOCIAL_INFO_URL", b + "mobile/social/info");
 			yield return new KeyValuePair<string, string>("SocialRequestVKConnectURL", b + "mobile/social/vk/connect");
 			yield return new KeyValuePair<string, string>("SocialRequestVKJoinGroupURL", b + "mobile/social/vk/joingroup");
+			yield return new KeyValuePair<string, string>("serverLogURL", b + "mobile/debug");
 			foreach (var kv in Config) yield return kv;
 		}
 	}
@@ -55,17 +58,17 @@ namespace Player
 			"SpriteRemoteManager", "SoundMng+AudioSource", "VisualConfig", "MicrobeSkinManager", "ServerRoomConnectionManager",
 			"GameObjectFactory", "ServerSyncManager", "LifeCycleManager",
 			"SimplePlayerInput", "CollisionMng", "DieHelper", "WallManager", "ParticleScaleManager", "MainUICamera+Camera",
-			"CameraBehaviour+Camera", "SocialManager", "RoundEndWindowManager",
+			"CameraBehaviour+Camera", "SocialManager", "VKShareMng", "RoundEndWindowManager", "PlayerProfile",
 		};
 		// UIManager.uiWindowsGORound: the round's on-screen controls under the round root, enabled by EnableRoundWindows
 		static readonly string[] RoundWindows =
 		{
 			"TalkButtonController+Animator", "RoundControls+Animator", "ScoreController", "LeaderboardWindow",
-			"BoosterPanelController", "TurboButtonController", "JoystickManager", "BonusSlotController",
+			"BoosterPanelController", "TurboButtonController", "JoystickManager", "BonusSlotController", "DirectionArrowManager",
 		};
 		// ApplicationManager.postManagersInitializationListMonobeh (enabled) and postManagersInitializationList (activated)
 		static readonly string[] PostMonobeh = { "AdsManager" };
-		static readonly string[] PostObjects = { "NotificationHandler" };
+		static readonly string[] PostObjects = { "NotificationHandler", "GooglePlayServicesMng" };
 
 		// the components the object of a field ("Owner.field") carries, what the code GetComponent<>s on it;
 		// a GameObject field named *prefab* holds an asset (a prefab) whose copies carry them
@@ -91,7 +94,7 @@ namespace Player
 			["InventoryBoostersTab.inventoryWindowBoosterPrefab"] = "InventoryWindowBooster",
 			["RoulettePrizeItem._titlesPrefab"] = "RoulettePrizeTitle+UILabel+UIButton",
 			["RouletteWindow._prizeItemPrefab"] = "RoulettePrizeItem",
-			["RouletteWindow._slotPrefab"] = "RouletteItem",
+			["RouletteWindow._slotPrefab"] = "RouletteItem+Animator",
 			["StartGameRight.chestPrefab"] = "ChestWidget",
 			["TieWindowItem.walletItemPrefab"] = "TieWalletItem",
 			["TieWindowItem.boosterItemPrefab"] = "TieBoosterItem",
@@ -130,6 +133,7 @@ namespace Player
 			["SoundMng._eatBonus"] = "AudioClip*3",
 			["LeaderboardWindow._leaderItems"] = "LeaderItem*8",
 			["BonusSlotController.Slots"] = "BonusSlotItem*4",
+			["InventoryBoostersTab._buyButtons"] = "*3",
 		};
 		// parts of an object tree: a game-typed field ("Owner.field") or an extra child ("Owner") carrying these components
 		static readonly Dictionary<string, string> Parts = new Dictionary<string, string>
@@ -146,6 +150,32 @@ namespace Player
 			["RoundControls/stopButton"] = "LifeCycleManager.OnGameStopButtonPressed",
 			["TurboButtonController/turboButton"] = "TurboButtonController.OnButtonPressed",
 			["TalkButtonController/talkButton"] = "TalkButtonController.OnTalkButtonPressed",
+		};
+		// the handlers a script's own buttons call, bound in its prefab: "Owner.field" (its object), "Owner.field/child" (the
+		// tree's object of that name, put under the field's object, or a new one) or "Owner/child" (the same, under the Owner's) = a method of the Owner
+		static readonly Dictionary<string, string> OwnBindings = new Dictionary<string, string>
+		{
+			["InventoryBoostersTab._buttonTake"] = "OnInfoTake",
+			["InventoryBoostersTab._infoDiv/_buyButtons0"] = "OnInfoBuy1",
+			["InventoryBoostersTab._infoDiv/_buyButtons1"] = "OnInfoBuy10",
+			["InventoryBoostersTab._infoDiv/_buyButtons2"] = "OnInfoBuy100",
+			["InventoryBoostersTab._infoDiv/backButton"] = "OnInfoBack",
+			["InventoryBoostersTab._swipeLeft"] = "OnSwipeLeft",
+			["InventoryBoostersTab._swipeRight"] = "OnSwipeRight",
+			["HatWindowItem._cToGear"] = "OnToGear",
+			["HatInventoryWindowTab/rouletteButton"] = "OnButtonOpenRulette",
+		};
+		// a script's objects its prefab nests in another of its objects ("Owner.field" = "field"): a button's label, a panel's button
+		static readonly Dictionary<string, string> Within = new Dictionary<string, string>
+		{
+			["ChestWidget._labelUnlock"] = "_btnCanUnlock", ["ChestWidget._labelTimer"] = "_divTimer",
+			["ChestWindow._buttonCanUnlock"] = "_divCanUnlock", ["ChestWindow._buttonLocked"] = "_divLocked",
+			["ChestWindow._buttonUnlocking"] = "_divUnlocking", ["ChestWindow._buttonCanOpen"] = "_divCanOpen",
+			["ChestWindow._labelPrizeLocked"] = "_buttonLocked", ["ChestWindow._labelPrizeUnlocking"] = "_buttonUnlocking",
+			["InventoryWindowSlot._textPrice"] = "_priceDiv", ["InventoryWindowSlot._textLevel"] = "_levelDiv",
+			["InventoryWindowBooster._textLevel"] = "_bgLevel", ["AvatarInPackWidget.needLevelLable"] = "needLevelGO",
+			["AvatarPackWidget.packPriceLable"] = "buyPackButton", ["AvatarPackWidget.packPriceIcon"] = "buyPackButton",
+			["TieWindowItem.gearButtonText"] = "gearButton",
 		};
 
 		/// <summary>
@@ -196,6 +226,11 @@ namespace Player
 			// the cells' colours: the default first, then those given by object id
 			((List<Color>)Get(scene.Get<MicrobeSkinManager>(), "PlayerColors")).AddRange(new[] { Color.white, Color.red, Color.green, Color.blue, Color.yellow, Color.cyan, Color.magenta });
 
+			// the code's fixed web hosts (the VK API) go to the lobby stand-in under /<host>/, the device's VK photos come from it
+			var lobby = new Uri(settings.Base);
+			HTTP.Request.Redirect = u => u.IsLoopback || u.Host == lobby.Host ? u : new Uri(lobby, u.Host + u.PathAndQuery);
+			AndroidDevice.PhotoBaseUrl = settings.Base + "static/vk/";
+
 			var config = scene.Get<AppConfigManager>();
 			foreach (var kv in settings.Fields())
 			{
@@ -208,6 +243,9 @@ namespace Player
 				foreach (var f in Fields(c.GetType()))
 					if (f.GetValue(c) == null && scene.Singletons.TryGetValue(f.FieldType, out var target))
 						f.SetValue(c, target);
+
+			// the round controls show and hide the joystick's object
+			Set(scene.Get<RoundControls>(), "_joystick", scene.Get<JoystickManager>().gameObject);
 
 			// the buttons' handlers: the table's, the nine smiles', each booster slot's own
 			foreach (var kv in Bindings.Concat(Enumerable.Range(1, 9).Select(i =>
@@ -222,8 +260,13 @@ namespace Player
 			foreach (var slot in scene.Get<BonusSlotController>().Slots)
 				slot.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(slot, "OnButtonClick"));
 
+			// the kinds of model the factory's prefabs and the walls were given in the inspector
+			foreach (var (prefab, kind) in new[] { ("MicrobePrefab", ModelType.Microbe), ("FoodPrefab", ModelType.Food),
+				         ("SpikePrefab", ModelType.Spike), ("BonusPrefab", ModelType.Bonus), ("BulletPrefab", ModelType.Bullet) })
+				((GameObject)Get(scene.Get<GameObjectFactory>(), prefab)).GetComponent<Model>().Type = kind;
 			// the walls the collisions test against
 			var walls = scene.Get<WallManager>();
+			foreach (var w in new[] { walls._wallTop, walls._wallBot, walls._wallLeft, walls._wallRight }) w.GetComponent<Model>().Type = ModelType.Wall;
 			Set(scene.Get<CollisionMng>(), "_wallModels", new[] { walls._wallTop, walls._wallBot, walls._wallLeft, walls._wallRight }
 				.Select(w => w.GetComponent<Model>()).ToList());
 
@@ -256,6 +299,20 @@ namespace Player
 				tabs.Add(new InventoryWindow.TabInfo { type = state, prefab = prefab });
 			}
 			Set(Resources.Load<GameObject>("UI/InventoryWindow").GetComponent<InventoryWindow>(), "tabs", tabs);
+			// the name field shows what is typed in the label the window reads
+			var names = Resources.Load<GameObject>("UI/UserNameWindow").GetComponent<UserNameWindow>();
+			((UIInput)Get(names, "_input")).label = (UILabel)Get(names, "_labelName");
+			// the tutorial's "Change" clip shows the new slide's text
+			Resources.Load<GameObject>("UI/TutorialWindow").GetComponentsInChildren<TutorialDescController>(true)[0]
+				.GetComponent<Animator>().events["Change"] = new List<string> { "UpdateDesc" };
+			// a roulette slot's "Win" clip tells the slot it is done
+			((GameObject)Get(Resources.Load<GameObject>("UI/RouletteWindow").GetComponent<RouletteWindow>(), "_slotPrefab"))
+				.GetComponent<Animator>().events["Win"] = new List<string> { "OnAnimationDone" };
+			// the in-game notice animates from a hidden window; its "HideWindow" clip ends by handing the window to
+			// DisableDelayed, so a hide asked for through a show (hideSlowInternet) does not show it again
+			var notice = Resources.Load<GameObject>("UI/InGameNotificationWindow");
+			notice.AddComponent<Animator>().events["HideWindow"] = new List<string> { "DisableDelayed" };
+			notice.transform.Find("Window").gameObject.SetActive(false);
 		}
 
 		/// <summary>Runs n frames of dt seconds.</summary>
@@ -351,6 +408,22 @@ namespace Player
 				else if (Parts.TryGetValue(key, out var part) && f.GetValue(c) == null)
 					f.SetValue(c, Add(Child(go, f.Name), Types(part)[0]));
 			}
+			foreach (var kv in OwnBindings.Where(b => b.Key.StartsWith(type.Name + ".") || b.Key.StartsWith(type.Name + "/")))
+			{
+				var rest = kv.Key.Substring(type.Name.Length);
+				var path = rest.Substring(1).Split('/');
+				var at = rest[0] == '/' ? go : Obj(c, path[0]);
+				var name = rest[0] == '/' ? path[0] : path.ElementAtOrDefault(1);
+				if (name != null)
+				{
+					var child = go.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == name)?.gameObject ?? Child(at, name);
+					child.transform.SetParent(at.transform, false);
+					at = child;
+				}
+				(at.GetComponent<UIButton>() ?? at.AddComponent<UIButton>()).onClick.Add(new EventDelegate((MonoBehaviour)c, kv.Value));
+			}
+			foreach (var kv in Within.Where(b => b.Key.StartsWith(type.Name + ".")))
+				Obj(c, kv.Key.Substring(type.Name.Length + 1)).transform.SetParent(Obj(c, kv.Value).transform, false);
 			return c;
 		}
 
@@ -414,6 +487,9 @@ namespace Player
 					if (all || (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == GameAsm)) yield return f;
 				}
 		}
+
+		// a field's object: the GameObject, or the component's
+		static GameObject Obj(Component c, string name) => Get(c, name) as GameObject ?? ((Component)Get(c, name)).gameObject;
 
 		static object Get(Component c, string name)
 		{

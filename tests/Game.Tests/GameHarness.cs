@@ -16,6 +16,7 @@ public sealed class GameHarness : IDisposable
 	GameHarness(Action<string> beforeBuild)
 	{
 		Engine.Reset();
+		FreshProcess();
 		DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(DataPath);
 		Application.persistentDataPath = DataPath;
@@ -43,6 +44,18 @@ public sealed class GameHarness : IDisposable
 		if (!game.RunUntil(() => game.UI.curOpenedWindow != null && game.Opened<StartGameWindow>() != null || game.UI.curOpenedWindow is DailyAwardWindow))
 			throw new InvalidOperationException("the lobby did not open: " + Player.UiView.Describe());
 		return game;
+	}
+
+	/// <summary>As in a new process: the game's static text table, image downloads, booster definitions and cell registries are empty.</summary>
+	public static void FreshProcess()
+	{
+		var flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+		foreach (var (type, field) in new[] { (typeof(LangStorage), "TranslateData"), (typeof(SpriteRemoteManager), "_cachedSprites"), (typeof(SpriteRemoteManager), "_loadingPendings") })
+			((System.Collections.IDictionary)type.GetField(field, flags).GetValue(null)).Clear();
+		typeof(LangStorage).GetField("_inited", flags).SetValue(null, false);
+		BonusConfigMng.BonusConfigSetted = false;
+		foreach (var d in new System.Collections.IDictionary[] { GameObjectFactory._microbeBehaviours, GameObjectFactory._foodBehaviours,
+			GameObjectFactory._bonusBehaviours, GameObjectFactory._bulletBehaviours, GameObjectFactory._spikeBehaviours }) d.Clear();
 	}
 
 	public UIManager UI => Scene.UI;

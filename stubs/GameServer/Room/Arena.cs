@@ -79,6 +79,8 @@ namespace GameServer.Room
 		{
 			Info = info;
 			this.lobby = lobby;
+			// The bot wears the first free avatar: the client draws a player's cell with its avatar definition.
+			bot.Avatar = int.Parse((string)lobby?.Config["configurations.avatarPacks.open.avatars[0]"] ?? "1");
 		}
 
 		public void Join(RoomPlayer p)

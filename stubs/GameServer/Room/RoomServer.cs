@@ -31,6 +31,13 @@ namespace GameServer.Room
 	public static class RoomServer
 	{
 		static List<Arena> arenas = new List<Arena>();
+		static readonly HashSet<WebSocket> open = new HashSet<WebSocket>();
+
+		/// <summary>While set, the frames wait in their queues, as on a stalled network (tests).</summary>
+		public static volatile bool Stalled;
+
+		/// <summary>Cuts every room connection, as a lost network does (tests).</summary>
+		public static void Drop() { lock (open) foreach (var s in open) s.Abort(); }
 
 		public static IReadOnlyList<RoomInfo> Rooms => arenas.Select(a => a.Info).ToList();
 
@@ -61,13 +68,17 @@ namespace GameServer.Room
 		static async Task Serve(Arena arena, WebSocket socket, CancellationToken stopping)
 		{
 			var player = new RoomPlayer { Out = Channel.CreateUnbounded<byte[]>() };
+			lock (open) open.Add(socket);
 			arena.Join(player);
 			var sender = Task.Run(async () =>
 			{
 				try
 				{
 					await foreach (var msg in player.Out.Reader.ReadAllAsync(stopping))
+					{
+						while (Stalled) await Task.Delay(10, stopping);
 						await socket.SendAsync(msg, WebSocketMessageType.Binary, true, stopping);
+					}
 				}
 				catch (Exception) { }
 			});
@@ -86,6 +97,7 @@ namespace GameServer.Room
 				}
 			}
 			catch (Exception) { }
+			lock (open) open.Remove(socket);
 			arena.Leave(player);
 			player.Out.Writer.TryComplete();
 			await sender;

@@ -69,6 +69,12 @@ namespace UnityEngine
 				case "Recieve_VkIsAuth": return VkSignedIn;
 				case "Recieve_VKAppInstalledFromCalatalog": return false;
 				case "Recieve_VkLogin":
+					// offline the VK sign-in fails as the plugin reports it
+					if (!Online)
+					{
+						Answer("vkCallback", "error");
+						break;
+					}
 					VkSignedIn = true;
 					Answer("vkSetUserId", VkUserId + "&&&" + VkToken + "&&&" + VkSecret);
 					Answer("vkSetNickName", VkFirstName + " " + VkLastName + "&&&" + VkCity);
@@ -90,7 +96,7 @@ namespace UnityEngine
 					if (VkSignedIn) Answer("vkInvitibleFriends", FriendsJson());
 					break;
 				case "Recieve_VkGetRequestFriends":
-					if (VkSignedIn) Answer("vkRequestFriendsList", FriendsJson());
+					if (VkSignedIn && Online) Answer("vkRequestFriendsList", FriendsJson());
 					else Answer("vkRequestFriendsListFail", string.Empty);
 					break;
 				case "Recieve_VkSendRequest":

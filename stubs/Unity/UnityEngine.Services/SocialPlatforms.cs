@@ -19,6 +19,7 @@ namespace UnityEngine
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
 			lock (Reported) Reported.Add(new KeyValuePair<string, double>(achievementID, progress));
+			Debug.Log("Social.ReportProgress " + achievementID + " " + progress);
 			if (callback != null) Engine.Post(() => callback(true));
 		}
 

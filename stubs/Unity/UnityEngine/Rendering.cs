@@ -165,6 +165,8 @@ namespace UnityEngine
 		public string playedState => NameOf(playedStateHash);
 		public int playedLayer { get; private set; }
 		public float playedNormalizedTime { get; private set; }
+		// stand-in addition: the clips' animation events a scene holds: state name -> methods its object gets when the state plays
+		public Dictionary<string, List<string>> events = new Dictionary<string, List<string>>();
 
 		public void Play(string stateName) => Play(StringToHash(stateName), -1, float.NegativeInfinity);
 		public void Play(string stateName, int layer) => Play(StringToHash(stateName), layer, float.NegativeInfinity);
@@ -176,6 +178,8 @@ namespace UnityEngine
 			playedStateHash = stateNameHash;
 			playedLayer = layer;
 			playedNormalizedTime = normalizedTime;
+			if (NameOf(stateNameHash) is string state && events.TryGetValue(state, out var methods))
+				Engine.Post(() => { if (this != null) foreach (var m in methods) SendMessage(m, SendMessageOptions.DontRequireReceiver); });
 		}
 		public void CrossFade(string stateName, float duration) => Play(stateName);
 		public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
