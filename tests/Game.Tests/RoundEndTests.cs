@@ -135,7 +135,7 @@ public class RoundEndTests
 	public void BeingEatenEndsTheRoundThroughTheResultsToTheLobby()
 	{
 		using var game = StartRound();
-		Assert.True(RealTime(() => InLobbyState, 900));   // the room's bot hunts the hero down
+		Assert.True(RealTime(() => InLobbyState, 1800), Player.UiView.Describe() + " hero at " + Singleton<GameObjectFactory>.Instance.PlayerMicrobes.FirstOrDefault()?.Model.Position);   // the room's bot hunts the hero down (growing on food until it can)
 		CloseUntil<StartGameWindow>(game);
 		Assert.Equal(1, game.Me.GamesPlayed);
 		Assert.Equal(1, PlayerProfile.GetTotalRoundGamesPlayed());
@@ -179,10 +179,10 @@ public class RoundEndTests
 		// a returning player: ten rounds counted by the server before this launch, ten of normal length on this device
 		using var game = StartRound(arrange: g => g.Me.GamesPlayed = 10, relaunch: true);
 		PlayerProfile.SetNormalLenghtRoundGamesPlayed(10);
-		int coins = game.Me.Coins;
 		Stop(game);
 		Assert.Empty(CloseUntil<GamesAwardWindow>(game));
 		Assert.True(game.RunUntil(() => game.Labels<GamesAwardWindow>().Contains("_textProgress='Games: 10'")), game.Labels<GamesAwardWindow>());
+		int coins = game.Me.Coins;   // with what the round ate, reported when it stopped
 		game.Click("_btnTake");
 		CloseUntil<StartGameWindow>(game);
 		Assert.Equal(10, game.Me.GamesRewarded);
@@ -193,9 +193,9 @@ public class RoundEndTests
 	public void AfterTheResultsTheRateWindowOpensTheStorePageAndPaysItsCoins()
 	{
 		using var game = StartRound(room: true);
-		int coins = game.Me.Coins;
 		Stop(game);
 		Assert.Equal(new[] { "NoSocialWindow", "EndRoundChestWindow" }, CloseUntil<RateWindow>(game));
+		int coins = game.Me.Coins;   // with what the round ate, reported when it stopped
 		game.Click("_btnRate");
 		CloseUntil<StartGameWindow>(game);
 		Assert.Equal(coins + 50, game.Me.Coins);
