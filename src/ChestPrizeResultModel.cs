@@ -5,9 +5,9 @@ public class ChestPrizeResultModel
 {
 	public string id;
 	/// <summary>
-	/// Read from the JSON key "i", the chest's small image as in ChestModel.
+	/// Read from the JSON key "title".
 	/// </summary>
-	[JsonProperty ("i")]
+	[JsonProperty ("title")]
 	public string image_small;
 	[JsonProperty ("message")]
 	public string message;

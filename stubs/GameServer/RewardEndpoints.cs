@@ -134,7 +134,7 @@ namespace GameServer
 			}));
 			var alert = new JObject
 			{
-				["id"] = chest.Id.ToString(), ["title"] = type["t"], ["i"] = type["i"], ["message"] = type["message"],
+				["id"] = chest.Id.ToString(), ["title"] = type["i"], ["message"] = type["message"],
 				["params"] = new JObject { ["items"] = itemList, ["resources"] = new JObject { ["coins"] = reward["coins"], ["diamonds"] = reward["diamonds"] }, ["wallet"] = wallet },
 			};
 			var o = Ok(new JObject { ["alert"] = alert });

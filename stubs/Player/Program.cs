@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -12,13 +13,14 @@ namespace Player
 	public static class Program
 	{
 		static volatile bool stop;
+		const string Help = "commands: click <ObjectName> [n], type <ObjectName> <text>, touch down|move <x> <y>, touch up, key <KeyCode>, windows, labels, quit";
 
 		/// <summary>
 		/// Settings: --lobby URL or PLAYER_LOBBY_URL (none: a GameServer is started in-process on a free port,
 		/// with the configuration file --server-config FILE or GAMESERVER_CONFIG, default its built-in one);
 		/// --data DIR or PLAYER_DATA (Application.persistentDataPath, default ./playerdata);
 		/// --lang ru|en or PLAYER_LANG (the device language, default en).
-		/// Commands on stdin: click &lt;ObjectName&gt;, type &lt;ObjectName&gt; &lt;text&gt;, windows, labels, quit. Stops on quit, Ctrl+C or the end of stdin.
+		/// Commands on stdin: Help's. Stops on quit, Ctrl+C or the end of stdin.
 		/// </summary>
 		public static int Main(string[] args)
 		{
@@ -54,7 +56,7 @@ namespace Player
 			}) { IsBackground = true };
 
 			SceneBuilder.Build(new PlayerSettings { LobbyUrl = lobby });
-			Console.WriteLine("[player] lobby " + lobby + ", data " + Application.persistentDataPath + "; commands: click <ObjectName>, type <ObjectName> <text>, windows, labels, quit");
+			Console.WriteLine("[player] lobby " + lobby + ", data " + Application.persistentDataPath + "; " + Help);
 			input.Start();
 			var clock = Stopwatch.StartNew();
 			string shown = null;
@@ -84,15 +86,42 @@ namespace Player
 				case "windows":
 					foreach (var (kind, v) in UiView.Open())
 						Console.WriteLine("[windows] " + kind + " " + v.GetType().Name + (v is BaseWindow w ? " (" + w.CurrentState + ")" : "") + ", buttons: "
-							+ string.Join(" ", v.GetComponentsInChildren<UIButton>().Select(b => b.name)));
+							+ string.Join(" ", UiView.Buttons(v)));
+					if (Singleton<LifeCycleManager>.Instance?.State == LifeCycleManager.GameState.gameRound)
+						Console.WriteLine("[windows] touch screen " + Screen.width + "x" + Screen.height + ", joystick " + (PlayerProfile.UseJoystick ? "on" : "off") + ", your cells: "
+							+ string.Join(" ", Singleton<GameObjectFactory>.Instance.PlayerMicrobes.Select(m => "mass " + Mathf.RoundToInt(m.Model.Mass) + " at " + (Vector2)m.Model.Position)));
 					break;
 				case "labels":
 					Console.WriteLine("[labels] " + UiView.Describe());
 					break;
 				case "click" when parts.Length == 2:
-					var go = UiView.Find(parts[1].Trim());
-					Console.WriteLine(go != null ? "[click] " + go.name : "[click] no active object " + parts[1].Trim());
-					go?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+					// click <ObjectName> [n]: the n-th of that name, as `windows` numbers them
+					var name = parts[1].Trim();
+					int n = 1, sp = name.LastIndexOf(' ');
+					if (sp > 0 && int.TryParse(name.Substring(sp + 1), out n)) name = name.Substring(0, sp).Trim();
+					else n = 1;
+					Console.WriteLine(UiView.Click(name, n) ? "[click] " + name + (n > 1 ? " #" + n : "") : "[click] no active object " + parts[1].Trim());
+					break;
+				case "touch" when parts.Length == 2:
+					// one finger, at screen coordinates: down, moved, lifted
+					var t = parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					var phase = t[0] == "down" ? TouchPhase.Began : t[0] == "move" ? TouchPhase.Moved : TouchPhase.Ended;
+					if (t.Length == 3 && float.TryParse(t[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
+					    && float.TryParse(t[2], NumberStyles.Float, CultureInfo.InvariantCulture, out var y))
+						Input.touches = new[] { new Touch { position = new Vector2(x, y), phase = phase } };
+					else if (t[0] == "up" && Input.touchCount > 0)
+						Input.touches = new[] { new Touch { position = Input.touches[0].position, phase = phase } };
+					else
+					{
+						Console.WriteLine("[player] " + Help);
+						break;
+					}
+					Console.WriteLine("[touch] " + parts[1].Trim());
+					break;
+				case "key" when parts.Length == 2 && Enum.TryParse<KeyCode>(parts[1].Trim(), out var key):
+					// pressed for one frame
+					Input.keysDown.Add(key);
+					Console.WriteLine("[key] " + key);
 					break;
 				case "type" when parts.Length == 2 && parts[1].Trim().Contains(' '):
 					// as a keyboard does: the edit field's value is the text
@@ -102,7 +131,7 @@ namespace Player
 					if (field != null) field.value = at[1];
 					break;
 				default:
-					Console.WriteLine("[player] commands: click <ObjectName>, type <ObjectName> <text>, windows, labels, quit");
+					Console.WriteLine("[player] " + Help);
 					break;
 			}
 		}
@@ -145,16 +174,27 @@ namespace Player
 				: string.Join(" | ", open.Select(o => o.kind + " " + o.view.GetType().Name + " [" + string.Join(", ", Labels(o.view)) + "]"));
 		}
 
-		/// <summary>The first active object of that name: in the topmost open view first, then anywhere.</summary>
-		public static GameObject Find(string name)
-			=> Enumerable.Reverse(Open()).Select(o => o.view.GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == name))
-				.FirstOrDefault(t => t != null)?.gameObject ?? GameObject.Find(name);
+		/// <summary>The n-th active object of that name: in the topmost open view that has one, else (the first) anywhere.</summary>
+		public static GameObject Find(string name, int n = 1)
+			=> Enumerable.Reverse(Open()).Select(o => o.view.GetComponentsInChildren<Transform>().Where(t => t.name == name).ElementAtOrDefault(n - 1))
+				.FirstOrDefault(t => t != null)?.gameObject ?? (n == 1 ? GameObject.Find(name) : null);
 
-		/// <summary>Sends "OnClick" to Find(name), as a tap; false when there is none.</summary>
-		public static bool Click(string name)
+		/// <summary>The objects under a view that a tap reaches (a script of theirs takes "OnClick"): a repeated name as name#n,
+		/// and a game script's tap target with its script's name.</summary>
+		public static IEnumerable<string> Buttons(Component view)
 		{
-			var go = Find(name);
-			go?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			var taps = view.GetComponentsInChildren<MonoBehaviour>()
+				.Where(c => c.GetType().GetMethod("OnClick", Private | BindingFlags.Public, null, Type.EmptyTypes, null) != null)
+				.GroupBy(c => c.gameObject).Select(g => (g.Key.name, kind: g.Any(c => c is UIButton) ? "" : "(" + g.First().GetType().Name + ")")).ToList();
+			return taps.Select((b, i) => taps.Count(x => x.name == b.name) == 1 ? b.name + b.kind
+				: b.name + "#" + taps.Take(i + 1).Count(x => x.name == b.name) + b.kind);
+		}
+
+		/// <summary>Taps Find(name, n) (pressed, released, clicked); false when there is none.</summary>
+		public static bool Click(string name, int n = 1)
+		{
+			var go = Find(name, n);
+			if (go != null) UICamera.Click(go);
 			return go != null;
 		}
 	}

@@ -1,5 +1,7 @@
-// Stand-in for the engine's Input: state the Player or a test sets; "Down"/"Up" states last one frame.
+// Stand-in for the engine's Input: state the Player or a test sets; "Down"/"Up" states last one frame, and so
+// does a touch's Began or Moved (then Stationary) and Ended (then gone).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -60,6 +62,9 @@ namespace UnityEngine
 			mouseDown.Clear(); mouseUp.Clear();
 			keysDown.Clear(); keysUp.Clear();
 			buttonsDown.Clear(); buttonsUp.Clear();
+			if (touches.Length > 0)
+				touches = touches.Where(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
+					.Select(t => { t.phase = TouchPhase.Stationary; return t; }).ToArray();
 		}
 
 		internal static void Reset()
