@@ -176,6 +176,7 @@ namespace Player
 			["InventoryWindowBooster._textLevel"] = "_bgLevel", ["AvatarInPackWidget.needLevelLable"] = "needLevelGO",
 			["AvatarPackWidget.packPriceLable"] = "buyPackButton", ["AvatarPackWidget.packPriceIcon"] = "buyPackButton",
 			["TieWindowItem.gearButtonText"] = "gearButton",
+			["SocialRequestWindowItem._buttonNext"] = "_objectButton", ["SocialRequestWindowItem._textButton"] = "_objectButton", ["SocialRequestWindowItem._textTaken"] = "_objectTaken",
 		};
 
 		/// <summary>

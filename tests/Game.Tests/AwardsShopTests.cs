@@ -73,7 +73,8 @@ public class AwardsShopTests
 		using var game = Lobby();
 		int coins = game.Me.Coins;
 		game.Click("openBuyCoinsButton");
-		Assert.True(game.RunUntil(() => Shows<ShopWindow>(game, "_textCoins='200'")));
+		// the store's price with each pack
+		Assert.True(game.RunUntil(() => Shows<ShopWindow>(game, "_textPrice='75 руб.', _textCoins='200'")));
 		Buy(InnapMng.InnapSKUType.coin_pack_200);
 		Assert.True(game.RunUntil(() => Shows<InGameNotificationWindow>(game, "Purchase failed")));
 		Assert.True(UI.curOpenedWindow is ShopWindow);

@@ -80,12 +80,15 @@ public class SocialJobsTests
 		using var game = StartVk();
 		EndRound();
 		Assert.True(game.RunUntil(() => game.UI.curOpenedWindow is InviteFriendsWindow w && ((UIButton)Field(w, "_nextButton")).gameObject.activeSelf), Player.UiView.Describe());
-		Assert.Contains("_name='Alice Tester'", game.Labels<InviteFriendsWindow>());
+		Assert.Matches("_name='\\w+ Tester'", game.Labels<InviteFriendsWindow>());
 		int coins = game.Me.Coins;
 		game.Click("_nextButton");
 		Assert.True(game.RunUntil(() => !(game.UI.curOpenedWindow is InviteFriendsWindow)), Player.UiView.Describe());
-		Assert.Equal(coins + 2 * Remote.coins_for_invite, game.Me.Coins);
-		Assert.Equal(new[] { "100002", "100003" }, AndroidDevice.Calls.Where(c => c.Method == "Recieve_VKInviteFriends").Select(c => (string)c.Args[0]).OrderBy(x => x));
+		// a page of five of the account's friends, each invited once
+		Assert.Equal(coins + 5 * Remote.coins_for_invite, game.Me.Coins);
+		var invited = AndroidDevice.Calls.Where(c => c.Method == "Recieve_VKInviteFriends").Select(c => (string)c.Args[0]).ToList();
+		Assert.Equal(5, invited.Distinct().Count());
+		Assert.Subset(AndroidDevice.VkFriends.Select(f => f.Id.ToString()).ToHashSet(), invited.ToHashSet());
 	}
 
 	[Fact]
@@ -94,11 +97,10 @@ public class SocialJobsTests
 		using var game = StartVk();
 		// the free coins window counts the friends to invite and to ask, which the round end offers
 		game.Click("_freeCoinsWindow");
-		Assert.True(game.RunUntil(() => SocialManager.FriendsRequestCountRequest == 2));
+		Assert.True(game.RunUntil(() => SocialManager.FriendsRequestCountRequest == AndroidDevice.VkFriends.Length));
 		game.Click("_btnClose");
 		var config = game.Server.State.Config;
 		int need = config.Int("social.requestsForReward"), invite = config.Int("social.inviteReward.resources.coins");
-		lock (game.Server.State.Lock) game.Me.Requests = need - 1;
 		var (coins, diamonds, shields) = (game.Me.Coins, game.Me.Diamonds, game.Me.Items[27]);
 
 		// first round end: invites, each friend with its reward
@@ -112,11 +114,15 @@ public class SocialJobsTests
 		if (game.RunUntil(() => game.UI.curOpenedWindow is RateWindow, 30)) game.Click("_btnClose");
 		Assert.True(game.RunUntil(() => game.UI.curOpenedWindow is StartGameWindow), Player.UiView.Describe());
 
-		// next round end: requests, with the progress towards their reward
+		// next round end: requests to the friends not invited, each a step towards their reward
 		EndRound();
-		Assert.True(game.RunUntil(() => game.UI.curOpenedWindow is SocialRequestWindow && game.Labels<SocialRequestWindow>().Contains($"_textProgress='{need - 1}/{need}'") && game.Labels<SocialRequestWindow>().Contains("_textName='Bob'")), Player.UiView.Describe());
-		game.Click("_buttonNext");
-		Assert.True(game.RunUntil(() => game.Labels<SocialRequestWindow>().Contains($"_textProgress='{need}/{need}'")), Player.UiView.Describe());
+		Assert.True(game.RunUntil(() => game.UI.curOpenedWindow is SocialRequestWindow && game.Labels<SocialRequestWindow>().Contains($"_textProgress='0/{need}'") && game.Labels<SocialRequestWindow>().Contains("_textName='Bob'")), Player.UiView.Describe());
+		for (int i = 1; i <= need; i++)
+		{
+			game.Click("_buttonNext");
+			Assert.True(game.RunUntil(() => game.Labels<SocialRequestWindow>().Contains($"_textProgress='{i}/{need}'") && game.Opened<LoadingWindow>() == null), Player.UiView.Describe());
+		}
+		Assert.Equal(need, game.Me.Requests);
 		Assert.Contains("100003", PlayerProfile.GetVKRequestedFriend());
 		game.Click("_buttonTakePrize");
 		// the prize window shows the reward (the round's results window follows at once)
@@ -224,7 +230,7 @@ public class SocialJobsTests
 	{
 		using var game = StartVk();
 		game.Click("_freeCoinsWindow");
-		Assert.True(game.RunUntil(() => SocialManager.FriendsRequestCountRequest == 2 && ((UIButton)Field(game.UI.curOpenedWindow, "_buttonGifts")).isEnabled));
+		Assert.True(game.RunUntil(() => SocialManager.FriendsRequestCountRequest == AndroidDevice.VkFriends.Length && ((UIButton)Field(game.UI.curOpenedWindow, "_buttonGifts")).isEnabled));
 		AndroidDevice.Online = false;
 		game.Click("_buttonGifts");
 		Assert.True(game.RunUntil(() => Shows<InGameNotificationWindow>(game, "No internet")), Player.UiView.Describe());

@@ -11,6 +11,8 @@ public class StartUpTests
 		Assert.True(game.RunUntil(() => game.Opened<DailyAwardWindow>() != null));
 		Assert.NotNull(game.Me);
 		Assert.Equal(game.Me.ServerKey, Singleton<AppConfigManager>.Instance.serverKey);
+		// the device's push token reaches the lobby
+		Assert.True(game.RunUntil(() => game.Me.PushToken == AndroidDevice.PushToken));
 	}
 
 	[Fact]
@@ -24,6 +26,11 @@ public class StartUpTests
 		// the splash's promised bonus, on the VK account
 		Assert.True(game.RunUntil(() => game.Me.Coins == coins + AppConfigManager.Instance.remoteConfig.coins_connect_vk));
 		Assert.Equal(AndroidDevice.VkUserId.ToString(), game.Me.VkId);
+		// the next start on this device is signed in: straight to the lobby
+		Engine.Reset();
+		AndroidDevice.Reset();
+		Player.SceneBuilder.Build(new Player.PlayerSettings { LobbyUrl = game.Server.BaseUrl });
+		Assert.True(game.RunUntil(() => game.Opened<StartGameWindow>() != null || game.Opened<DailyAwardWindow>() != null), Player.UiView.Describe());
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.AndroidJavaClass/AndroidJNI and the game's Android plugin behind them: answers as a device would, through UnitySendMessage-style calls.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
@@ -33,7 +34,21 @@ namespace UnityEngine
 		public static bool Online = true;
 		// Billing answers "failed" unless a test sets this.
 		public static bool PurchasesPaid;
-		public static bool VkSignedIn;
+		// The VK session, kept in the app's data folder as the VK SDK keeps it: a next start is signed in.
+		public static bool VkSignedIn
+		{
+			get { return File.Exists(VkSessionFile); }
+			set { if (value) File.WriteAllText(VkSessionFile, VkToken); else File.Delete(VkSessionFile); }
+		}
+		static string VkSessionFile => Path.Combine(Application.persistentDataPath, "vk_session");
+		public const string PushToken = "test-push-token";
+		// The store's products (the game's product ids) with the prices it reports.
+		public static readonly (string Id, string Price)[] StoreProducts = {
+			("coin_pack_200", "75,00 ₽"), ("coin_pack_1100", "299,00 ₽"), ("coin_pack_2500", "599,00 ₽"), ("coin_pack_7500", "1490,00 ₽"),
+			("coin_pack_20000", "2990,00 ₽"), ("coin_pack_99999", "7490,00 ₽"), ("coin_pack_promo_1100", "149,00 ₽"), ("coin_pack_promo_2500", "299,00 ₽"),
+			("vip_forever", "999,00 ₽"), ("tickets_4", "75,00 ₽"), ("tickets_22", "299,00 ₽"), ("tickets_120", "1490,00 ₽"),
+			("chests_boss1", "149,00 ₽"), ("chests_boss2", "299,00 ₽"), ("chests_gold", "229,00 ₽"), ("chests_metal", "119,00 ₽"), ("chests_wood", "59,00 ₽") };
+		static bool started;
 		public static string PhotoBaseUrl = "http://127.0.0.1/photos/";
 		// Every call received: method name and arguments, in order.
 		public static readonly List<(string Method, object[] Args)> Calls = new List<(string, object[])>();
@@ -44,16 +59,18 @@ namespace UnityEngine
 		public const long VkUserId = 100001;
 		public const string VkFirstName = "Test", VkLastName = "User", VkCity = "Testville";
 		public const string VkToken = "test-token", VkSecret = "test-secret";
-		public static readonly (long Id, string FirstName, string LastName)[] VkFriends = { (100002, "Alice", "Tester"), (100003, "Bob", "Tester") };
+		public static readonly (long Id, string FirstName, string LastName)[] VkFriends = { (100002, "Alice", "Tester"), (100003, "Bob", "Tester"),
+			(100004, "Carol", "Tester"), (100005, "Dave", "Tester"), (100006, "Eve", "Tester"), (100007, "Frank", "Tester"), (100008, "Grace", "Tester") };
 
 		public static string PhotoUrl(long vkId) { return PhotoBaseUrl + vkId + "_100.jpg"; }
 
+		// As the device's next process: what it keeps in the data folder (the VK session) stays.
 		public static void Reset()
 		{
 			lock (Calls) Calls.Clear();
 			Online = true;
 			PurchasesPaid = false;
-			VkSignedIn = false;
+			started = false;
 			VkGroups.Clear();
 			Purchased.Clear();
 		}
@@ -62,6 +79,13 @@ namespace UnityEngine
 		{
 			args = args ?? new object[0];
 			lock (Calls) Calls.Add((method, args));
+			if (!started)
+			{
+				// the plugin's start: push registration sends the token, the store once connected its prices
+				started = true;
+				Answer("NotificationTokenRecieved", PushToken);
+				foreach (var p in StoreProducts) Answer("InnapPurchaseGettedPrice", p.Id + "&&&" + p.Price);
+			}
 			string a0 = args.Length > 0 ? Convert.ToString(args[0]) : null;
 			switch (method)
 			{
