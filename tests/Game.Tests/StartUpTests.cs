@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 public class StartUpTests
@@ -9,5 +10,7 @@ public class StartUpTests
 		Assert.True(game.RunUntil(() => game.Opened<DailyAwardWindow>() != null));
 		Assert.NotNull(game.Me);
 		Assert.Equal(game.Me.ServerKey, Singleton<AppConfigManager>.Instance.serverKey);
+		// the device's push token reaches the lobby
+		Assert.True(game.RunUntil(() => game.Me.PushToken == AndroidDevice.PushToken));
 	}
 }
