@@ -46,7 +46,7 @@ public sealed class GameHarness : IDisposable
 		return game;
 	}
 
-	/// <summary>As in a new process: the game's static text table, image downloads, booster definitions, cell registries and the profile's settings are empty.</summary>
+	/// <summary>As in a new process: the game's static text table, image downloads, booster definitions, bonus notice, cell registries and the profile's settings are empty.</summary>
 	public static void FreshProcess()
 	{
 		var flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
@@ -54,6 +54,7 @@ public sealed class GameHarness : IDisposable
 			((System.Collections.IDictionary)type.GetField(field, flags).GetValue(null)).Clear();
 		typeof(LangStorage).GetField("_inited", flags).SetValue(null, false);
 		BonusConfigMng.BonusConfigSetted = false;
+		typeof(CollisionMng).GetField("bonusCollidingMsgShowed", flags).SetValue(null, false);
 		foreach (var f in typeof(PlayerProfile).GetFields(flags | System.Reflection.BindingFlags.Public))
 			if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
 		foreach (var d in new System.Collections.IDictionary[] { GameObjectFactory._microbeBehaviours, GameObjectFactory._foodBehaviours,

@@ -153,6 +153,11 @@ public class RoundEndTests
 		CloseUntil<StartGameWindow>(game);
 		Assert.Equal(1, PlayerProfile.GetTotalRoundGamesPlayed());
 		Assert.True(game.RunUntil(() => game.Me.GamesPlayed == 1));
+		if (!lost) return;
+		// the client reconnects in the lobby (3 s), and that connection is judged 5 s after it opens
+		RealTime(() => false, 300);
+		Assert.Equal(ConnectionState.Connected, Singleton<ServerRoomConnectionManager>.Instance.currentConnectionState);
+		Assert.Null(Notice(game));
 	}
 
 	[Theory, InlineData(true), InlineData(false)]

@@ -122,6 +122,27 @@ public class RoundPlayTests
 		Assert.Contains($"_textExp='{hero.GameRoundExperience.GetValue()}'", game.Labels<ScoreController>());
 	}
 
+	[Theory, InlineData(false), InlineData(true)]
+	public void OnlyACellInAHatEatsADiamond(bool hat)
+	{
+		using var game = StartRound(g =>
+		{
+			if (!hat) return;
+			lock (g.Server.State.Lock) { g.Me.Hats["1"] = 1; g.Me.Hat = 1; }
+			Singleton<PlayerModelManager>.Instance.hatsModel.UserWearedHat("1");
+		}, big: true);
+		PlayerProfile.UseJoystick = false;
+		var hero = Singleton<Hero>.Instance;
+		Assert.True(Run(() => GameObjectFactory._bonusBehaviours.Values.Any(b => b.IsDiamond()), 100));
+		var diamond = GameObjectFactory._bonusBehaviours.Values.Where(b => b.IsDiamond())
+			.OrderBy(b => (b.Model.Position - F.PlayerMicrobes[0].Model.Position).sqrMagnitude).First();
+		// on the diamond for a while: without a hat the client says it is not available and the room keeps it
+		Assert.Equal(hat, Chase(() => diamond.Model.Position, () => hero.RoundDiamonds.GetValue() > 0, 300));
+		Assert.Equal(hat, Run(() => !GameObjectFactory._bonusBehaviours.ContainsValue(diamond), 30));
+		Assert.Contains($"_textDiamonds='{(hat ? 1 : 0)}'", game.Labels<ScoreController>());
+		if (!hat) Assert.Contains("Booster not available", game.Labels<InGameNotificationWindow>());
+	}
+
 	[Fact]
 	public void TheJoystickSteersTheCellAndTappingSteersItWithoutTheJoystick()
 	{

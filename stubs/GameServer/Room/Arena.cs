@@ -34,7 +34,7 @@ namespace GameServer.Room
 		public Channel<byte[]> Out;
 		public readonly List<byte[]> Pending = new List<byte[]>();  // frames that leave before the next update
 		public readonly HashSet<uint> Known = new HashSet<uint>();  // food and bonuses this client was sent
-		public bool Watching, Playing;
+		public bool Playing;
 		public RoundTicket Ticket;
 		public string Name = "";
 		public int Avatar, Level = 1, Hat, Tie;
@@ -80,7 +80,7 @@ namespace GameServer.Room
 			Info = info;
 			this.lobby = lobby;
 			// The bot wears the first free avatar: the client draws a player's cell with its avatar definition.
-			bot.Avatar = int.Parse((string)lobby?.Config["configurations.avatarPacks.open.avatars[0]"] ?? "1");
+			bot.Avatar = int.Parse((string)lobby.Config["configurations.avatarPacks.open.avatars[0]"] ?? "1");
 		}
 
 		public void Join(RoomPlayer p)
@@ -169,36 +169,31 @@ namespace GameServer.Room
 			string text = Encoding.Unicode.GetString(m, 1, (m.Length - 1) & ~1);
 			int cut = text.IndexOf('\uFFFF');
 			if (cut < 0) return;
-			RoundTicket t = null;
-			if (lobby != null)
-			{
-				t = lobby.FindTicket(text.Substring(cut + 1));
-				if (t == null || t.Reported) return;
-			}
+			var t = lobby.FindTicket(text.Substring(cut + 1));
+			if (t == null || t.Reported) return;
 			EndRound(p);
 			p.Ticket = t;
 			p.Name = text.Substring(0, cut);
 			p.Coins = p.Diamonds = p.FoodEaten = p.Kills = 0;
 			p.Gained = 0;
 			p.QuestSent.Clear();
-			float mass = 10;
-			if (t != null)
-				lock (lobby.Lock)
-				{
-					p.Avatar = t.Avatar;
-					p.Level = lobby.Level(t.Player);
-					p.Hat = t.Player.Hat;
-					p.Tie = t.Player.Tie;
-					p.Vip = lobby.IsVip(t.Player);
-					mass = t.VeryBig ? 400 : t.Big ? 200 : 10;
-				}
+			float mass;
+			lock (lobby.Lock)
+			{
+				p.Avatar = t.Avatar;
+				p.Level = lobby.Level(t.Player);
+				p.Hat = t.Player.Hat;
+				p.Tie = t.Player.Tie;
+				p.Vip = lobby.IsVip(t.Player);
+				mass = t.VeryBig ? 400 : t.Big ? 200 : 10;
+			}
 			p.TurboTicks = p.Vip ? Duration(7) : 0;
 			var (x, y) = FreeSpot();
 			var c = NewCell(p, mass, x, y);
 			p.Tx = x;
 			p.Ty = y;
 			p.Best = mass;
-			p.Playing = p.Watching = true;
+			p.Playing = true;
 			p.Pending.Add(Frame(32, w => w.Write(c.Id)));
 			p.Pending.Add(Slots(p));
 		}
@@ -212,7 +207,7 @@ namespace GameServer.Room
 				removed.Add(c.Id);
 			}
 			p.Cells.Clear();
-			if (p.Playing && p.Ticket != null)
+			if (p.Playing)
 			{
 				var r = new RoundResult { Score = (int)p.Best, Coins = p.Coins, Diamonds = p.Diamonds, Exp = p.Exp };
 				foreach (var q in Quests(p)) r.QuestProgress[q.Id] = Progress(p, q);
@@ -292,7 +287,7 @@ namespace GameServer.Room
 		/// <summary>An item's duration from the lobby's inventory configuration, in 50 ms ticks (10 s if none).</summary>
 		int Duration(int item)
 		{
-			var def = lobby?.Config["inventory.items"]?.FirstOrDefault(i => (int)i["id"] == item);
+			var def = lobby.Config["inventory.items"]?.FirstOrDefault(i => (int)i["id"] == item);
 			return (def?.Value<int?>("duration") ?? 10) * TicksPerSecond;
 		}
 
@@ -345,7 +340,7 @@ namespace GameServer.Room
 			}
 		}
 
-		/// <summary>The bot heads for the nearest visible cell it can eat, else for the nearest food.</summary>
+		/// <summary>The bot heads for the nearest visible cell it can eat, else for the nearest food it can eat.</summary>
 		void SteerBot()
 		{
 			if (bot.Cells.Count == 0) return;
@@ -353,7 +348,7 @@ namespace GameServer.Room
 			var prey = cells.Where(c => c.Owner != bot && !(c.Owner?.Invisible ?? false) && b.Mass >= 1.25f * c.Mass)
 				.OrderBy(c => Dist(b, c.X, c.Y)).FirstOrDefault();
 			if (prey != null) { bot.Tx = prey.X; bot.Ty = prey.Y; return; }
-			var f = food.Values.OrderBy(o => Dist(b, o.X, o.Y)).FirstOrDefault();
+			var f = food.Values.Where(o => o.Kind != 31).OrderBy(o => Dist(b, o.X, o.Y)).FirstOrDefault();   // hatless: no diamonds
 			if (f != null) { bot.Tx = f.X; bot.Ty = f.Y; }
 		}
 
@@ -394,7 +389,8 @@ namespace GameServer.Room
 		void Eat()
 		{
 			foreach (var c in cells.Where(c => c.Owner != null))
-				foreach (var f in food.Values.Where(f => Dist(c, f.X, f.Y) < c.Size).ToList())
+				// As the client has it (CollisionMng): a diamond is not for a cell without a hat.
+				foreach (var f in food.Values.Where(f => Dist(c, f.X, f.Y) < c.Size && (f.Kind != 31 || c.Owner.Hat != 0)).ToList())
 				{
 					food.Remove(f.Id);
 					deadFood.Add(f.Id);
@@ -427,11 +423,11 @@ namespace GameServer.Room
 			}
 		}
 
-		/// <summary>Each watching client gets its pending frames, then a world update; a leaderboard every second.</summary>
+		/// <summary>Each connection, spawned or not, gets its pending frames, then a world update; a leaderboard every second.</summary>
 		void Send()
 		{
 			byte[] board = tick % TicksPerSecond == 0 ? Leaderboard() : null;
-			foreach (var p in players.Where(p => p.Watching))
+			foreach (var p in players)
 			{
 				foreach (var q in Quests(p))
 				{

@@ -42,8 +42,8 @@ namespace GameServer.Room
 		public static IReadOnlyList<RoomInfo> Rooms => arenas.Select(a => a.Info).ToList();
 
 		/// <summary>Maps ws://.../room/{id} for two rooms. lobby: the state whose /api/start keys the spawn
-		/// packet carries (quests, avatar, start mass, boosters); null accepts any key with defaults.</summary>
-		public static void Map(WebApplication app, string baseUrl, LobbyState lobby = null)
+		/// packet carries (quests, avatar, start mass, boosters).</summary>
+		public static void Map(WebApplication app, string baseUrl, LobbyState lobby)
 		{
 			string ws = "ws" + baseUrl.TrimEnd('/').Substring(4) + "/room/";
 			var list = new List<Arena>();
