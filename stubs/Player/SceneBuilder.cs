@@ -13,8 +13,8 @@ namespace Player
 	{
 		public string LobbyUrl = "http://127.0.0.1:8080/";
 		public string AppVersion = "1.0";
-		/// <summary>More AppConfigManager fields by name (string, int or bool), e.g. VKGroupId.</summary>
-		public Dictionary<string, string> Config = new Dictionary<string, string>();
+		/// <summary>More AppConfigManager fields by name (string, int or bool); by default the scene's VK groups (local ids) the profile joins.</summary>
+		public Dictionary<string, string> Config = new Dictionary<string, string> { ["VKGroupId"] = "1", ["VKGroupIdExtra"] = "2" };
 
 		internal string Base => LobbyUrl.EndsWith("/") ? LobbyUrl : LobbyUrl + "/";
 
@@ -32,13 +32,11 @@ namespace Player
 		}
 	}
 
-	/// <summary>The built scene: its root objects and the singletons by type.</summary>
+	/// <summary>The built scene: the singletons by type.</summary>
 	public sealed class Scene
 	{
-		public readonly List<GameObject> Roots = new List<GameObject>();
 		public readonly Dictionary<Type, Component> Singletons = new Dictionary<Type, Component>();
 		public T Get<T>() where T : Component => Singletons.TryGetValue(typeof(T), out var c) ? (T)c : null;
-		public ApplicationManager App => Get<ApplicationManager>();
 		public UIManager UI => Get<UIManager>();
 	}
 
@@ -189,7 +187,7 @@ namespace Player
 			RegisterWindowPrefabs();
 
 			// the UI root the ApplicationManager activates: lobby and round roots, the round windows
-			var uiRootGo = Root(scene, "UI Root");
+			var uiRootGo = Root("UI Root");
 			var uiRoot = uiRootGo.AddComponent<UIRoot>();
 			var lobbyRoot = Child(uiRootGo, "Lobby");
 			var roundRoot = Child(uiRootGo, "Round");
@@ -302,6 +300,9 @@ namespace Player
 			// the name field shows what is typed in the label the window reads
 			var names = Resources.Load<GameObject>("UI/UserNameWindow").GetComponent<UserNameWindow>();
 			((UIInput)Get(names, "_input")).label = (UILabel)Get(names, "_labelName");
+			// the lobby's booster slots, numbered from 0 as the code counts them
+			var slots = (List<InventoryWindowSlotItem>)Get(Resources.Load<GameObject>("UI/StartGameWindow").GetComponent<StartGameWindow>(), "Slots");
+			for (int i = 0; i < slots.Count; i++) slots[i].Index = i;
 			// the tutorial's "Change" clip shows the new slide's text
 			Resources.Load<GameObject>("UI/TutorialWindow").GetComponentsInChildren<TutorialDescController>(true)[0]
 				.GetComponent<Animator>().events["Change"] = new List<string> { "UpdateDesc" };
@@ -313,12 +314,6 @@ namespace Player
 			var notice = Resources.Load<GameObject>("UI/InGameNotificationWindow");
 			notice.AddComponent<Animator>().events["HideWindow"] = new List<string> { "DisableDelayed" };
 			notice.transform.Find("Window").gameObject.SetActive(false);
-		}
-
-		/// <summary>Runs n frames of dt seconds.</summary>
-		public static void RunFrames(int n, float dt = 1f / 30f)
-		{
-			for (int i = 0; i < n; i++) Engine.Frame(dt);
 		}
 
 		/// <summary>
@@ -427,7 +422,8 @@ namespace Player
 			return c;
 		}
 
-		// a serialized plain class: its engine objects are parts of a child of go named after it
+		// a serialized plain class: its engine objects are parts of a child of go named after it; its GameObject
+		// is that child itself, so hiding it hides the parts (a row and its labels)
 		static object Plain(Type type, GameObject go, string name)
 		{
 			var o = Activator.CreateInstance(type);
@@ -436,8 +432,7 @@ namespace Player
 				if (f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == EngineAsm))
 				{
 					holder ??= Child(go, name);
-					var part = Child(holder, f.Name);
-					f.SetValue(o, f.FieldType == typeof(GameObject) ? part : (object)part.AddComponent(f.FieldType));
+					f.SetValue(o, f.FieldType == typeof(GameObject) ? holder : (object)Child(holder, f.Name).AddComponent(f.FieldType));
 				}
 			return o;
 		}
@@ -446,7 +441,7 @@ namespace Player
 		static GameObject Make(Scene scene, string entry, GameObject parent, bool active)
 		{
 			var types = Types(entry);
-			var go = parent == null ? Root(scene, types[0].Name) : Child(parent, types[0].Name);
+			var go = parent == null ? Root(types[0].Name) : Child(parent, types[0].Name);
 			go.SetActive(active);
 			foreach (var t in types)
 			{
@@ -462,11 +457,10 @@ namespace Player
 			?? GameAsm.GetTypes().Concat(EngineAsm.GetTypes()).FirstOrDefault(x => x.Name == n) ?? throw new ArgumentException("no type " + n)).ToArray();
 
 		// a root object, inactive until the caller activates it
-		static GameObject Root(Scene scene, string name)
+		static GameObject Root(string name)
 		{
 			var go = new GameObject(name);
 			go.SetActive(false);
-			scene.Roots.Add(go);
 			return go;
 		}
 

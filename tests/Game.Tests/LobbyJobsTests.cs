@@ -30,6 +30,9 @@ public class LobbyJobsTests
 		Assert.True(game.RunUntil(() => Player.UiView.Find("avatarImage").GetComponent<UITexture>().mainTexture != null, 120));
 		Assert.Same(Singleton<ResourcesManager>.Instance.noHatTexture, Player.UiView.Find("hatTexture").GetComponent<UITexture>().mainTexture);
 		Assert.Same(Singleton<ResourcesManager>.Instance.noTieTexture, Player.UiView.Find("tieTexture").GetComponent<UITexture>().mainTexture);
+		// the booster slots: the first closed one shows its price, those after it wait for it
+		var slots = game.Opened<StartGameWindow>().GetComponentsInChildren<InventoryWindowSlotItem>(true);
+		Assert.Equal(new[] { false, true, false, false }, slots.Select(s => s._priceDiv.activeSelf));
 		game.Click("openBuyCoinsButton");
 		Assert.NotNull(game.Opened<ShopWindow>());
 	}

@@ -34,6 +34,17 @@ public class RoundPlayTests
 		return game;
 	}
 
+	/// <summary>Another player, on a socket of its own, plays in the first room under that name.</summary>
+	static System.Net.WebSockets.ClientWebSocket Join(GameHarness game, string name)
+	{
+		var socket = new System.Net.WebSockets.ClientWebSocket();
+		lock (game.Server.State.Lock) game.Server.State.Tickets[name] = new GameServer.RoundTicket { Key = name, Player = game.Server.State.Create(name) };
+		socket.ConnectAsync(new Uri(GameServer.Room.RoomServer.Rooms[0].address), default).GetAwaiter().GetResult();
+		socket.SendAsync(new byte[] { 0 }.Concat(System.Text.Encoding.Unicode.GetBytes(name + "\uFFFF" + name)).ToArray(),
+			System.Net.WebSockets.WebSocketMessageType.Binary, true, default).GetAwaiter().GetResult();
+		return socket;
+	}
+
 	static void Drag(Vector2 from, Vector2 to)
 	{
 		Input.touches = new[] { new Touch { position = from, phase = TouchPhase.Began } };
@@ -211,6 +222,11 @@ public class RoundPlayTests
 		var rows = Singleton<LeaderboardWindow>.Instance._leaderItems;
 		Assert.Equal("Tester [1]", rows[0].Name.text);
 		Assert.Equal(1, Singleton<ServerSyncManager>.Instance.HeroPlaceMng.HeroPlace);
+		// another player joins the room and leaves: his row goes with him
+		using var bob = Join(game, "Bob");
+		Assert.True(Run(() => game.Labels<LeaderboardWindow>().Contains("Bob ["), 60));
+		bob.Abort();
+		Assert.True(Run(() => !game.Labels<LeaderboardWindow>().Contains("Bob ["), 60));
 	}
 
 	[Fact]

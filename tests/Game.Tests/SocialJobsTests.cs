@@ -67,6 +67,7 @@ public class SocialJobsTests
 		game.Click("_btnJoin");
 		Assert.True(game.RunUntil(() => game.Me.GotVkJoinGroup && game.Opened<LoadingWindow>() == null));
 		Assert.Equal(coins + Remote.coins_join_group_vk, game.Me.Coins);
+		Assert.Equal(2, AndroidDevice.VkGroups.Count);   // the scene's two groups
 		game.Click("_btnClose");
 		game.Click("_socialButton");
 		Assert.True(game.RunUntil(() => game.UI.curOpenedWindow is ProfileWindow));

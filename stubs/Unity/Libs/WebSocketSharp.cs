@@ -104,7 +104,8 @@ namespace WebSocketSharp
 					if (!r.EndOfMessage) continue;
 					var args = new MessageEventArgs(whole.ToArray(), r.MessageType == WebSocketMessageType.Binary);
 					whole.SetLength(0);
-					Raise(() => OnMessage?.Invoke(this, args));
+					// none once Close has returned
+					Raise(() => { if (!stop.IsCancellationRequested) OnMessage?.Invoke(this, args); });
 				}
 			}
 			catch (Exception e)

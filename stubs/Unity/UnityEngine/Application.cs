@@ -139,7 +139,7 @@ namespace UnityEngine
 		public static bool fullScreen { get; set; } = true;
 	}
 
-	// kept in memory; Save() writes them to PlayerPrefs.json under Application.persistentDataPath
+	// kept in memory; Save() writes them to PlayerPrefs.json under Application.persistentDataPath, as does the quit (Engine.Reset)
 	public static class PlayerPrefs
 	{
 		sealed class Store
@@ -162,7 +162,7 @@ namespace UnityEngine
 				return store;
 			}
 		}
-		internal static void Unload() { lock (gate) store = null; }
+		internal static void Unload() { lock (gate) { if (store != null) Save(); store = null; } }
 
 		static void Remove(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
 		public static void SetInt(string key, int value) { lock (gate) { Remove(key); S.ints[key] = value; } }

@@ -83,7 +83,8 @@ namespace UnityEngine
 					Lifecycle.Call(mb, Lifecycle.Msgs(mb).OnApplicationPause, paused);
 		}
 
-		// destroys every object and clears queues, registered resources, Time and Input (for tests)
+		// the quit (and for tests a fresh start): destroys every object, writes the PlayerPrefs, clears queues,
+		// registered resources, Time and Input
 		public static void Reset()
 		{
 			foreach (var go in objects.ToArray())
