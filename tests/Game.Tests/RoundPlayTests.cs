@@ -147,8 +147,10 @@ public class RoundPlayTests
 		Assert.True(Run(() => GameObjectFactory._bonusBehaviours.Values.Any(b => b.IsDiamond()), 100));
 		var diamond = GameObjectFactory._bonusBehaviours.Values.Where(b => b.IsDiamond())
 			.OrderBy(b => (b.Model.Position - F.PlayerMicrobes[0].Model.Position).sqrMagnitude).First();
-		// on the diamond for a while: without a hat the client says it is not available and the room keeps it
-		Assert.Equal(hat, Chase(() => diamond.Model.Position, () => hero.RoundDiamonds.GetValue() > 0, 300));
+		// on the diamond, which the room eats under a cell: without a hat the client says it is not available and the room keeps it
+		var me = F.PlayerMicrobes[0].Model;
+		Assert.True(Chase(() => diamond.Model.Position, () => hero.RoundDiamonds.GetValue() > 0 || (me.Position - diamond.Model.Position).magnitude < me.Size / 2, 900));
+		Assert.Equal(hat, Chase(() => diamond.Model.Position, () => hero.RoundDiamonds.GetValue() > 0, 60));
 		Assert.Equal(hat, Run(() => !GameObjectFactory._bonusBehaviours.ContainsValue(diamond), 30));
 		Assert.Contains($"_textDiamonds='{(hat ? 1 : 0)}'", game.Labels<ScoreController>());
 		if (!hat) Assert.Contains("Booster not available", game.Labels<InGameNotificationWindow>());
