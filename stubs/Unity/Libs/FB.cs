@@ -26,6 +26,6 @@ public static class FB
 
 	static void Answer(FacebookDelegate callback)
 	{
-		if (callback != null) Engine.Post(() => callback(new FBResult(string.Empty, "Facebook is not available")));
+		if (callback != null) Engine.Post(() => callback(new FBResult(string.Empty)));
 	}
 }

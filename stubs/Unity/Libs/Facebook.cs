@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK's IfNotExist (missing from the vendored FBComponentFactory).
 namespace Facebook
 {
-	public enum IfNotExist { AddNew, ReturnNull }
+	public enum IfNotExist { AddNew }
 }

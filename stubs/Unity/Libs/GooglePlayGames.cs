@@ -17,7 +17,6 @@ namespace GooglePlayGames.BasicApi
 {
 	public interface OnStateLoadedListener
 	{
-		void OnStateLoaded(bool success, int slot, byte[] data);
 	}
 }
 
@@ -25,7 +24,5 @@ namespace GooglePlayGames.Native
 {
 	public interface AppStateClient
 	{
-		void LoadState(int slot, BasicApi.OnStateLoadedListener listener);
-		void UpdateState(int slot, byte[] data, BasicApi.OnStateLoadedListener listener);
 	}
 }

@@ -22,20 +22,6 @@ public class JSONObject
 	double d;
 	bool isInt;
 
-	public JSONObject() { }
-
-	public JSONObject(Type t)
-	{
-		type = t;
-		if (t == Type.ARRAY || t == Type.OBJECT) list = new List<JSONObject>();
-		if (t == Type.OBJECT) keys = new List<string>();
-	}
-
-	public JSONObject(bool v) { type = Type.BOOL; b = v; }
-	public JSONObject(float v) { SetNumber(v, false); }
-	public JSONObject(long v) { SetNumber(v, true); }
-	public JSONObject(int v) : this((long)v) { }
-
 	// Text that is not JSON gives a NULL object, as the library does outside strict mode.
 	public JSONObject(string json)
 	{
@@ -98,24 +84,7 @@ public class JSONObject
 	}
 
 	public bool IsNull { get { return type == Type.NULL; } }
-	public bool IsString { get { return type == Type.STRING; } }
-	public bool IsNumber { get { return type == Type.NUMBER; } }
-	public bool IsObject { get { return type == Type.OBJECT; } }
 	public bool IsArray { get { return type == Type.ARRAY; } }
-	public bool IsBool { get { return type == Type.BOOL; } }
-	public int Count { get { return list == null ? -1 : list.Count; } }
-
-	public JSONObject this[int index]
-	{
-		get { return list != null && index >= 0 && index < list.Count ? list[index] : null; }
-		set { if (list != null) list[index] = value; }
-	}
-
-	public JSONObject this[string key]
-	{
-		get { return GetField(key); }
-		set { SetField(key, value); }
-	}
 
 	public bool HasField(string name)
 	{
@@ -127,42 +96,6 @@ public class JSONObject
 		if (type != Type.OBJECT) return null;
 		int i = keys.IndexOf(name);
 		return i < 0 ? null : list[i];
-	}
-
-	public void Add(JSONObject obj)
-	{
-		if (type != Type.ARRAY)
-		{
-			type = Type.ARRAY;
-			if (list == null) list = new List<JSONObject>();
-		}
-		list.Add(obj ?? new JSONObject());
-	}
-
-	public void AddField(string name, JSONObject obj)
-	{
-		if (type != Type.OBJECT)
-		{
-			type = Type.OBJECT;
-			if (list == null) list = new List<JSONObject>();
-			keys = new List<string>();
-			while (keys.Count < list.Count) keys.Add(keys.Count.ToString(CultureInfo.InvariantCulture));
-		}
-		keys.Add(name);
-		list.Add(obj ?? new JSONObject());
-	}
-
-	public void AddField(string name, string val) { AddField(name, new JSONObject { type = val == null ? Type.NULL : Type.STRING, str = val }); }
-	public void AddField(string name, bool val) { AddField(name, new JSONObject(val)); }
-	public void AddField(string name, float val) { AddField(name, new JSONObject(val)); }
-	public void AddField(string name, int val) { AddField(name, new JSONObject(val)); }
-	public void AddField(string name, long val) { AddField(name, new JSONObject(val)); }
-
-	public void SetField(string name, JSONObject obj)
-	{
-		int i = type == Type.OBJECT ? keys.IndexOf(name) : -1;
-		if (i >= 0) list[i] = obj ?? new JSONObject();
-		else AddField(name, obj);
 	}
 
 	public string Print(bool pretty = false)

@@ -33,8 +33,6 @@ public static class PhotonNetwork
 {
 	public static PhotonPlayer player { get; } = new PhotonPlayer();
 	public static HashSet<GameObject> SendMonoMessageTargets { get; } = new HashSet<GameObject>();
-	public static string ServerAddress { get { return string.Empty; } }
-	public static int GetPing() { return 0; }
 }
 
 public class Region
@@ -64,12 +62,6 @@ public class PhotonPingManager
 public class PhotonStream
 {
 	readonly Queue<object> data = new Queue<object>();
-
-	public PhotonStream(bool write, object[] incoming)
-	{
-		isWriting = write;
-		if (incoming != null) foreach (var o in incoming) data.Enqueue(o);
-	}
 
 	public bool isWriting { get; }
 

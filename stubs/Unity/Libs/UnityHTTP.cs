@@ -9,8 +9,6 @@ namespace HTTP
 {
 	public class Response
 	{
-		public int status;
-		public string message;
 		public byte[] Bytes { get; internal set; }
 		public string Text { get { return Bytes == null ? null : System.Text.Encoding.UTF8.GetString(Bytes); } }
 	}
@@ -27,18 +25,11 @@ namespace HTTP
 		public byte[] bytes;
 		public Dictionary<string, string> headers = new Dictionary<string, string>();
 		public Response response;
-		public Exception exception;
-		public bool isDone;
 
 		public Request(string method, string uri)
 		{
 			this.method = method;
 			this.uri = new Uri(uri);
-		}
-
-		public Request(string method, string uri, byte[] bytes) : this(method, uri)
-		{
-			this.bytes = bytes;
 		}
 
 		// The form goes as WWWForm gives it: its data (url-encoded) and its headers.
@@ -64,18 +55,14 @@ namespace HTTP
 						{
 							response = new Response
 							{
-								status = (int)answer.StatusCode,
-								message = answer.ReasonPhrase,
 								Bytes = await answer.Content.ReadAsByteArrayAsync().ConfigureAwait(false),
 							};
 						}
 					}
 				}
-				catch (Exception e)
+				catch (Exception)
 				{
-					exception = e;
 				}
-				isDone = true;
 				if (callback != null) Engine.Post(() => callback(this));
 			});
 		}

@@ -3,13 +3,6 @@ using UnityEngine;
 
 public static class NGUITools
 {
-	public static GameObject AddChild(GameObject parent)
-	{
-		GameObject go = new GameObject("GameObject");
-		Attach(parent, go);
-		return go;
-	}
-
 	// A live copy of the prefab under parent, at the parent's origin with unit scale.
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{

@@ -1,19 +1,16 @@
-// Stand-in for NGUI's UIGrid: lays its active children out in rows of cells (column by column with Vertical).
+// Stand-in for NGUI's UIGrid: lays its active children out in rows of cells.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
+	public enum Arrangement { Horizontal }
 
 	public Arrangement arrangement = Arrangement.Horizontal;
 	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public bool hideInactive = true;
-
-	// Lays the grid out at its next Update.
-	public bool repositionNow { set { if (value) enabled = true; } }
 
 	// Children in sibling order, inactive ones left out when hideInactive.
 	public List<Transform> GetChildList()

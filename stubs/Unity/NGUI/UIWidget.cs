@@ -6,13 +6,11 @@ public class UIWidget : UIRect
 	[SerializeField] Color mColor = Color.white;
 	[SerializeField] int mWidth = 100;
 	[SerializeField] int mHeight = 100;
-	[SerializeField] int mDepth;
 
 	public Color color { get => mColor; set => mColor = value; }
 	public override float alpha { get => mColor.a; set => mColor.a = value; }
 	public int width { get => mWidth; set => mWidth = value; }
 	public int height { get => mHeight; set => mHeight = value; }
-	public int depth { get => mDepth; set => mDepth = value; }
 
 	public void SetDimensions(int w, int h) { width = w; height = h; }
 
@@ -25,13 +23,11 @@ public class UIWidget : UIRect
 
 public class UILabel : UIWidget
 {
-	public enum Effect { None, Shadow, Outline, Outline8 }
+	public enum Effect { None, Outline8 }
 
 	[SerializeField] string mText = "";
-	[SerializeField] int mFontSize = 16;
 	[SerializeField] Effect mEffectStyle = Effect.None;
 	public string text { get => mText; set => mText = value; }
-	public int fontSize { get => mFontSize; set => mFontSize = value; }
 	public Effect effectStyle { get => mEffectStyle; set => mEffectStyle = value; }
 }
 

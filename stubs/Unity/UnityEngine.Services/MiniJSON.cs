@@ -1,4 +1,4 @@
-// Stand-in for the MiniJSON bundled with Unity Ads: JSON text to and from Dictionary/List trees, through Newtonsoft.Json.
+// Stand-in for the MiniJSON bundled with Unity Ads: JSON text to Dictionary/List trees, through Newtonsoft.Json.
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -43,11 +43,6 @@ namespace UnityEngine.Advertisements.MiniJSON
 				case JTokenType.Boolean: return (bool)token;
 				default: return null;
 			}
-		}
-
-		public static string Serialize(object obj)
-		{
-			return JsonConvert.SerializeObject(obj);
 		}
 	}
 }

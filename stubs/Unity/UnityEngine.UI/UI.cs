@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI (uGUI): graphics and controls that hold what the code sets; Button and Toggle answer a click.
-using UnityEngine.Events;
+// Stand-in for UnityEngine.UI (uGUI): graphics and controls that hold what the code sets.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -19,15 +18,13 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public abstract class MaskableGraphic : Graphic { }
-
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		[SerializeField] string m_Text = "";
 		public virtual string text { get => m_Text; set => m_Text = value; }
 	}
 
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		[SerializeField] Sprite m_Sprite;
 		[SerializeField] float m_FillAmount = 1f;
@@ -39,43 +36,16 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] bool m_Interactable = true;
 		public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-		protected bool IsInteractable() => m_Interactable && isActiveAndEnabled;
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
-		public class ButtonClickedEvent : UnityEvent { }
-
-		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (IsInteractable()) onClick.Invoke();
-		}
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler
+	public class Toggle : Selectable
 	{
-		public class ToggleEvent : UnityEvent<bool> { }
-
-		public ToggleEvent onValueChanged = new ToggleEvent();
 		[SerializeField] bool m_IsOn;
-
-		public bool isOn
-		{
-			get => m_IsOn;
-			set
-			{
-				if (m_IsOn == value) return;
-				m_IsOn = value;
-				onValueChanged.Invoke(value);
-			}
-		}
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (IsInteractable()) isOn = !isOn;
-		}
+		public bool isOn { get => m_IsOn; set => m_IsOn = value; }
 	}
 
 	public class InputField : Selectable

@@ -9,21 +9,15 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-		LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+		OSXEditor = 0, OSXPlayer = 1, WindowsEditor = 7, IPhonePlayer = 8, Android = 11
 	}
 
 	public enum SystemLanguage
 	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
-		Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian,
-		Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
-		Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
-		ChineseTraditional, Unknown
+		Belarusian, English, Russian, Ukrainian
 	}
 
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
 	public static class Application
 	{
@@ -40,20 +34,7 @@ namespace UnityEngine
 			get => m_persistentDataPath ?? Directory.GetCurrentDirectory();
 			set => m_persistentDataPath = value;
 		}
-		public static string temporaryCachePath => persistentDataPath;
-		public static string dataPath => AppContext.BaseDirectory;
-		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static bool isPlaying => true;
-		public static bool isEditor => false;
-		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
-		public static string version { get; set; } = "1.0";
-		public static string identifier { get; set; } = "com.standin.game";
-		public static string bundleIdentifier => identifier;
-		public static string productName { get; set; } = "Game";
-		public static string unityVersion => "5.6.0f1";
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
 		public static void Quit() => Engine.QuitRequested = true;
@@ -72,7 +53,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		static readonly object consoleLock = new object();
-		public static bool isDebugBuild => true;
 
 		static void Write(LogType type, string message, string stackTrace)
 		{
@@ -88,21 +68,10 @@ namespace UnityEngine
 		public static void Log(object message, Object context) => Write(LogType.Log, Str(message), "");
 		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), "");
 		public static void LogWarning(object message) => Write(LogType.Warning, Str(message), "");
-		public static void LogWarning(object message, Object context) => Write(LogType.Warning, Str(message), "");
-		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), "");
 		public static void LogError(object message) => Write(LogType.Error, Str(message), Trace());
-		public static void LogError(object message, Object context) => Write(LogType.Error, Str(message), Trace());
-		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), Trace());
 		public static void LogException(Exception exception) => LogException(exception, null);
 		public static void LogException(Exception exception, Object context)
 			=> Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
-		public static void LogAssertion(object message) => Write(LogType.Assert, Str(message), Trace());
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", Trace()); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Str(message), Trace()); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void Break() { }
 	}
 
 	// a stand-in device
@@ -110,15 +79,10 @@ namespace UnityEngine
 	{
 		public static string deviceModel => "StandIn";
 		public static string deviceName => "StandIn";
-		public static string deviceUniqueIdentifier => "standin-device-0001";
 		public static string operatingSystem => "Android OS (stand-in)";
 		public static string processorType => "StandIn CPU";
-		public static int processorCount => 4;
 		public static int systemMemorySize => 2048;
-		public static int graphicsMemorySize => 512;
 		public static int graphicsDeviceID => 0;
-		public static string graphicsDeviceName => "StandIn GPU";
-		public static string graphicsDeviceVendor => "StandIn";
 	}
 
 	public static class SleepTimeout
@@ -127,16 +91,12 @@ namespace UnityEngine
 		public const int SystemSetting = -2;
 	}
 
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-
 	public static class Screen
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
 		public static float dpi { get; set; } = 320f;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static bool fullScreen { get; set; } = true;
 	}
 
 	// kept in memory; Save() writes them to PlayerPrefs.json under Application.persistentDataPath

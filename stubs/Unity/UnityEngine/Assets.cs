@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -53,11 +52,6 @@ namespace UnityEngine
 			if (type == typeof(Material)) return new Material((Shader)null) { name = name };
 			return null;
 		}
-		public static T[] LoadAll<T>(string path) where T : Object
-			=> registered.Where(kv => (kv.Key == path || kv.Key.StartsWith(path.TrimEnd('/') + "/")) && kv.Value is T).Select(kv => (T)kv.Value).ToArray();
-		public static Object[] LoadAll(string path) => LoadAll<Object>(path);
-		public static void UnloadAsset(Object asset) { }
-		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
 
 		static string TextFile(string path)
 		{
@@ -72,49 +66,32 @@ namespace UnityEngine
 		}
 	}
 
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone => true;
-		public float progress => 1f;
-		public bool allowSceneActivation { get; set; } = true;
-	}
-
 	public class TextAsset : Object
 	{
 		readonly string m_text;
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { m_text = text ?? ""; }
 		public string text => m_text;
-		public byte[] bytes => Encoding.UTF8.GetBytes(m_text);
 		public override string ToString() => m_text;
 	}
 
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
+	public enum TextureWrapMode { Clamp = 1 }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
 		public TextureWrapMode wrapMode { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public int anisoLevel { get; set; } = 1;
 	}
 
 	public class Texture2D : Texture
 	{
-		byte[] data;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { this.format = format; }
-		public TextureFormat format { get; } = TextureFormat.RGBA32;
 
-		// keeps the bytes; a PNG gives its size, other images leave the size as it was
+		// a PNG gives its size, other images leave the size as it was
 		public bool LoadImage(byte[] bytes) => LoadImage(bytes, false);
 		public bool LoadImage(byte[] bytes, bool markNonReadable)
 		{
 			if (bytes == null || bytes.Length == 0) return false;
-			data = bytes;
 			if (bytes.Length >= 24 && bytes[0] == 0x89 && bytes[1] == (byte)'P' && bytes[2] == (byte)'N' && bytes[3] == (byte)'G')
 			{
 				width = bytes[16] << 24 | bytes[17] << 16 | bytes[18] << 8 | bytes[19];
@@ -122,26 +99,15 @@ namespace UnityEngine
 			}
 			return true;
 		}
-		public byte[] EncodeToPNG() => data;
-		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void SetPixel(int x, int y, Color color) { }
-		public Color GetPixel(int x, int y) => Color.clear;
-		public bool Resize(int width, int height) { this.width = width; this.height = height; return true; }
-		public static Texture2D whiteTexture => new Texture2D(4, 4) { name = "white" };
-		public static Texture2D blackTexture => new Texture2D(4, 4) { name = "black" };
 	}
 
 	public class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Rect textureRect => rect;
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; } = 100f;
-		public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
 
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 			=> new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
 	}
@@ -149,9 +115,6 @@ namespace UnityEngine
 	public class Shader : Object
 	{
 		public static Shader Find(string name) => new Shader { name = name };
-		public static int PropertyToID(string name) => Animator.StringToHash(name);
-		public int renderQueue { get; set; } = 2000;
-		public bool isSupported => true;
 	}
 
 	public class Material : Object
@@ -170,22 +133,11 @@ namespace UnityEngine
 
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; } = 2000;
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-		public Vector2 mainTextureOffset { get; set; }
-		public Vector2 mainTextureScale { get; set; } = Vector2.one;
 
 		public void SetFloat(string name, float value) => props[name] = value;
-		public float GetFloat(string name) => props.TryGetValue(name, out var v) && v is float f ? f : 0f;
-		public void SetInt(string name, int value) => props[name] = (float)value;
-		public int GetInt(string name) => (int)GetFloat(name);
-		public void SetColor(string name, Color value) => props[name] = value;
-		public Color GetColor(string name) => props.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
-		public void SetVector(string name, Vector4 value) => props[name] = value;
-		public Vector4 GetVector(string name) => props.TryGetValue(name, out var v) && v is Vector4 c ? c : Vector4.zero;
 		public void SetTexture(string name, Texture value) => props[name] = value;
 		public Texture GetTexture(string name) => props.TryGetValue(name, out var v) ? v as Texture : null;
-		public bool HasProperty(string name) => props.ContainsKey(name);
 		public bool SetPass(int pass) => true;
 		internal override Object CloneAsset() => new Material(this);
 	}
@@ -198,15 +150,10 @@ namespace UnityEngine
 		public int vertexCount => m_vertices.Length;
 		public int[] triangles { get; set; } = new int[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Color[] colors { get; set; } = new Color[0];
-		public Color32[] colors32 { get; set; } = new Color32[0];
 		public Bounds bounds { get; set; }
 		public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) uv = uvs.ToArray(); }
-		public void SetVertices(List<Vector3> v) => vertices = v.ToArray();
-		public void SetTriangles(int[] t, int submesh) => triangles = t;
 		public void MarkDynamic() { }
-		public void RecalculateNormals() { }
 		public void RecalculateBounds()
 		{
 			if (m_vertices.Length == 0) { bounds = new Bounds(); return; }
@@ -214,7 +161,6 @@ namespace UnityEngine
 			foreach (var v in m_vertices) b.Encapsulate(v);
 			bounds = b;
 		}
-		public void Clear() { m_vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; }
 		internal override Object CloneAsset()
 		{
 			var m = (Mesh)MemberwiseClone();
@@ -225,22 +171,12 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public float length { get; set; }
-		public int samples { get; set; }
-		public int channels { get; set; } = 1;
-		public int frequency { get; set; } = 44100;
 	}
-
-	public class Font : Object { }
 
 	public struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
-
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
 
 	// evaluated with Hermite curves between keys, clamped outside them
 	[Serializable]
@@ -248,16 +184,6 @@ namespace UnityEngine
 	{
 		public Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-		public int length => keys.Length;
-		public WrapMode preWrapMode { get; set; }
-		public WrapMode postWrapMode { get; set; }
-		public int AddKey(float time, float value)
-		{
-			var l = keys.ToList();
-			l.Add(new Keyframe(time, value));
-			keys = l.OrderBy(k => k.time).ToArray();
-			return Array.FindIndex(keys, k => k.time == time);
-		}
 		public float Evaluate(float time)
 		{
 			if (keys.Length == 0) return 0f;
@@ -272,28 +198,9 @@ namespace UnityEngine
 			return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * dt * a.outTangent
 			       + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * dt * b.inTangent;
 		}
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float s = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, s), new Keyframe(timeEnd, valueEnd, s, 0));
-		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-			=> new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 	}
 
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-		public static ScriptableObject CreateInstance(Type type)
-		{
-			var so = (ScriptableObject)Activator.CreateInstance(type, true);
-			foreach (var msg in new[] { "Awake", "OnEnable" })
-			{
-				var m = type.GetMethod(msg, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-				try { m?.Invoke(so, System.Reflection.BindingFlags.DoNotWrapExceptions, null, null, null); }
-				catch (Exception e) { Debug.LogException(e); }
-			}
-			return so;
-		}
 	}
 }

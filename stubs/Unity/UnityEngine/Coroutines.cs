@@ -1,4 +1,4 @@
-// Stand-in for the engine's coroutines, yield instructions and Invoke/InvokeRepeating.
+// Stand-in for the engine's coroutines, yield instructions and InvokeRepeating.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,30 +22,10 @@ namespace UnityEngine
 		public bool MoveNext() => keepWaiting;
 		public virtual void Reset() { }
 	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => !predicate();
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => predicate();
-	}
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until;
-		public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting => Time.realtimeSinceStartup < until;
-	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal IEnumerator root;
-		internal string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal Scheduler.Wait wait;
@@ -61,9 +41,9 @@ namespace UnityEngine
 
 		static readonly List<Coroutine> live = new List<Coroutine>();
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
-			var co = new Coroutine { owner = owner, root = routine, methodName = methodName };
+			var co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			live.Add(co);
 			Step(co);
@@ -164,8 +144,6 @@ namespace UnityEngine
 			=> invokes.Add(new Invocation { owner = owner, method = method, at = Time.t + delay, rate = rate });
 		internal static void CancelInvoke(MonoBehaviour owner, string method)
 			=> invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-			=> invokes.Exists(i => i.owner == owner && (method == null || i.method == method));
 
 		internal static void RunInvokes()
 		{

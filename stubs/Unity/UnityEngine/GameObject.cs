@@ -15,12 +15,7 @@ namespace UnityEngine
 		internal bool isAsset;   // root of a prefab: not in the scene
 		internal bool building;  // being cloned by Instantiate or being destroyed: inactive, no lifecycle
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool rectTransform)
 		{
 			this.name = name;
@@ -34,7 +29,6 @@ namespace UnityEngine
 		public Transform transform => m_transform;
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 		public bool activeSelf => m_activeSelf;
 		public bool activeInHierarchy
 			=> !destroyed && m_activeSelf && !building
@@ -51,7 +45,6 @@ namespace UnityEngine
 			m_activeSelf = value;
 			if (was != activeInHierarchy) Lifecycle.Propagate(this, !was);
 		}
-		public bool CompareTag(string t) => tag == t;
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(Type componentType) => Lifecycle.AddComponent(this, componentType);
@@ -63,17 +56,7 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() => GetComponent(typeof(T)) is T t ? t : default;
-		public Component GetComponent(string type)
-		{
-			foreach (var c in components)
-				if (!c.destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
-		public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
-		public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
-		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			if (includeInactive || activeInHierarchy)
@@ -105,50 +88,11 @@ namespace UnityEngine
 		}
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).OfType<T>().ToArray();
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-
-		public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
-		public Component GetComponentInParent(Type type, bool includeInactive)
-		{
-			for (var t = m_transform; t != null; t = t.parentT)
-			{
-				if (!includeInactive && !t.m_go.activeInHierarchy) continue;
-				var c = t.m_go.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-		public T GetComponentInParent<T>() => GetComponentInParent(typeof(T), false) is T t ? t : default;
-		public T GetComponentInParent<T>(bool includeInactive) => GetComponentInParent(typeof(T), includeInactive) is T t ? t : default;
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var list = new List<T>();
-			for (var t = m_transform; t != null; t = t.parentT)
-				if (includeInactive || t.m_go.activeInHierarchy) list.AddRange(t.m_go.GetComponents<T>());
-			return list.ToArray();
-		}
 
 		public void SendMessage(string methodName) => Lifecycle.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, object value) => Lifecycle.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, SendMessageOptions options) => Lifecycle.SendMessage(this, methodName, null, false, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => Lifecycle.SendMessage(this, methodName, value, true, options);
-		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool any = false;
-			foreach (var go in GetComponentsInChildren<Transform>().Select(t => t.m_go))
-				any |= Lifecycle.SendMessage(go, methodName, parameter, parameter != null, SendMessageOptions.DontRequireReceiver);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (var t = m_transform; t != null; t = t.parentT)
-				any |= Lifecycle.SendMessage(t.m_go, methodName, value, value != null, SendMessageOptions.DontRequireReceiver);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
 
 		// active objects in the scene only; "a/b" matches a child b of a, "/a" a root a
 		public static GameObject Find(string name)
@@ -170,9 +114,5 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-			=> Engine.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 	}
 }

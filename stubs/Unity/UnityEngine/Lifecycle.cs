@@ -63,8 +63,6 @@ namespace UnityEngine
 			}
 			if (typeof(Transform).IsAssignableFrom(type))
 				return type == typeof(RectTransform) ? ToRectTransform(go) : go.m_transform;
-			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (req.m_Type0 != null && go.GetComponent(req.m_Type0) == null) AddComponent(go, req.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.m_go = go;
 			go.components.Add(c);

@@ -17,9 +17,7 @@ namespace UnityEngine
 	public class WWWForm
 	{
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-		public IReadOnlyList<KeyValuePair<string, string>> Fields => fields;
 		public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-		public void AddField(string fieldName, string value, Encoding e) => AddField(fieldName, value);
 		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(CultureInfo.InvariantCulture));
 		// url-encoded name=value pairs joined by '&'
 		public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value))));
@@ -33,11 +31,8 @@ namespace UnityEngine
 		volatile bool done;
 		byte[] m_bytes = new byte[0];
 		string m_error;
-		Dictionary<string, string> m_headers = new Dictionary<string, string>();
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -61,10 +56,6 @@ namespace UnityEngine
 				}
 				using var resp = await client.SendAsync(req).ConfigureAwait(false);
 				m_bytes = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-				var hs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-				foreach (var h in resp.Headers.Concat(resp.Content.Headers)) hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-				hs["STATUS"] = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
-				m_headers = hs;
 				if (!resp.IsSuccessStatusCode) m_error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
 			}
 			catch (Exception e)
@@ -75,14 +66,9 @@ namespace UnityEngine
 		}
 
 		public string url { get; }
-		public bool isDone => done;
 		public override bool keepWaiting => !done;
-		public float progress => done ? 1f : 0f;
-		public float uploadProgress => done ? 1f : 0f;
 		public string error => done ? m_error : null;
 		public byte[] bytes => done ? m_bytes : new byte[0];
-		public string text => Encoding.UTF8.GetString(bytes);
-		public Dictionary<string, string> responseHeaders => done ? m_headers : new Dictionary<string, string>();
 		// a new texture each time, from the bytes when they are an image
 		public Texture2D texture
 		{
@@ -93,21 +79,17 @@ namespace UnityEngine
 				return t;
 			}
 		}
-		public void LoadImageIntoTexture(Texture2D tex) => tex.LoadImage(bytes);
 		public void Dispose() { }
 
 		public static string EscapeURL(string s) => HttpUtility.UrlEncode(s ?? "");
-		public static string UnEscapeURL(string s) => HttpUtility.UrlDecode(s ?? "");
 	}
 
 	// sends nothing: no address from the code is contacted, so it never completes, as an unreachable host
 	public sealed class Ping
 	{
-		public Ping(string address) { ip = address; }
-		public string ip { get; }
+		public Ping(string address) { }
 		public bool isDone => false;
 		public int time => -1;
-		public void DestroyPing() { }
 	}
 
 	public static class JsonUtility
@@ -139,9 +121,5 @@ namespace UnityEngine
 		public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
 		public static object FromJson(string json, Type type)
 			=> string.IsNullOrEmpty(json) ? throw new ArgumentException("JSON parse error: The document is empty.") : JsonConvert.DeserializeObject(json, type, settings);
-		public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, settings);
-		public static string ToJson(object obj) => ToJson(obj, false);
-		public static string ToJson(object obj, bool prettyPrint)
-			=> obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
 	}
 }

@@ -1,15 +1,12 @@
 // Stand-in for the engine's Object base class: names, null-after-Destroy, Instantiate, Destroy, Find.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
 	[Flags]
 	public enum HideFlags
 	{
-		None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-		DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
+		HideAndDontSave = 61
 	}
 
 	public class Object
@@ -21,7 +18,6 @@ namespace UnityEngine
 
 		public virtual string name { get => m_name; set => m_name = value ?? ""; }
 		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() => instanceId;
 		public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
 		// by reference, so collections tell destroyed objects apart; a destroyed object equals null
 		public override bool Equals(object other) => ReferenceEquals(this, other) || (other == null && destroyed);
@@ -55,22 +51,8 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target) { }
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent, false);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-			=> (T)Instantiate((Object)original, parent, worldPositionStays);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-			=> (T)Instantiate((Object)original, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-			=> (T)Instantiate((Object)original, position, rotation, parent);
 
 		public static Object Instantiate(Object original) => Clone(original, null, false, null, null);
-		public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-			=> Clone(original, parent, instantiateInWorldSpace, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-			=> Clone(original, null, false, position, rotation);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-			=> Clone(original, parent, false, position, rotation);
 
 		static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
 		{
@@ -101,52 +83,16 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-		// active objects of the scene only
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			var found = new List<Object>();
-			foreach (var go in Engine.objects.ToArray())
-			{
-				if (!go.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(go)) found.Add(go);
-				foreach (var c in go.components)
-					if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
-			}
-			return found.ToArray();
-		}
 	}
 
 	public sealed class SerializeField : Attribute { }
 	public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class PropertyAttribute : Attribute { }
-	public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-	public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-	public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+	public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
+	public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
 	public sealed class RangeAttribute : PropertyAttribute
 	{
-		public readonly float min, max;
-		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+		public RangeAttribute(float min, float max) { }
 	}
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public Type m_Type0;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-	}
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
-	[AttributeUsage(AttributeTargets.Method)]
-	public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-	[AttributeUsage(AttributeTargets.Method)]
-	public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }
