@@ -180,14 +180,17 @@ namespace Player
 				.FirstOrDefault(t => t != null)?.gameObject ?? (n == 1 ? GameObject.Find(name) : null);
 
 		/// <summary>The objects under a view that a tap reaches (a script of theirs takes "OnClick"): a repeated name as name#n,
-		/// and a game script's tap target with its script's name.</summary>
+		/// as Find counts them, and a game script's tap target with its script's name.</summary>
 		public static IEnumerable<string> Buttons(Component view)
 		{
-			var taps = view.GetComponentsInChildren<MonoBehaviour>()
+			var all = view.GetComponentsInChildren<Transform>().Select(t => t.gameObject).ToList();
+			return view.GetComponentsInChildren<MonoBehaviour>()
 				.Where(c => c.GetType().GetMethod("OnClick", Private | BindingFlags.Public, null, Type.EmptyTypes, null) != null)
-				.GroupBy(c => c.gameObject).Select(g => (g.Key.name, kind: g.Any(c => c is UIButton) ? "" : "(" + g.First().GetType().Name + ")")).ToList();
-			return taps.Select((b, i) => taps.Count(x => x.name == b.name) == 1 ? b.name + b.kind
-				: b.name + "#" + taps.Take(i + 1).Count(x => x.name == b.name) + b.kind);
+				.GroupBy(c => c.gameObject).Select(g =>
+				{
+					var same = all.Where(o => o.name == g.Key.name).ToList();
+					return g.Key.name + (same.Count > 1 ? "#" + (same.IndexOf(g.Key) + 1) : "") + (g.Any(c => c is UIButton) ? "" : "(" + g.First().GetType().Name + ")");
+				});
 		}
 
 		/// <summary>Taps Find(name, n) (pressed, released, clicked); false when there is none.</summary>

@@ -70,10 +70,10 @@ public sealed class GameHarness : IDisposable
 
 	public void Frames(int n) => Player.SceneBuilder.RunUntil(() => false, n);
 
-	/// <summary>Taps the first active object of that name, as the Player's click command does.</summary>
-	public void Click(string name)
+	/// <summary>Taps the n-th active object of that name, as the Player's click command does.</summary>
+	public void Click(string name, int n = 1)
 	{
-		if (!Player.UiView.Click(name))
+		if (!Player.UiView.Click(name, n))
 			throw new InvalidOperationException("nothing to click named " + name + ": " + Player.UiView.Describe());
 	}
 

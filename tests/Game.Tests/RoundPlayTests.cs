@@ -69,8 +69,8 @@ public class RoundPlayTests
 		{
 			g.Click("selectRoomButton");
 			g.RunUntil(() => g.Opened<ChooseServerRoomWindow>() != null);
-			// the rows: the city, room 1, room 2
-			UICamera.Click(g.Opened<ChooseServerRoomWindow>().GetComponentsInChildren<ServerRoomSelectWindowItem>().Last().GetComponentInChildren<UIButton>().gameObject);
+			// the rows: room 1, room 2
+			g.Click("playButton", 2);
 		});
 		Assert.Equal("1", Singleton<ServerRoomConnectionManager>.Instance.latestRoomId);
 	}
