@@ -348,7 +348,7 @@ namespace GameServer.Room
 			var prey = cells.Where(c => c.Owner != bot && !(c.Owner?.Invisible ?? false) && b.Mass >= 1.25f * c.Mass)
 				.OrderBy(c => Dist(b, c.X, c.Y)).FirstOrDefault();
 			if (prey != null) { bot.Tx = prey.X; bot.Ty = prey.Y; return; }
-			var f = food.Values.Where(o => o.Kind != 31).OrderBy(o => Dist(b, o.X, o.Y)).FirstOrDefault();   // hatless: no diamonds
+			var f = food.Values.Where(o => MayEat(bot, o)).OrderBy(o => Dist(b, o.X, o.Y)).FirstOrDefault();
 			if (f != null) { bot.Tx = f.X; bot.Ty = f.Y; }
 		}
 
@@ -386,11 +386,13 @@ namespace GameServer.Room
 					}
 		}
 
+		/// <summary>As the client has it (CollisionMng): a diamond is not for a cell without a hat.</summary>
+		static bool MayEat(RoomPlayer p, Food f) => f.Kind != 31 || p.Hat != 0;
+
 		void Eat()
 		{
 			foreach (var c in cells.Where(c => c.Owner != null))
-				// As the client has it (CollisionMng): a diamond is not for a cell without a hat.
-				foreach (var f in food.Values.Where(f => Dist(c, f.X, f.Y) < c.Size && (f.Kind != 31 || c.Owner.Hat != 0)).ToList())
+				foreach (var f in food.Values.Where(f => Dist(c, f.X, f.Y) < c.Size && MayEat(c.Owner, f)).ToList())
 				{
 					food.Remove(f.Id);
 					deadFood.Add(f.Id);
