@@ -114,6 +114,10 @@ public class AwardsShopTests
 		int coins = game.Me.Coins;
 		game.Click("openVIPButton");
 		Assert.True(game.RunUntil(() => Shows<VipWindow>(game, "_price1='100'")));
+		// the window's own sync (sent on show) answers before the tap, as it has for a person: a sync sent after it has
+		bool synced = false;
+		Singleton<ServerAPIMng>.Instance.syncServerRequest.SyncServer(a => synced = true);
+		Assert.True(game.RunUntil(() => synced));
 		game.Click("_btnVip1");
 		Assert.True(game.RunUntil(() => Shows<VipWindow>(game, "_textActive='Active until")));
 		Assert.Equal(coins - 100, game.Me.Coins);
