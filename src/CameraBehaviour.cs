@@ -222,7 +222,7 @@ public class CameraBehaviour : Singleton<CameraBehaviour>
                 }
 
                 // Follows the first reliable microbe plus its smoothed offset, then stops.
-                for (int i = 0, n = _playerMicrobes.Count; i < n; ++i)
+                for (int i = 0, n = Mathf.Min(offsets.Length, _playerMicrobes.Count); i < n; ++i)
                 {
                     var off = offsets[i];
                     if(off.reliable)

@@ -57,9 +57,9 @@ public sealed class ChangableProperty<T> where T : IComparable<T> {
     }
 
     public void SetValue(T newValue, bool forceUpdate = false) {
-        // True when the value differs or nothing was set yet, so the first SetValue always
-        // notifies; reference type T with no value set throws here, since _data is null.
-        bool isEqual = !_data.Equals(newValue) || !IsValid;
+        // True when nothing was set yet or the value differs, so the first SetValue always
+        // notifies; the validity check comes first, so an unset reference type T is not compared.
+        bool isEqual = !IsValid || !_data.Equals(newValue);
 
         IsValid = true;
         _data = newValue;

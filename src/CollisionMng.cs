@@ -223,9 +223,8 @@ public class CollisionMng:Singleton<CollisionMng>
                 if (_collPairs.Count > 0)
                     for (int verIndex = 0, count = _collPairs.Count; verIndex < count; verIndex++)
                     {
-                        _collCurrent.Visual.CollisionRemove(_collChecking, false);
-                        if (_collPairs.Count > verIndex)
-                            _collPairs.RemoveAt(verIndex);
+                        _collPairs[0].Key.Visual.CollisionRemove(_collPairs[0].Value, false);
+                        _collPairs.RemoveAt(0);
                     }
             }
             else
@@ -250,6 +249,7 @@ public class CollisionMng:Singleton<CollisionMng>
 		    {
 			    _collCurrent.Visual.CollisionRemove(_collChecking, false);
 			    _collPairs.RemoveAt(i);
+			    i--;
 		    }
 
 		    _collCurrent._collisionHandled = true;

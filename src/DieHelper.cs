@@ -28,13 +28,13 @@ public class DieHelper : Singleton<DieHelper>
         if (_dieCollection.Count == 0)
             return;
 
-        // Removing at i moves the next item into slot i, which is then skipped until the next
-        // frame.
+        // Removing at i moves the next item into slot i, so i steps back to visit it this frame.
         for (var i = 0; i<_dieCollection.Count;i++)
         {
             if (DestroingUpdate(_dieCollection[i]))
             {
                 _dieCollection.RemoveAt(i);
+                i--;
             }
         }
     }

@@ -42,9 +42,9 @@ public class GeometryCore : MonoBehaviour
         var dist = Mathf.Sqrt(Mathf.Pow(Mathf.Abs(p1.x - p2.x), 2) +
             Mathf.Pow(Mathf.Abs(p1.y - p2.y), 2));
 
-        // Only the "too far apart" case is caught; concentric centers (dist 0) divide by zero
-        // below, and one circle inside the other makes the square root NaN.
-        if (dist > r1 + r2)
+        // Too far apart, one circle inside the other, or concentric centers (dist 0) have no
+        // intersection points.
+        if (dist > r1 + r2 || dist < Mathf.Abs(r1 - r2) || dist == 0)
         {
             // no intersect points
             return untersectionPoints;
@@ -185,13 +185,12 @@ public class GeometryCore : MonoBehaviour
         if (D == 0)
             return false;
 
-        // Adding half of D with the sign of num rounds the quotient away from zero instead of
-        // truncating it.
-        float num = AB * A1, offset_denom = same_sign(num, D) ? D * 0.5f : -D * 0.5f;
-        intersection.x = p1.x + (num + offset_denom) / D;
+        // AB / D is the crossing's place along the first segment, from 0 at p1 to 1 at p2.
+        float num = AB * A1;
+        intersection.x = p1.x + num / D;
 
-        num = AB * B1; offset_denom = same_sign(num, D) ? D * 0.5f : -D * 0.5f;
-        intersection.y = p1.y + (num + offset_denom) / D;
+        num = AB * B1;
+        intersection.y = p1.y + num / D;
 
         return true;
     }

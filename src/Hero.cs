@@ -151,6 +151,10 @@ public class Hero : Singleton<Hero>
             {
                 updateStartGameExperience = false;
                 _startGameExperience = GlobalExperience.GetValue();
+                if (CurrentLevel != null)
+                {
+                    _maxGlobalExpInRound = CurrentLevel.MaxGlobalExp;
+                }
             }
             // Round gain never goes negative even if the total drops below the baseline.
             GameRoundExperience.SetValue(Math.Max(totalExp - _startGameExperience, 0));

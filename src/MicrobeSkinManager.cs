@@ -110,15 +110,15 @@ public class MicrobeSkinManager : Singleton<MicrobeSkinManager>
             c_(this._cachedOverlayMaterials[s_]);
             return;
         }
-        // Two requests for the same url before the first load finishes each start a download, and
-        // the second Add throws on the duplicate key.
+        // Two requests for the same url before the first load finishes share one download, and
+        // each gets its own material; the last one stays cached.
         SpriteRemoteManager.SetupRemoteSprite(s_, delegate (Sprite v, string s)
         {
             // Overlay materials are copies of the normal shield material with the downloaded
             // texture.
             Material material = new Material(MicrobeSkinManager.GetNormalShieldMaterial());
             material.mainTexture = v.texture;
-            this._cachedOverlayMaterials.Add(s_, material);
+            this._cachedOverlayMaterials[s_] = material;
             c_(material);
         });
     }

@@ -86,9 +86,9 @@ public class SimplePlayerInput : Singleton<SimplePlayerInput>, INetworkPlayerInp
         if (LifeCycleManager.Instance.State != LifeCycleManager.GameState.gameRound) {
             return;
         }
-	    // Set on every round frame, so the fallback in GetMoveVector applies only until the first
-	    // frame after OnStartGame resets it.
-	    _hasFirstTap = true;
+	    // Set on every round frame with the joystick; in tap mode only a touch sets it, so until
+	    // then the fallback in GetMoveVector keeps the cell still.
+	    _hasFirstTap |= PlayerProfile.UseJoystick;
 	    if (PlayerProfile.UseJoystick) {
 	        _prevInputMove = _inputMove;
 	        float longestRadiosAndSizeFromMicrobToCenter = 0;

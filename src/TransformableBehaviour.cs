@@ -253,7 +253,7 @@ public abstract class TransformableBehaviour : Behavior
         }
         else
         {
-            float deltaTime = Time.fixedDeltaTime;
+            float deltaTime = Time.deltaTime;
             Vector2 forceVector = positionDeltaVector * Force;
 
             float mass = Model.Mass;
@@ -288,8 +288,9 @@ public abstract class TransformableBehaviour : Behavior
 
             _prevAcceleration = _acceleration;
 
-            // Velocity is recomputed from acceleration each frame, not accumulated.
-            _velocity = _acceleration * deltaTime;
+            // Velocity is recomputed from acceleration each frame, not accumulated, at the fixed
+            // step's scale, so the distance per second does not depend on the frame rate.
+            _velocity = _acceleration * Time.fixedDeltaTime;
 
             Model.Position = TransformableBehaviour.FixPosition(Model.Position + _velocity * deltaTime);
         }

@@ -1154,8 +1154,8 @@ public class VisualCircle : Visual
 
             string s_hat = hat <= 0 ? "0" : $"{hat}";
 
-            // _lastHatType is never updated, so a valid hat is requested again on every call. The
-            // sprite is also cleared first while the remote load is pending.
+            // A valid hat is requested only when it changes. The sprite is cleared first while the
+            // remote load is pending, and a frame after the hat goes.
             if (s_hat != _lastHatType && s_hat != "0" && DefinitionsManager.Instance.hatsDefinitions.hats.ContainsKey(s_hat))
             {
                 this._hatRenderer.sprite = null;
@@ -1165,6 +1165,7 @@ public class VisualCircle : Visual
             {
                 _hatRenderer.sprite = null;
             }
+            _lastHatType = s_hat;
 
             Vector3 _persPos = Vector3.zero;
             _persPos.y = radius - _hatRenderer.bounds.size.y * 0.15f;

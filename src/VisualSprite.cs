@@ -59,13 +59,17 @@ public class VisualSprite : Visual
 
     public void UpdateColor()
     {
-        _spriteRenderer.color = _colorVariance[GetColorIndex()];
+        if (_colorVariance.Count > 0)
+            _spriteRenderer.color = _colorVariance[GetColorIndex()];
     }
 
     private int GetColorIndex()
     {
         // Hashing the summed float position gives a colour that stays the same for a given spot;
         // the modulo can be negative, so the next line wraps it, e.g. -2 with 5 colours becomes 3.
+        // An empty list gives 0.
+        if (_colorVariance.Count == 0)
+            return 0;
         var index = (transform.position.x + transform.position.y).GetHashCode() % _colorVariance.Count;
         return index < 0 ? index + _colorVariance.Count : index;
     }

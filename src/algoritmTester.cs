@@ -18,11 +18,13 @@ public class algoritmTester : MonoBehaviour {
 
     /// <summary>
     /// Maps a direction to 0..1 by quadrant from the cosine x/len, without trigonometry. Example:
-    /// (1,1) gives about 0.177.
+    /// (1,1) gives about 0.177; the origin gives 0.
     /// </summary>
     float Angle(Vector2 i) {
 
         float len = Mathf.Sqrt(i.x * i.x + i.y * i.y);
+        if (len == 0)
+            return 0f;
         float pseudoAngle = i.x / len;
 
         if (i.x > 0) // 0-x

@@ -130,6 +130,7 @@ namespace Core {
 				info = _activeTouches.Find(t => t.fingerId == touch.fingerId);
 				if (info == null) {
 					Debug.LogError("touch must be in _activeTouches if it already began");
+					return;
 				}
 			}
 
@@ -218,8 +219,8 @@ namespace Core {
 		/// и как.
 		/// </summary>
 		private void HandleTouchesByControllers() { 
-			// Ended and Canceled entries are removed only here, after the handlers run, and only
-			// while a handler is registered.
+			// Ended and Canceled entries are removed only here, after the handlers run, whether or
+			// not a handler is registered.
 			if (_touchHandler != null && _activeTouches.Count > 0) {
 				foreach (var modified in _activeTouches) {
 					if (modified.needHandle) {
@@ -228,10 +229,10 @@ namespace Core {
 						_touchHandler(modified, _activeTouches);
 					}
 				}
-				
-				_activeTouches.RemoveAll(touch => TouchPhase.Ended == touch.phase 
-				                              || TouchPhase.Canceled == touch.phase);
 			}
+			
+			_activeTouches.RemoveAll(touch => TouchPhase.Ended == touch.phase 
+			                              || TouchPhase.Canceled == touch.phase);
 		}
 		
 		

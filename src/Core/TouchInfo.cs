@@ -8,7 +8,8 @@ namespace Core {
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 
-		private TouchPhase _phase;
+		// Starts apart from Began, so a fresh touch's first phase counts as a new phase.
+		private TouchPhase _phase = TouchPhase.Canceled;
 		/// <summary>
 		/// устанавливает phase - переносит предыдущую фазу в prevPhase
 		/// получает текущую фазу

@@ -170,6 +170,15 @@ public class RoundPlayTests
 	}
 
 	[Fact]
+	public void WithoutTheJoystickTheCellStaysStillUntilTheFirstTouch()
+	{
+		using var game = StartRound(_ => PlayerProfile.UseJoystick = false, big: true);
+		var start = F.PlayerMicrobes[0].Model.Position;
+		Run(() => false, 60);
+		Assert.True((F.PlayerMicrobes[0].Model.Position - start).magnitude < 5, "moved to " + F.PlayerMicrobes[0].Model.Position + " from " + start);
+	}
+
+	[Fact]
 	public void ABigCellSplitsAndEjectsMass()
 	{
 		using var game = StartRound(big: true);
@@ -222,6 +231,18 @@ public class RoundPlayTests
 		Assert.True(Run(() => F.PlayerMicrobes[0].Model.Boosts1.Contains(27), 30));
 		// the shield lasts 10 s (inventory config): its icon goes when the count-down ends
 		Assert.True(game.RunUntil(() => !panel.GetComponentsInChildren<BoosterVisualItem>().Any(b => b.Type == 27), 400));
+	}
+
+	[Fact]
+	public void AShieldsOverlayShowsOnEachOfTheHerosCells()
+	{
+		using var game = StartRound(g => g.Me.PocketItems[0] = 27, big: true);
+		Assert.True(Run(() => RoundControls.CanDevide, 30));
+		game.Click("_btnSplit");
+		Assert.True(Run(() => F.PlayerMicrobes.Count == 2, 60));
+		// both cells get the shield in the same update: two asks for its overlay while the image loads
+		game.Click(Singleton<BonusSlotController>.Instance.Slots[0].name);
+		Assert.True(Run(() => F.PlayerMicrobes.All(m => m.Model.Visual.transform.Find("_shieldObject").gameObject.activeSelf), 60));
 	}
 
 	[Fact]
