@@ -49,6 +49,7 @@ public class AES
 
         Array.Copy(resultArray, 16, res, 0, resultArray.Length - 16);
 
-        return UTF8Encoding.UTF8.GetString(res);
+        // The zero padding Encrypt added is not part of the text.
+        return UTF8Encoding.UTF8.GetString(res).TrimEnd('\0');
     }
 }

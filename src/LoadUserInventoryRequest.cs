@@ -33,8 +33,7 @@ public class LoadUserInventoryRequest : BaseServerRequest<ServerRequestArgs>
     }
 
     /// <summary>
-    /// Any exception is logged and swallowed, and then no callback is raised, so callers waiting on
-    /// it are never notified of the failure.
+    /// Any exception is logged and the callback gets a default failed result.
     /// </summary>
     protected override void ParceServerAnswer(string jsonResponce)
     {
@@ -218,6 +217,7 @@ public class LoadUserInventoryRequest : BaseServerRequest<ServerRequestArgs>
         catch (System.Exception ex)
         {
             Debug.LogException(ex);
+            CallCallback(new ServerRequestArgs());
         }
     }
 }

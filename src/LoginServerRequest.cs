@@ -125,9 +125,11 @@ public class LoginServerRequest : BaseServerRequest<ServerRequestArgs> {
         }
         catch(Exception ex) {
             Debug.LogException(ex);
+            // A parse that threw is reported as a failure.
+            CallCallback(new ServerRequestArgs());
+            return;
         }
 
-        // The callback always reports success, even when parsing threw and was logged.
         CallCallback(new ServerRequestArgs(true, jsonResponce));
     }
 

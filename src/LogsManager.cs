@@ -34,6 +34,7 @@ public class LogsManager
 
     public void OnDestroy()
     {
+        Application.logMessageReceivedThreaded -= this.OnLogCallBack;
         this.logsWriter.SafeDispose();
     }
 }

@@ -52,9 +52,11 @@ public class ServerIPMng : Singleton<ServerIPMng>
 
         if (_finishCallback != null)
         {
-            _finishCallback(adr, error);
-            // Cleared after firing so each caller is answered once.
+            // Cleared before firing so each caller is answered once, and one that asks again from
+            // its callback waits for the next run.
+            System.Action<string, bool> finish = _finishCallback;
             _finishCallback = null;
+            finish(adr, error);
         }
     }
 
@@ -183,9 +185,9 @@ public class ServerIPMng : Singleton<ServerIPMng>
         }
 
         SendPingStat();
+        // Cleared first so a request made from an answer can start a new run.
+        _chooseBestIPsCoroutine = null;
         // On failure ServerIP keeps its old value and callers get an empty host with error true.
         SettupServerIp(bestRegion != null ? bestRegion.Host : string.Empty, bestRegion == null);
-        // Cleared so a later request can start a new run.
-        _chooseBestIPsCoroutine = null;
     }
 }

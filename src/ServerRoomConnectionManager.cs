@@ -124,6 +124,10 @@ public class ServerRoomConnectionManager : Singleton<ServerRoomConnectionManager
         if(m_Socket != null)
             m_Socket.Close();
         m_Socket = null;
+        // What the closed socket left unread or reported is not the next connection's.
+        lock (m_Messages)
+            m_Messages.Clear();
+        errorMessage = string.Empty;
         currentConnectionState = ConnectionState.Disconnected;
         // A new connection is judged afresh, 5 s after it opens.
         checkConnectionTimer = 0f;
@@ -143,10 +147,11 @@ public class ServerRoomConnectionManager : Singleton<ServerRoomConnectionManager
 
         // websocket-sharp raises these events off the Unity main thread, so handlers only store
         // data or flip state; messages are handed to listeners later from the RecieveDatas
-        // coroutine on the main thread.
+        // coroutine on the main thread, through the queue under its lock.
         m_Socket.OnMessage += (sender, e) =>
         {
-            m_Messages.Enqueue(e.RawData);
+            lock (m_Messages)
+                m_Messages.Enqueue(e.RawData);
         };
         m_Socket.OnOpen += (sender, e) =>
         {
@@ -154,6 +159,12 @@ public class ServerRoomConnectionManager : Singleton<ServerRoomConnectionManager
         };
         m_Socket.OnError += (sender, e) => {
             errorMessage = e.Message;
+        };
+        // A close the server makes, with no error before it, is a lost connection as an error
+        // is; our own Close has already let go of the socket.
+        m_Socket.OnClose += (sender, e) => {
+            if (sender == m_Socket && string.IsNullOrEmpty(errorMessage))
+                errorMessage = "Connection closed: " + e.Code;
         };
 
         m_Socket.ConnectAsync();
@@ -167,6 +178,7 @@ public class ServerRoomConnectionManager : Singleton<ServerRoomConnectionManager
         if (OnConnect != null)
             OnConnect();
         if (currentConnectionState == ConnectionState.Connected) {
+            curRetrycount = 0;
             StartCoroutine(RecieveDatas());
         }
             
@@ -195,7 +207,8 @@ public class ServerRoomConnectionManager : Singleton<ServerRoomConnectionManager
             {
                 while (m_Messages.Count > 0)
                 {
-                    tmpMessage = m_Messages.Dequeue();
+                    lock (m_Messages)
+                        tmpMessage = m_Messages.Dequeue();
                     currentDelay = TimeManager.Timestamp - activeServerTimestamp;
                     activeServerTimestamp = TimeManager.Timestamp;
                     if (OnMessage != null)
@@ -211,7 +224,7 @@ public class ServerRoomConnectionManager : Singleton<ServerRoomConnectionManager
     {
         // Every RETRY_CONNECTION_PERIOD seconds one retry is made; after RETRY_MAX_COUNT ticks (10
         // x 3 s = about 30 s) the state drops to Disconnected and OnConnectionFailed fires once.
-        // curRetrycount is never reset here, so earlier losses count toward the limit.
+        // curRetrycount starts again from 0 once a connection opens, so each loss gets them all.
         if (currentConnectionState == ConnectionState.ConnectionLost) {
             retryConnectionTimer -= Time.deltaTime;
             if (retryConnectionTimer < 0) {

@@ -214,11 +214,12 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
         curCameraRect = Singleton<CameraBehaviour>.Instance.GetViewRect();
 
         float threashold = GameConfig.Instance.CameraMoveThreashold;
-        // Either corner of the view moving more than the threshold counts. sendedCameraRect is
-        // never updated here, so the check is always against its starting value.
+        // Either corner of the view moving more than the threshold, since the view of the last
+        // send this check asked for, counts.
         if(((sendedCameraRect.max - curCameraRect.max).magnitude) > threashold
          || ((sendedCameraRect.min - curCameraRect.min).magnitude) > threashold)        
         { 
+            sendedCameraRect = curCameraRect;
             return true;
         }
         return false;
@@ -563,10 +564,10 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
 
         uint current = BitConverter.ToUInt32(rawData, offset);
 
-        // Boost times on the wire are in 50 ms ticks. The start is set back by (current - len)
-        // ticks; for example len 100 and current 40 put it 60 ticks, or 3000 ms, ahead of now,
-        // with a duration of 5000 ms. If current is larger than len, the uint subtraction wraps.
-        MicrobeBehaviour.ActiveBonus activeBonus = new MicrobeBehaviour.ActiveBonus(id, TimeManager.Timestamp - (int)((current - len) * 50));
+        // Boost times on the wire are in 50 ms ticks and current is the time left. The start is
+        // set back by the (len - current) ticks gone; for example len 100 and current 40 put it
+        // 60 ticks, or 3000 ms, before now, with a duration of 5000 ms.
+        MicrobeBehaviour.ActiveBonus activeBonus = new MicrobeBehaviour.ActiveBonus(id, TimeManager.Timestamp - (int)((len - current) * 50));
         activeBonus.DurationInMilliseconds = (int)(len * 50);
         // Id 7 also sets the turbo time, from the current tick value.
         if(id == 7)
@@ -925,9 +926,8 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
                                 Id = id,
                                 Position = new Vector2(x, y)
                             };
-                    // Add throws if the id is already queued. That exception aborts the rest of
-                    // this frame, including the remove list.
-                    FoodNetworkQueue.Add(id, fd);
+                    // An id still queued from an earlier update takes the newer data.
+                    FoodNetworkQueue[id] = fd;
                 }
                 else if (isDirected || isMoving)
                 {
@@ -956,8 +956,8 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
                         Position = new Vector2(x, y),
                         Type = (BonusType)spored
                     };
-                    // Add throws on a duplicate id in the same way the food queue does.
-                    BonusNetworkQueue.Add(id, bd);
+                    // As in the food queue, a still queued id takes the newer data.
+                    BonusNetworkQueue[id] = bd;
                 }
             }
         }

@@ -115,14 +115,18 @@ public class SpriteRemoteManager : Singleton<SpriteRemoteManager>
             Debug.LogError(" " + Singleton<AppConfigManager>.Instance.serverStaticURL + url_ + "  /" + www.error + "/");
         }
 
-        // The sprite is built and cached even when the download reported an error, so every
-        // waiting callback still gets called.
+        // The sprite is built even when the download reported an error, so every waiting
+        // callback still gets called; only a downloaded one is cached, so a failed url is tried
+        // again.
         var texture = www.texture;
+        bool downloaded = string.IsNullOrEmpty(www.error);
+        www.Dispose();
         Rect rectangle = new Rect(0, 0, texture.width, texture.height);
         // The pivot is the bottom-left corner at 1 pixel per unit, unlike the centered pivot of
         // local sprites.
         var sprite = Sprite.Create(texture, rectangle, Vector2.zero, 1f);
-        SpriteRemoteManager.AddCachedSprite(url_, sprite);
+        if (downloaded)
+            SpriteRemoteManager.AddCachedSprite(url_, sprite);
 
         if (_loadingPendings.ContainsKey(url_))
         {

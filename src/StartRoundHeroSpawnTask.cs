@@ -41,7 +41,7 @@ public class StartRoundHeroSpawnTask : Core.SubscribableTask<StartRoundHeroSpawn
     {
         Debug.Log("ProcessBattleConfig:" + args.jsonAnswer);
         StartGameResponce responce = JsonUtils.GetObjectFromJson<StartGameResponce>(args.jsonAnswer);
-        Singleton<Hero>.Instance.SetupBattleQuests(responce.tasks);
+        Singleton<Hero>.Instance.SetupBattleQuests(responce != null ? responce.tasks : null);
 
         bool hasToEnd = false;
         string nickName = string.Empty;

@@ -91,12 +91,15 @@ public class StartRoundRoomConnectTask : Core.SubscribableTask<StartRoundRoomCon
     }
 
     /// <summary>
-    /// Stops the timer, so a timeout cannot fire after the task ends.
+    /// Stops the timer and lets go of the connection's events, so neither a timeout nor a later
+    /// connect or disconnect reaches the task after it ends.
     /// </summary>
     public override void Complete()
     {
         _taskExecuting = false;
         TaskUpdateManager.Instance.RemoveOnUpdate(OnUpdate);
+        Singleton<ServerRoomConnectionManager>.Instance.OnConnect -= OnConnected;
+        Singleton<ServerRoomConnectionManager>.Instance.OnDisconnect -= OnDisconnect;
         base.Complete();
     }
 
@@ -104,6 +107,8 @@ public class StartRoundRoomConnectTask : Core.SubscribableTask<StartRoundRoomCon
     {
         _taskExecuting = false;
         TaskUpdateManager.Instance.RemoveOnUpdate(OnUpdate);
+        Singleton<ServerRoomConnectionManager>.Instance.OnConnect -= OnConnected;
+        Singleton<ServerRoomConnectionManager>.Instance.OnDisconnect -= OnDisconnect;
         Debug.LogError("StartRoundRoomConnectTask FAIL reson:" + failReason.ToString());
         base.Fail(null);
     }

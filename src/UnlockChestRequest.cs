@@ -25,7 +25,7 @@ public class UnlockChestRequest : BaseServerRequest<UnlockChestServerRequestArgs
 			if (json.HasField("chest"))
 				Singleton<PlayerModelManager>.Instance.chestsModel.UpdateUserChest(json.GetField("chest").Print ());
 			
-			CallCallback(new UnlockChestServerRequestArgs(isSuccess, jsonResponce, json.GetField("chest").GetField("id").n.ToString()));
+			CallCallback(new UnlockChestServerRequestArgs(isSuccess, jsonResponce, json.HasField("chest") ? json.GetField("chest").GetField("id").n.ToString() : null));
 		} else {
 			CallCallback(new UnlockChestServerRequestArgs());
 		}

@@ -61,6 +61,7 @@ namespace GameServer
 					string id = call.F.TryGetValue("userId", out var u) && u != "" ? u : call["player_id"];
 					call.P = s.Players.TryGetValue(id, out var p) && (call["serverKey"] == "" || call["serverKey"] == p.ServerKey) ? p : null;
 					answer = call.P == null && !anonymous ? new JObject { ["success"] = 0, ["result"] = 0, ["error"] = "unknown player" } : handler(call);
+					if (s.Answers.Remove(path, out var given)) answer = given;
 				}
 				return Results.Text(answer as string ?? JsonConvert.SerializeObject(answer), "application/json");
 			});

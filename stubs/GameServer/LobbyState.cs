@@ -82,6 +82,7 @@ namespace GameServer
 		public readonly Dictionary<string, RoundTicket> Tickets = new Dictionary<string, RoundTicket>(); // by key
 		public Func<DateTimeOffset> Clock = () => DateTimeOffset.UtcNow;   // tests may move time on
 		public Func<IEnumerable<object>> Rooms = () => Array.Empty<object>();
+		public readonly Dictionary<string, string> Answers = new Dictionary<string, string>();   // tests: a path's next answer, as given
 		public readonly Random Random = new Random();
 		int nextUserId = 1000, nextChestId = 1;
 

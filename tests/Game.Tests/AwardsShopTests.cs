@@ -131,6 +131,17 @@ public class AwardsShopTests
 	}
 
 	[Fact]
+	public void APurchasesEncryptedDataDecryptsToTheTextSent()
+	{
+		// 16 lead bytes and 27 of text: the last block is zero padded
+		string data = "{\"type\":\"vip\",\"item\":\"1\"}";
+		// the game's AES (the lobby stand-in builds the same file in)
+		var aes = typeof(ServerAPIMng).Assembly.GetType("AES");
+		string Call(string method, string text) => (string)aes.GetMethod(method).Invoke(null, new object[] { text });
+		Assert.Equal(data, Call("Decrypt", Call("Encrypt", data)));
+	}
+
+	[Fact]
 	public void VipEndsWhenTheServerTimePassesItsTill()
 	{
 		using var game = Lobby();

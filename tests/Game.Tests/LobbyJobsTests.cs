@@ -196,6 +196,16 @@ public class LobbyJobsTests
 	}
 
 	[Fact]
+	public void TheLogFileManagerStopsListeningWhenTheAppIsDestroyed()
+	{
+		using var game = GameHarness.Start();
+		var logs = Singleton<ApplicationManager>.Instance.logsToFileManager;
+		Engine.Reset();   // the app's objects are destroyed
+		var listeners = (System.Delegate)typeof(Application).GetField("logMessageReceivedThreaded", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+		Assert.DoesNotContain(listeners?.GetInvocationList() ?? new System.Delegate[0], d => d.Target == logs);
+	}
+
+	[Fact]
 	public void AnOldAppIdAsksForARestartThatCannotBeClosed()
 	{
 		using var game = Lobby();

@@ -160,6 +160,63 @@ public class RoundEndTests
 		Assert.Null(Notice(game));
 	}
 
+	/// <summary>A lost connection ends the round; the client is connected to the first room again in the lobby, where it sends nothing.</summary>
+	static ServerRoomConnectionManager ConnectedInTheLobby(GameHarness game)
+	{
+		var room = Singleton<ServerRoomConnectionManager>.Instance;
+		RoomServer.Drop();
+		CloseUntil<StartGameWindow>(game);
+		Assert.True(RealTime(() => room.currentConnectionState == ConnectionState.Connected));
+		return room;
+	}
+
+	[Fact]
+	public void TheRoomServerClosingTheConnectionIsALostOneAndIsRetried()
+	{
+		using var game = StartRound();
+		var room = ConnectedInTheLobby(game);
+		RoomServer.Close();
+		Assert.True(RealTime(() => room.currentConnectionState == ConnectionState.ConnectionLost, 60));
+		Assert.True(RealTime(() => room.currentConnectionState == ConnectionState.Connected));
+	}
+
+	[Fact]
+	public void EachLostRoomConnectionGetsAllItsRetriesAgain()
+	{
+		using var game = StartRound();
+		var room = Singleton<ServerRoomConnectionManager>.Instance;
+		// more drops than a loss has retries, each back at its first retry (3 s)
+		for (int drop = 1; drop <= 10; drop++)
+		{
+			RoomServer.Drop();
+			Assert.True(game.RunUntil(() => room.currentConnectionState == ConnectionState.ConnectionLost, 60));
+			Assert.True(game.RunUntil(() => room.currentConnectionState == ConnectionState.Connected, 150), "drop " + drop + ": " + room.currentConnectionState);
+		}
+	}
+
+	[Fact]
+	public void ARoundInAnotherRoomThanTheConnectedOneStopsWithoutAConnectFailure()
+	{
+		using var game = StartRound();
+		var room = ConnectedInTheLobby(game);
+		game.Click("selectRoomButton");
+		Assert.True(game.RunUntil(() => Current is ChooseServerRoomWindow && Current.CurrentState == BaseWindow.State.showed));
+		game.Click("playButton", 2);
+		if (RealTime(() => game.Opened<TutorialWindow>() != null || !InLobbyState) && InLobbyState) game.Click("closeButton");
+		Assert.True(RealTime(InRound), Player.UiView.Describe());
+		Assert.Equal("2", room.latestRoomId);
+		var errors = new List<string>();
+		Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
+		Application.logMessageReceivedThreaded += log;
+		try
+		{
+			Stop(game);
+			Assert.True(game.RunUntil(() => room.currentConnectionState == ConnectionState.Disconnected));
+		}
+		finally { Application.logMessageReceivedThreaded -= log; }
+		Assert.DoesNotContain(errors, e => e.Contains("StartRoundRoomConnectTask"));
+	}
+
 	[Theory, InlineData(true), InlineData(false)]
 	public void DoubleCoinsTakeSharesOnTheWallAndOnlyAPostedShareAddsTheRoundCoinsAgain(bool posted)
 	{

@@ -76,6 +76,13 @@ public class RoundPlayTests
 	}
 
 	[Fact]
+	public void WhenTheRoomsStartAnswerReadsAsNothingTheNextRoomIsTried()
+	{
+		using var game = StartRound(g => { lock (g.Server.State.Lock) g.Server.State.Answers["api/start"] = "null"; });
+		Assert.Equal("2", Singleton<ServerRoomConnectionManager>.Instance.latestRoomId);
+	}
+
+	[Fact]
 	public void ClosingTheNameWindowWithoutANameCallsTheStartOff()
 	{
 		using var game = GameHarness.StartToLobby();
@@ -222,6 +229,52 @@ public class RoundPlayTests
 		Assert.True(Run(() => F.PlayerMicrobes[0].Model.Boosts1.Contains(27), 30));
 		// the shield lasts 10 s (inventory config): its icon goes when the count-down ends
 		Assert.True(game.RunUntil(() => !panel.GetComponentsInChildren<BoosterVisualItem>().Any(b => b.Type == 27), 400));
+	}
+
+	// a room frame: its length, code and body
+	static byte[] Frame(byte code, Action<System.IO.BinaryWriter> body)
+	{
+		var m = new System.IO.MemoryStream();
+		var w = new System.IO.BinaryWriter(m);
+		w.Write(0u);
+		w.Write(code);
+		body(w);
+		var bytes = m.ToArray();
+		BitConverter.GetBytes((uint)(bytes.Length - 4)).CopyTo(bytes, 0);
+		return bytes;
+	}
+
+	[Fact]
+	public void ABoosterPartlyRunOutCountsDownOnlyTheTimeItHasLeft()
+	{
+		using var game = StartRound();
+		// 70: the shield, 200 ticks (10 s) long with 20 (1 s) left, as the room tells it to one joining late
+		Singleton<ServerSyncManager>.Instance.OnMessage(Frame(70, w => { w.Write(27u); w.Write(200u); w.Write(20u); }));
+		var item = Singleton<BoosterPanelController>.Instance.GetComponentsInChildren<BoosterVisualItem>().Single(b => b.Type == 27);
+		Assert.InRange(item._time, 0.5, 1.0);
+	}
+
+	[Fact]
+	public void ARegionUpdateNamingAFoodStillQueuedStillRemovesWhatItsRemoveListSays()
+	{
+		using var game = StartRound();
+		Assert.True(Run(() => GameObjectFactory._foodBehaviours.Count > 0, 100));
+		var eaten = GameObjectFactory._foodBehaviours.Keys.First();
+		const uint queued = 0xFFFF0001;
+		// 16: no score, nothing eaten, one food, then the remove list
+		byte[] Region(params uint[] removed) => Frame(16, w =>
+		{
+			w.Write(new byte[9]);
+			w.Write(queued); w.Write((short)0); w.Write((short)0); w.Write((short)10); w.Write(new byte[5]); w.Write((ushort)0);
+			w.Write(0u);
+			w.Write((uint)removed.Length);
+			foreach (var id in removed) w.Write(id);
+		});
+		// two updates before a frame spawns the queued food: the second names it again
+		var sync = Singleton<ServerSyncManager>.Instance;
+		sync.OnMessage(Region());
+		sync.OnMessage(Region(eaten));
+		Assert.True(Run(() => !GameObjectFactory._foodBehaviours.ContainsKey(eaten), 30));
 	}
 
 	[Fact]

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -12,5 +14,51 @@ public class StartUpTests
 		Assert.Equal(game.Me.ServerKey, Singleton<AppConfigManager>.Instance.serverKey);
 		// the device's push token reaches the lobby
 		Assert.True(game.RunUntil(() => game.Me.PushToken == AndroidDevice.PushToken));
+	}
+
+	[Fact]
+	public void AFractionalServerTimeAndVipTillAreReadOnACommaDecimalDevice()
+	{
+		using var game = GameHarness.Start();
+		long now = game.Server.State.Now;
+		var data = new JSONObject("{\"servertime_str\":\"" + now + ".5\",\"vip_till_str\":\"" + (now + 3600) + ".5\"}");
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+		try { Singleton<ServerAPIMng>.Instance.ParsePlayerData(data); }
+		finally { CultureInfo.CurrentCulture = culture; }
+		Assert.Equal(now + 0.5, Singleton<ServerAPIMng>.Instance.ServerTime);
+		Assert.Equal(3600, Singleton<PlayerModelManager>.Instance.vipStatusModel.vipLenght);
+	}
+
+	[Fact]
+	public void ALoginAnswerThatCannotBeReadIsReportedAsAFailedLogin()
+	{
+		using var game = GameHarness.Start();
+		lock (game.Server.State.Lock) ((Newtonsoft.Json.Linq.JObject)game.Server.State.Config["login"]).Remove("adv_offset");
+		ServerRequestArgs answer = null;
+		Singleton<ServerAPIMng>.Instance.loginRequest.RequestLoginInfo(a => answer = a);
+		Assert.True(game.RunUntil(() => answer != null));
+		Assert.False(answer.isSuccess);
+	}
+
+	[Fact]
+	public void AServerIpAskedForAgainFromAFailedAnswerIsAnsweredByANewRun()
+	{
+		using var game = GameHarness.Start();
+		ServerIPMng.SettupIpAddresses(new List<string> { "127.0.0.1" });
+		try
+		{
+			new GameObject("ServerIPMng").AddComponent<ServerIPMng>();
+			// no host answers the stand-in's ping: each run answers with an error
+			var answers = new List<bool>();
+			ServerIPMng.GetServerIp((ip, error) =>
+			{
+				answers.Add(error);
+				if (answers.Count == 1) ServerIPMng.GetServerIp((again, stillError) => answers.Add(stillError));
+			});
+			Assert.True(game.RunUntil(() => answers.Count == 2, 60));
+			Assert.Equal(new[] { true, true }, answers);
+		}
+		finally { ServerIPMng.SettupIpAddresses(new List<string>()); }
 	}
 }

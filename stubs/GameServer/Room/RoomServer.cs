@@ -32,12 +32,16 @@ namespace GameServer.Room
 	{
 		static List<Arena> arenas = new List<Arena>();
 		static readonly HashSet<WebSocket> open = new HashSet<WebSocket>();
+		static readonly HashSet<WebSocket> closing = new HashSet<WebSocket>();
 
 		/// <summary>While set, the frames wait in their queues, as on a stalled network (tests).</summary>
 		public static volatile bool Stalled;
 
 		/// <summary>Cuts every room connection, as a lost network does (tests).</summary>
 		public static void Drop() { lock (open) foreach (var s in open) s.Abort(); }
+
+		/// <summary>Closes every room connection cleanly, with a close frame in place of the next frame, as a server going down does (tests).</summary>
+		public static void Close() { lock (open) closing.UnionWith(open); }
 
 		public static IReadOnlyList<RoomInfo> Rooms => arenas.Select(a => a.Info).ToList();
 
@@ -77,6 +81,9 @@ namespace GameServer.Room
 					await foreach (var msg in player.Out.Reader.ReadAllAsync(stopping))
 					{
 						while (Stalled) await Task.Delay(10, stopping);
+						bool close;
+						lock (open) close = closing.Remove(socket);
+						if (close) { await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", stopping); break; }
 						await socket.SendAsync(msg, WebSocketMessageType.Binary, true, stopping);
 					}
 				}

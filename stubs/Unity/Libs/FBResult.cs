@@ -45,6 +45,8 @@ public class FBResult : IDisposable
         {
             (this.data as WWW).Dispose();
         }
+        // Released once: the finalizer does not dispose it again.
+        GC.SuppressFinalize(this);
     }
 
     /// <summary>
