@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Linq;
 using Facebook;
 using System.Collections.Generic;
 
@@ -354,7 +355,7 @@ public class FBShareMng : Singleton<FBShareMng>
 						allCount ++ ;
 						// Friends already in the profile list count toward allCount but not
 						// realyCount, so re-inviting the same friend earns nothing new.
-						if(!fb_invitedFriends.Contains(friendId))
+						if(!fb_invitedFriends.Split('|').Contains(friendId))
 						{
 							realyCount ++;
 							PlayerProfile.AddFBInvitedFriend(friendId);

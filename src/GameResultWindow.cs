@@ -43,7 +43,9 @@ public class GameResultWindow : BaseWindow
 
 		// The label shows the score of the previous round, read from the score model when the
 		// window opens.
-		_textScore.text = GetBuityScore(PlayerModelManager.Instance.scoreModel.prevRoundScore);
+		_currentScore = PlayerModelManager.Instance.scoreModel.prevRoundScore;
+		_currentPlace = ServerSyncManager.Instance.HeroPlaceMng.BestPlace;
+		_textScore.text = GetBuityScore(_currentScore);
 
         // Re-enabled on every show because a VK publish disables the button until the window is
         // opened again.
@@ -75,8 +77,6 @@ public class GameResultWindow : BaseWindow
 	/// </summary>
 	private void OnButtonVk()
 	{
-		// _currentScore and _currentPlace are never assigned in this class, so they keep their
-		// default of 0.
 		SocialManager.Instance.VkontaktePublishScore(_currentScore, _currentPlace);
         DisableSocialVK();
     }

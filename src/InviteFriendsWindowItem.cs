@@ -16,6 +16,7 @@ public class InviteFriendsWindowItem : MonoBehaviour
     public void Reset()
     {
         UserSeted = false;
+        StopAllCoroutines();
         _avatar.mainTexture = null;
         _name.text = string.Empty;
     }
@@ -23,6 +24,7 @@ public class InviteFriendsWindowItem : MonoBehaviour
     public void SetupAvatar(SocialManager.FriendInfo i_)
     {
         UserInfo = i_;
+        StopAllCoroutines();
         _avatar.mainTexture = null;
         _name.text = i_._userName;
         StartCoroutine(LoadImage(i_._userAvatar));
@@ -30,8 +32,7 @@ public class InviteFriendsWindowItem : MonoBehaviour
     }
 
     /// <summary>
-    /// A load started for an earlier friend can finish after SetupAvatar is called again and
-    /// overwrite the newer texture.
+    /// Stopped by Reset and SetupAvatar, so an earlier friend's load never overwrites the slot.
     /// </summary>
     IEnumerator LoadImage(string url)
     {

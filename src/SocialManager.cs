@@ -176,9 +176,8 @@ public class SocialManager : Singleton<SocialManager>
         string invitedFrinedsIds = PlayerProfile.GetInvitedFriendsIds(); 
         for (int i = 0; i < _invitableFriends.Count; ++i)
         {
-            // Contains works on the stored id string, so a short id also matches inside a longer
-            // one and counts as invited.
-            if(!invitedFrinedsIds.Contains(_invitableFriends[i]._userID))
+            // The stored ids are joined by '|', so each is matched whole.
+            if(!invitedFrinedsIds.Split('|').Contains(_invitableFriends[i]._userID))
             {
                 count++;
             }
@@ -205,7 +204,7 @@ public class SocialManager : Singleton<SocialManager>
         int realNum = 0;
         for (int i = 0; i < rndList.Count; ++i )
         {
-            if (!invitedFrinedsIds.Contains(rndList[i]._userID))
+            if (!invitedFrinedsIds.Split('|').Contains(rndList[i]._userID))
             {
                 result[realNum] = rndList[i];                
                 realNum++;
@@ -348,7 +347,7 @@ public class SocialManager : Singleton<SocialManager>
                 foreach (var node in items.list)
                 {
                     string id = node.GetField("id").i64.ToString();
-                    if (!invitedFrinedsIds.Contains(id))
+                    if (!invitedFrinedsIds.Split('|').Contains(id))
                     {
                         count++;
                     }

@@ -126,6 +126,7 @@ public class SocialRequestWindow : BaseWindow {
     }
 
 	private void OnButtonClose() {
+        _initialisingFlag = false;
         SetLoadingVisible ( false );
         UIManager.Instance.HideWindow<SocialRequestWindow> ( false );
     }
@@ -232,9 +233,8 @@ public class SocialRequestWindow : BaseWindow {
                 string first_name   = f.GetField ( "first_name" ).str;
                 string avatar       = Utils.DecodeUTF ( ( f.HasField ( "photo_100" ) ? f.GetField ( "photo_100" ).str : string.Empty ) );
 
-                // Substring check on the stored id string, so an id contained in a longer stored
-                // id is also skipped.
-                if ( !alreadyRequested.Contains( id ) ) {
+                // The stored ids are joined by '|', so each is matched whole.
+                if ( !alreadyRequested.Split( '|' ).Contains( id ) ) {
                     SocialRequestFriendData friend = new SocialRequestFriendData ( id, first_name, avatar );
                     _friends.Add( friend );
                 }

@@ -112,6 +112,7 @@ public class SocialRequestWindowItem : MonoBehaviour {
   }
 
   void Reset() {
+    StopAllCoroutines();
     NGUITools.SetActive(_objectExp, false);
     NGUITools.SetActive(_objectTaken, false);
     NGUITools.SetActive(_objectGift, false);

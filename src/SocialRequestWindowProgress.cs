@@ -34,7 +34,7 @@ public class SocialRequestWindowProgress : MonoBehaviour
         LangStorage.Translate ("[vkRequest_gift_btn]", (v) => { _textButton.text = v.Replace ("#n", string.Format ("{0}", max - current)); });
 
         // Offset runs from -360 (empty) to +360 (full); a 3/6 fill gives -360 + 720*0.5 = 0. The
-        // clamp keeps it within range even if max is zero or negative.
-        _progress.clipOffset = new Vector2 (FILL_START + FILL_SIZE * Mathf.Clamp((float)current / max, 0, 1), 0);
+        // clamp keeps it within range even if max is negative; a max of zero shows full.
+        _progress.clipOffset = new Vector2 (FILL_START + FILL_SIZE * Mathf.Clamp(max != 0 ? (float)current / max : 1, 0, 1), 0);
     }
 }
