@@ -73,7 +73,7 @@ public class AvatarInPackWidget : MonoBehaviour
     public void UpdateState(bool isAvailable)
     {
 
-        SetAvailable(isAvailable);
+        SetAvailable(isAvailable && Singleton<Hero>.Instance.CurrentLevel.Number >= Singleton<DefinitionsManager>.Instance.avatarsDefinition.avatars[avatarId].needLevel);
         OnChangeCurAvatarModel(new ExtendedInteger.ExtendedIntegerEventArgs(Singleton<PlayerModelManager>.Instance.skinPacksModel.curAvatarId.Value,
           Singleton<PlayerModelManager>.Instance.skinPacksModel.curAvatarId.Value));
     }

@@ -21,7 +21,7 @@ public class DoubleCoinsWindow : BaseWindow
     [SerializeField] List<GameObject> _listDivHasCoins;
     [SerializeField] List<GameObject> _listDivNoCoins;
 
-    private DoubleCoinsWindowConfig Config = new DoubleCoinsWindowConfig(true);
+    private DoubleCoinsWindowConfig Config;
 
     protected override void OnShow(BaseWindowOpenArgs args)
     {

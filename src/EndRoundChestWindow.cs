@@ -19,7 +19,7 @@ using System.Linq;
 	[SerializeField] UITexture _texttureChest;
 
 
-    private EndRoundChestWindowConfig Config = new EndRoundChestWindowConfig(true);
+    private EndRoundChestWindowConfig Config;
 
     protected override void OnShow(BaseWindowOpenArgs args)
     {

@@ -114,7 +114,7 @@ public class FreeCoinsWindow : BaseWindow
 
         HandleCheckAds();
 
-        UIManager.Instance.ShowInGameNotification( InGameNotificationWindow.InGameWindowType.freeCoinsAdsAdded, null );
+        UIManager.Instance.ShowInGameNotification( args.isSuccess ? InGameNotificationWindow.InGameWindowType.freeCoinsAdsAdded : InGameNotificationWindow.InGameWindowType.someWrong, null );
 
         UIManager.Instance.HidePopup<LoadingWindow>();
         OnButtonClose();
@@ -162,14 +162,14 @@ public class FreeCoinsWindow : BaseWindow
             List<BonusConfigMng.BonusConfigType> _activeConfigKeys = BonusConfigMng.Instance.GetActiveBonusConfigs();
             int from = Random.Range( 0, _activeConfigKeys.Count );
             
-            for(int i = 0; i < _randomBoosters.Count; i++ )
+            for(int i = 0; i < _randomBoosters.Count && _activeConfigKeys.Count > 0; i++ )
             {
                 int _currIndex = i;
                 int _boosterIndex = from + i;
                 
                 if( _boosterIndex >= _activeConfigKeys.Count )
                 {
-                    _boosterIndex = _boosterIndex - _activeConfigKeys.Count;
+                    _boosterIndex = _boosterIndex % _activeConfigKeys.Count;
                 }
                 
                 string url = _activeConfigKeys[_boosterIndex].imageUrl;

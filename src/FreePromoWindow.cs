@@ -79,7 +79,7 @@ public class FreePromoWindow : BaseWindow
         
         HandleCheckAds();
         
-        UIManager.Instance.ShowInGameNotification( InGameNotificationWindow.InGameWindowType.freeCoinsAdsAdded, null );
+        UIManager.Instance.ShowInGameNotification( args.isSuccess ? InGameNotificationWindow.InGameWindowType.freeCoinsAdsAdded : InGameNotificationWindow.InGameWindowType.someWrong, null );
         
         UIManager.Instance.HidePopup<LoadingWindow>();
         OnButtonClose();

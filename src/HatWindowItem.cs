@@ -14,6 +14,7 @@ public class HatWindowItem : MonoBehaviour {
 	public GameObject _cLocked;
 	
 	string _type;
+	string _imageUrl;
 	public List<GameObject> _infoObject = new List<GameObject>();
 	
 	public void Setup(HatDefinition c, HatInventoryWindowTab _hatTab) {
@@ -22,6 +23,7 @@ public class HatWindowItem : MonoBehaviour {
 		_type = c.id;
 		_hatImage.mainTexture = null;
 		
+		_imageUrl = c.image;
 		SpriteRemoteManager.SetupRemoteSprite( c.image, OnHatTextureLoaded);
 		
 		_tTitle.text = c.title;
@@ -29,6 +31,8 @@ public class HatWindowItem : MonoBehaviour {
 	}
 	
 	void OnHatTextureLoaded(Sprite hat, string url) {
+		// A late image of the hat this pooled item showed before is dropped.
+		if (url != _imageUrl) return;
 		_hatImage.mainTexture = hat.texture;
 		_hatImage.MakePixelPerfect();
 	}

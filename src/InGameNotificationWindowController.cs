@@ -203,7 +203,7 @@ public class InGameNotificationWindowController : Singleton<InGameNotificationWi
 	
 	/// <summary>
 	/// p_[0] and p_[1] are cast to short, so the caller passes short values. The "#value"
-	/// placeholder is replaced in each key before translation.
+	/// placeholder is replaced in each translated text.
 	/// </summary>
 	public void ShowServerRestartMsg ( object[] p_ )
 	{
@@ -214,10 +214,13 @@ public class InGameNotificationWindowController : Singleton<InGameNotificationWi
 		var i1 = (short)p_[0];
 		var i2 = (short)p_[1];
 		
-		topMsg = topMsg.Replace("#value", i1.ToString());
-		botMsg = botMsg.Replace("#value", i2.ToString());
-
-		ShowInGameNotification(topMsg, botMsg);
+		LangStorage.Translate(topMsg, delegate (string top)
+		{
+			LangStorage.Translate(botMsg, delegate (string bot)
+			{
+				ShowInGameNotification(top.Replace("#value", i1.ToString()), bot.Replace("#value", i2.ToString()));
+			});
+		});
 	}
 
 	#region LifeCycleMethods

@@ -30,7 +30,6 @@ public class NotificationWindow : BaseWindow {
     protected override void OnHide() {
         UnSubscribeToEvent(_btnAllow, _btnAllow.onClick, OnButtonAllow);
         UnSubscribeToEvent(_btnClose, _btnClose.onClick, OnButtonClose);
-        PlayerProfile.SetRateAppWindowShown();
 
         if(_closeCallback != null) {
             _closeCallback();

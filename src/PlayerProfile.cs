@@ -614,7 +614,8 @@ public class PlayerProfile : Singleton<PlayerProfile>
     public static bool GetRoundGamesPlayedShowed(int round)
     {
         string s = PlayerPrefs.HasKey(KEY_GAMESPLAYEDSHOWED) ? PlayerPrefs.GetString(KEY_GAMESPLAYEDSHOWED) : string.Empty;
-        return s.Contains(string.Format("{0}",round));
+        // Stored as ";1;10": the number is matched between separators.
+        return (s + ";").Contains(string.Format(";{0};",round));
     }
 
     public static void SetRoundGamesPlayedShowed(int round)

@@ -7,13 +7,16 @@ public class PlayerVisualBooster : MonoBehaviour
 				gameObject.Recycle ();
 		}
 
+		string _imageUrl;
+
 		public void Setup (long t)
 		{
 
-				// The sprite arrives asynchronously, so a recycled object may receive an image
-				// from an earlier Setup.
-				SpriteRemoteManager.SetupRemoteSprite (BonusConfigMng.GetBonusConfig (t).imageUrl, (v, s) => {
-						GetComponent <SpriteRenderer> ().sprite = v;
+				// The sprite arrives asynchronously, so an image of an earlier Setup is dropped.
+				_imageUrl = BonusConfigMng.GetBonusConfig (t).imageUrl;
+				SpriteRemoteManager.SetupRemoteSprite (_imageUrl, (v, s) => {
+						if (s == _imageUrl)
+								GetComponent <SpriteRenderer> ().sprite = v;
 				});
 		}
 

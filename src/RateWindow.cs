@@ -87,7 +87,7 @@ public class RateWindow : BaseWindow {
 
     private void OnServerCoinsAdded(ServerRequestArgs args) {
         ServerAPIMng.Instance.syncServerRequest.SyncServer();
-        UIManager.Instance.ShowInGameNotification(InGameNotificationWindow.InGameWindowType.freeCoinsAdsAdded);
+        UIManager.Instance.ShowInGameNotification(args.isSuccess ? InGameNotificationWindow.InGameWindowType.freeCoinsAdsAdded : InGameNotificationWindow.InGameWindowType.someWrong);
 
         UIManager.Instance.HidePopup<LoadingWindow>();
         UIManager.Instance.HideWindow<RateWindow>(false);

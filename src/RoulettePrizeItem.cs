@@ -135,8 +135,8 @@ public class RoulettePrizeItem : MonoBehaviour
             // The first stage not yet owned becomes the actual stage.
             if (_data.stages.Values.ElementAt(i).have != 1)
             {
-                SelectItem(i);
                 _actualItem = i;
+                SelectItem(i);
                 return;
             }
 
@@ -189,6 +189,8 @@ public class RoulettePrizeItem : MonoBehaviour
 
     private void SetupMainTexture(Sprite s, string url)
     {
+        // An image of an earlier selected stage that arrives late is dropped.
+        if (url != _data.stages.Values.ElementAt(_selectedItem).image) return;
         _textureIcon.mainTexture = s.texture;
     }
 

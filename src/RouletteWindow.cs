@@ -120,13 +120,12 @@ public class RouletteWindow : BaseWindow
 
         StopWaitingResult();
 
-        // A failed spin or a slot outside the wheel stops the animation and gives back the ticket
-        // taken in OnButtonPlay.
+        // A failed spin or a slot outside the wheel stops the animation; the reload in
+        // OnAnimationDone shows the server's tickets again, the one taken in OnButtonPlay included.
         if (!_chachedSpinData.isSuccess || (_chachedSpinData.slot < 0 || _chachedSpinData.slot>= _slotItems.Count))
         {
             StopCoroutine(WheelCoroutine);
             OnAnimationDone();
-            _tickets++;
             UpdateTickets(_tickets);
         }
         else
@@ -167,9 +166,9 @@ public class RouletteWindow : BaseWindow
                 _slotItems.Add(item);
             }
 
-            // Prize items are spawned only when the list is empty. Later reloads update matching
-            // items in place and add none.
-            bool firstFill = (_prizeItemData.Count == 0);
+            // Prize items are spawned for prizes not listed yet. Listed ones are updated in place, and
+            // those no longer offered are removed.
+            List<RoulettePrizeItem> unlisted = new List<RoulettePrizeItem>(_prizeItemData);
 
             for (int i = 0; i < wheelData.prizes.Count; i++)
             {
@@ -177,7 +176,8 @@ public class RouletteWindow : BaseWindow
                 // Prizes whose timer has run out are not listed.
                 if (prizeData.timer <= 0) continue;
 
-                if (firstFill)
+                RoulettePrizeItem listed = unlisted.Find(p => p.IsHasId(prizeData.id) && p.GetModel().CompareModel(prizeData));
+                if (listed == null)
                 {
                     GameObject newItem = _prizeItemPrefab.Spawn(_prizeGrid.transform);
                     RoulettePrizeItem prizeItem = newItem.GetComponent<RoulettePrizeItem>();
@@ -187,14 +187,14 @@ public class RouletteWindow : BaseWindow
                 }
                 else
                 {
-                    foreach (RoulettePrizeItem p in _prizeItemData)
-                    {
-                        if (p.GetModel().CompareModel(prizeData))
-                        {
-                            p.UpdateModel(prizeData);
-                        }
-                    }
+                    listed.UpdateModel(prizeData);
+                    unlisted.Remove(listed);
                 }
+            }
+            foreach (RoulettePrizeItem p in unlisted)
+            {
+                _prizeItemData.Remove(p);
+                Destroy(p.gameObject);
             }
             _prizeGrid.enabled = true;
 
@@ -266,8 +266,8 @@ private IEnumerator RemoveOldItems()
 
         WheelCoroutine = StartCoroutine(AnimateWheelCourutine());
 
-        // The ticket is taken before the server replies and is returned in
-        // OnServerSpinUpdateRequest if the spin fails.
+        // The ticket is taken before the server replies; if the spin fails,
+        // OnServerSpinUpdateRequest shows the server's count again.
         _tickets--;
         UpdateTickets(_tickets);
 
@@ -398,13 +398,12 @@ private IEnumerator RemoveOldItems()
     void SelectNextSlot()
     {
         _aSelectedSlot++;
-        // On wrap, prevSlot is forced to 0, the slot now selected. Otherwise it is Count minus the
-        // selected index, which is not the slot just left.
-        int prevSlot = _slotItems.Count - _aSelectedSlot;
+        // prevSlot is the slot just left: on wrap, the last one.
+        int prevSlot = _aSelectedSlot - 1;
         if (_aSelectedSlot >= _slotItems.Count)
         {
             _aSelectedSlot = 0;
-            prevSlot = 0;
+            prevSlot = _slotItems.Count - 1;
         }
 
         ResetISlottems();

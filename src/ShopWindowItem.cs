@@ -96,10 +96,12 @@ public class ShopWindowItem : MonoBehaviour {
 	}
 	public void SetupInfo ( int coins, string benefit, string price ) {
 		_textCoins.text 						= string.Format("{0}", coins);
-		_textBenefit.text 						= string.Format("{0}", benefit);
-		// The benefit label is shown only for a non-empty benefit string; a null benefit would
-		// throw here.
-		_textBenefit.gameObject.SetActive		(benefit.Length > 0);
+		if ( _textBenefit != null ) {
+			_textBenefit.text 					= string.Format("{0}", benefit);
+			// The benefit label is shown only for a non-empty benefit string; a null benefit would
+			// throw here.
+			_textBenefit.gameObject.SetActive	(benefit.Length > 0);
+		}
 		_textPrice.text 						= string.Format("{0}", price);
 	}
 	public void SetupManualy ( string title, int count )

@@ -18,8 +18,8 @@ public class SkinPacksModel
 
     public void SetupUserSkinPacks(string json)
     {
-        // Replaces the whole list, and it may come back null on a null payload.
-        skinPacks = JsonUtils.GetObjectFromJson<List<string>>(json);
+        // Replaces the whole list; a null payload leaves it empty.
+        skinPacks = JsonUtils.GetObjectFromJson<List<string>>(json) ?? new List<string>();
     }
 
     public void UserBuyAvatarPack(string packDefId)

@@ -145,6 +145,9 @@ public class StartGameWindow : BaseWindow
 
     #region Level
 
+    // The running slider animation: a new one stops it first.
+    private Coroutine expCoroutine;
+
     /// <summary>
     /// Moves the slider from from_ to to_ by fixedDeltaTime per fixed step until t passes 1. With a
     /// 0.02 step it runs about 50 steps, and the last step can land slightly past to_.
@@ -193,7 +196,8 @@ public class StartGameWindow : BaseWindow
                 if (l_curLevel.MaxLocalExp != 0)
                 {
                     float toPercent = (float)ch / l_curLevel.MaxLocalExp;
-                    StartCoroutine(AnimateProgressCourutine(expSlider.value, toPercent));
+                    if (expCoroutine != null) StopCoroutine(expCoroutine);
+                    expCoroutine = StartCoroutine(AnimateProgressCourutine(expSlider.value, toPercent));
                 }
             }
         });

@@ -36,9 +36,8 @@ public class StringUtils2
             return str;
         }
 
-        // Drops twelve digits, but an int has at most ten, so Remove gets a negative index and
-        // throws.
-        str = str.Remove(beforeCutBackNumericLenght - 12);
+        // Drops nine digits, as an int has at most ten.
+        str = str.Remove(beforeCutBackNumericLenght - 9);
         str += "MM";
         return str;
     }

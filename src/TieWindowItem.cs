@@ -70,8 +70,10 @@ public class TieWindowItem : MonoBehaviour {
             this.description.text = "В каждой игре бабочка даёт бесплатные бустеры:";
         }
 
-        if (tieDef.upgradeTo <= 0)
-            NGUITools.SetActive(this.nextTieArrowGO, false);
+        // A pooled item may have been another tie or the "no tie" entry, so each part is set.
+        NGUITools.SetActive(this.nextTieArrowGO, tieDef.upgradeTo > 0);
+        NGUITools.SetActive(this.firstTieHelpGO, false);
+        NGUITools.SetActive(this.boostersGrid.gameObject, true);
 
         foreach (var pair in tieDef.boosters)
         {
@@ -162,9 +164,8 @@ public class TieWindowItem : MonoBehaviour {
 
         TieDefinition tieDef = Singleton<DefinitionsManager>.Instance.tiesDefinitions.ties[this.defId];
         bool haveEnouthResources = false;
-        // Here only a null price falls back to upgradePrice, while Setup also falls back on an
-        // empty price.
-        if (tieDef.price != null)
+        // As in Setup, a null or empty price falls back to upgradePrice.
+        if (tieDef.price != null && tieDef.price.Count > 0)
         {
             haveEnouthResources = Singleton<PlayerModelManager>.Instance.walletsModel.IsEnouthResources(tieDef.price);
         }

@@ -83,7 +83,12 @@ public class UIManager : Singleton<UIManager> {
                 }
                 if( opendedPopups[i].GetType() == typeof( T ) && this.opendedPopups[i].ReInitable)
                 {
-                    this.opendedPopups[i].ShowWindow( args );
+                    var popup = this.opendedPopups[i];
+                    popup.ShowWindow( args );
+                    // Shown again, unless these args made it hide itself
+                    if( this.opendedPopups.Contains( popup ) )
+                        this.HandleOnWindowOpenEvent( popup );
+                    return;
                 }
             }
 
@@ -101,6 +106,7 @@ public class UIManager : Singleton<UIManager> {
             if( window != null ) {
                 window.ShowWindow(args);
                 this.opendedPopups.Add( window );
+                this.HandleOnWindowOpenEvent( window );
             } else {
                 Debug.LogError("ShowPopup not found: " + typeof(T).ToString() + " / In stack:" + this.windows.ContainsKey(typeof(T)) );
             }
@@ -166,6 +172,7 @@ public class UIManager : Singleton<UIManager> {
             }
             scr.ShowWindow(args);
             this.curOpenedScreen    = scr;
+            this.HandleOnWindowOpenEvent( scr );
         }
 
         public void HideScreen() {
@@ -235,6 +242,7 @@ public class UIManager : Singleton<UIManager> {
 
             this.curOpenedWindow = win;
             win.ShowWindow(args);
+            this.HandleOnWindowOpenEvent(win);
 
             if (prevWindow != null)
             {
@@ -257,6 +265,7 @@ public class UIManager : Singleton<UIManager> {
             if(this.lastShowedWindowsQueue.Count > 0 && !withoutShowing) {
                 this.curOpenedWindow = this.windows[this.lastShowedWindowsQueue.Pop()];
                 this.curOpenedWindow.ShowWindow(null);
+                this.HandleOnWindowOpenEvent( this.curOpenedWindow );
             }
             prevWindow.HideWindow();
             //Handle

@@ -132,6 +132,7 @@ namespace Player
 			["LeaderboardWindow._leaderItems"] = "LeaderItem*8",
 			["BonusSlotController.Slots"] = "BonusSlotItem*4",
 			["InventoryBoostersTab._buyButtons"] = "*3",
+			["FreeCoinsWindow._randomBoosters"] = "UITexture*3",
 		};
 		// parts of an object tree: a game-typed field ("Owner.field") or an extra child ("Owner") carrying these components
 		static readonly Dictionary<string, string> Parts = new Dictionary<string, string>

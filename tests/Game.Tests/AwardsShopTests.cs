@@ -35,8 +35,6 @@ public class AwardsShopTests
 
 	static bool Shows<T>(GameHarness game, string text) where T : MonoBehaviour => game.Opened<T>() != null && game.Labels<T>().Contains(text);
 
-	static int Notices => Player.UiView.Open().Count(o => o.view is InGameNotificationWindow);
-
 	static void Buy(InnapMng.InnapSKUType sku) =>
 		UI.curOpenedWindow.GetComponentsInChildren<ShopWindowItem>().First(i => i.GetSKUType() == sku).SendMessage("OnClick");
 
@@ -84,6 +82,18 @@ public class AwardsShopTests
 		game.Server.State.CompletePurchase(game.Me, "coin_pack_200");
 		Assert.True(game.RunUntil(() => Shows<StartGameWindow>(game, "coinsLabel='" + (coins + 200) + "'")));
 		Assert.True(Shows<InGameNotificationWindow>(game, "Purchase done"));
+	}
+
+	[Fact]
+	public void ShopPacksWithoutTheBenefitLabelStillGetTheirPrices()
+	{
+		using var game = Lobby();
+		// a pack prefab without the optional benefit label, which the pack's Reset allows
+		const System.Reflection.BindingFlags field = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+		var pack = (GameObject)typeof(ShopWindow).GetField("_itemPrefab", field).GetValue(Resources.Load<GameObject>("UI/ShopWindow").GetComponent<ShopWindow>());
+		typeof(ShopWindowItem).GetField("_textBenefit", field).SetValue(pack.GetComponent<ShopWindowItem>(), null);
+		game.Click("openBuyCoinsButton");
+		Assert.True(game.RunUntil(() => Shows<ShopWindow>(game, "_textPrice='7490 руб.', _textCoins='99999'") && Shows<ShopWindow>(game, "_textPrice='75 руб.', _textCoins='200'")));
 	}
 
 	[Fact]
@@ -148,15 +158,18 @@ public class AwardsShopTests
 	public void ClosedVipWindowNoLongerAnswersAFailedPurchase()
 	{
 		using var game = Lobby();
+		// each notice shown, also one shown again while it shows
+		int notices = 0;
+		UI.SubscribeToOpenWindowEvent(this, w => notices += w is InGameNotificationWindow ? 1 : 0);
 		int Fail()
 		{
 			game.Click("openBuyCoinsButton");
 			Assert.True(game.RunUntil(() => UI.curOpenedWindow is ShopWindow));
-			int before = Notices;
+			int before = notices;
 			Buy(InnapMng.InnapSKUType.coin_pack_200);
 			game.Frames(1);
 			game.Click("_closeButton");
-			return Notices - before;
+			return notices - before;
 		}
 		int alone = Fail();
 		game.Click("openVIPButton");
@@ -209,5 +222,31 @@ public class AwardsShopTests
 		Assert.True(game.RunUntil(() => Shows<RouletteWindow>(game, "_labelProgress='Завершено: 0%'")));
 		Assert.True(game.Me.Hats.ContainsKey("1"));
 		Assert.Null(Player.UiView.Find("_buttonOpen"));
+	}
+
+	[Fact]
+	public void ALaterSuperPrizeStageReadyOffersItsOpenButton()
+	{
+		using var game = Lobby();
+		Server(game, p => { p.SuperPrizeStages[1] = 1; p.SuperPrizeCounters[1] = 100; });
+		game.Click("_rouletteButton");
+		Assert.True(game.RunUntil(() => Shows<RouletteWindow>(game, "_labelDesc='Collect the stars to get a top hat'")));
+		game.Click("_buttonOpen");
+		Assert.True(game.RunUntil(() => game.Me.Hats.ContainsKey("3")));
+	}
+
+	[Fact]
+	public void RoulettePrizesFollowTheServerWhenTheWheelIsShownAgain()
+	{
+		using var game = Lobby();
+		game.Click("_rouletteButton");
+		Assert.True(game.RunUntil(() => Shows<RouletteWindow>(game, "_labelDesc='Collect the stars to get a cap'")));
+		game.Click("_buttonClose");
+		// meanwhile the super prize is taken to its end (over) and the server offers another one
+		Server(game, p => p.SuperPrizeStages[1] = 3);
+		lock (game.Server.State.Lock)
+			((JArray)game.Server.State.Config["roulette.superPrizes"]).Add(JObject.Parse("{id:2,type:'hat',timer:86400,stages:[{i:'hats/3.png',t:'Top hat',l:'Collect the stars',reward:{hats:{'3':1}}}]}"));
+		game.Click("_rouletteButton");
+		Assert.True(game.RunUntil(() => game.Opened<RouletteWindow>()?.GetComponentsInChildren<RoulettePrizeItem>().Select(i => i.GetModel().id).SequenceEqual(new[] { 2 }) == true));
 	}
 }

@@ -10,4 +10,10 @@ public class CoinTextTests
 		Assert.Equal("12345k", StringUtils2.CreateNumericStringWithCutback(12345678, 5));
 		Assert.Equal("123M", StringUtils2.CreateNumericStringWithCutback(123456789, 5));
 	}
+
+	[Fact]
+	public void TenDigitsInFewCharsAreCutToThousandMillions()
+	{
+		Assert.Equal("1MM", StringUtils2.CreateNumericStringWithCutback(1234567890, 3));
+	}
 }

@@ -8,13 +8,27 @@ using Xunit;
 public class InventoryChestsTests
 {
 	/// <summary>The lobby with the daily award taken.</summary>
-	static GameHarness Lobby()
+	static GameHarness Lobby() => TakeDailyAward(GameHarness.StartToLobby());
+
+	static GameHarness TakeDailyAward(GameHarness game)
 	{
-		var game = GameHarness.StartToLobby();
 		Assert.True(game.RunUntil(() => game.Opened<DailyAwardWindow>() != null));
 		game.Click("_btnTake");
 		Assert.True(game.RunUntil(() => game.Opened<StartGameWindow>() != null && game.Opened<LoadingWindow>() == null));
 		return game;
+	}
+
+	/// <summary>The lobby once the app has started again (a new process) after a change of the lobby's configuration, which the login brings.</summary>
+	static GameHarness LobbyWith(Action<GameServer.LobbyConfig> change)
+	{
+		var game = GameHarness.Start();
+		lock (game.Server.State.Lock) change(game.Server.State.Config);
+		Engine.Reset();
+		GameHarness.FreshProcess();
+		Player.SceneBuilder.Build(new Player.PlayerSettings { LobbyUrl = game.Server.BaseUrl });
+		Assert.True(game.RunUntil(() => Singleton<UIManager>.Instance?.curOpenedScreen is SplashWindow && Singleton<UIManager>.Instance.curOpenedWindow == null));
+		game.Click("skipButton");
+		return TakeDailyAward(game);
 	}
 
 	/// <summary>Changes the player on the server (what rounds, chests and the roulette would give), then the client syncs.</summary>
@@ -119,6 +133,34 @@ public class InventoryChestsTests
 		game.Click("gearButton");
 		Assert.True(game.RunUntil(() => game.Opened<TieInfoWindow>() != null));
 		Assert.Equal(1, game.Me.Tie);
+		// the rebuilt chain (pooled entries): the worn and the silver bow point on to the next one
+		Assert.Equal(2, Active(game.Opened<InventoryWindow>(), "nextTieArrowGO"));
+	}
+
+	static int Active(Component view, string name) => view.GetComponentsInChildren<Transform>().Count(t => t.name == name);
+
+	[Fact]
+	public void TiesShownAgainKeepEachTiesBoostersAndTheHelpOnTheNoTieEntryAlone()
+	{
+		using var game = Lobby();
+		Tab<TiesInventoryWindowTab>(game, "openTiesButton");
+		Tab<HatInventoryWindowTab>(game, "hatsModeButton");
+		Tab<TiesInventoryWindowTab>(game, "tiesModeButton");
+		var inventory = game.Opened<InventoryWindow>();
+		// the pooled entries come back in another order: one help (the "no tie" entry's), the boosters of bows 1, 2 and 3
+		Assert.Equal(1, Active(inventory, "firstTieHelpGO"));
+		Assert.Equal(1 + 2 + 3, inventory.GetComponentsInChildren<TieBoosterItem>().Length);
+	}
+
+	[Fact]
+	public void ANextTieWithAnEmptyPriceWaitsForItsUpgradePrice()
+	{
+		// the lobby sends the silver bow's price as an empty object beside its upgrade price
+		using var game = LobbyWith(c => c["configurations.ties"]["2"]["price"] = new Newtonsoft.Json.Linq.JObject());
+		Give(game, p => { p.Tie = 1; p.Ties.Add("1"); });
+		Tab<TiesInventoryWindowTab>(game, "openTiesButton");
+		Assert.Contains("gearButtonText='Собери ресурсы'", game.Labels<InventoryWindow>());
+		Assert.DoesNotContain("gearButtonText='Надеть'", game.Labels<InventoryWindow>());
 	}
 
 	[Fact]
@@ -135,6 +177,9 @@ public class InventoryChestsTests
 		var animals = tab.scrollItems.Single(w => w.GetComponentsInChildren<UILabel>().Any(l => l.text == "Animals")).GetComponentsInChildren<AvatarInPackWidget>();
 		// the pack's first avatar (by level: 4, then 5)
 		Tap(game, animals[0].GetComponentsInChildren<UIButton>()[0].gameObject, () => PlayerModelManager.Instance.skinPacksModel.curAvatarId == 4);
+		// the second needs level 3: bought, it stays locked
+		Tap(game, animals[1].GetComponentsInChildren<UIButton>()[0].gameObject, () => true);
+		Assert.True(PlayerModelManager.Instance.skinPacksModel.curAvatarId == 4);
 	}
 
 	[Fact]
@@ -149,6 +194,17 @@ public class InventoryChestsTests
 		Assert.True(game.RunUntil(() => game.Opened<StartGameWindow>() != null && game.Opened<LoadingWindow>() == null));
 		Assert.Equal(coins + 3, game.Me.Coins);
 		Assert.True(game.RunUntil(() => game.Labels<StartGameWindow>().Contains("coinsLabel='" + (coins + 3) + "'")));
+	}
+
+	[Fact]
+	public void FreeCoinsShowsItsRandomBoostersWithFewerOnSaleThanPictures()
+	{
+		// one booster on sale (invisibility) for the window's three pictures
+		using var game = LobbyWith(c => { foreach (var item in c["inventory.items"]) if ((int)item["id"] != 3) item["soldOut"] = 1; });
+		game.Click("_freeCoinsWindow");
+		Assert.True(game.RunUntil(() => game.Opened<FreeCoinsWindow>()?.GetComponentsInChildren<UITexture>().All(t => t.mainTexture != null) == true));
+		Assert.Contains("_lblAdsPrize='+3'", game.Labels<FreeCoinsWindow>());
+		game.Click("_btnClose");   // closed, its sign-in listener (a static list) does not reach later tests
 	}
 
 	[Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -85,6 +86,35 @@ public class LobbyJobsTests
 		game.Click("playButton");
 		Assert.NotNull(game.Opened<InGameNotificationWindow>());
 		Assert.True(game.UI.curOpenedWindow is StartGameWindow && game.UI.curOpenedScreen is BackGroundScreen);
+		// a second try while the notice shows: the same notice again, which hides once
+		game.Click("selectRoomButton");
+		game.Click("playButton");
+		Assert.Single(Player.UiView.Open(), o => o.view is InGameNotificationWindow);
+		Assert.True(game.RunUntil(() => game.Opened<InGameNotificationWindow>() == null));
+	}
+
+	[Fact]
+	public void OpenWindowSubscribersHearTheWindowsShown()
+	{
+		using var game = Lobby();
+		var shown = new List<string>();
+		game.UI.SubscribeToOpenWindowEvent(shown, w => shown.Add(w.GetType().Name));
+		game.Click("settingsButton");
+		game.Click("_btnClose");
+		Assert.Equal(new[] { "SettingWindow", "StartGameWindow" }, shown);
+	}
+
+	[Fact]
+	public void TheServerRestartNoticeShowsItsSeconds()
+	{
+		using var game = Lobby();
+		var notice = new GameObject("notice").AddComponent<InGameNotificationWindowController>();
+		notice._topText = new GameObject("top").AddComponent<UnityEngine.UI.Text>();
+		notice._botText = new GameObject("bot").AddComponent<UnityEngine.UI.Text>();
+		notice._animator = notice.gameObject.AddComponent<Animator>();
+		notice._imageSet = new InGameNotificationWindowController.ImageSet[0];
+		notice.ShowServerRestartMsg(new object[] { (short)1, (short)30 });
+		Assert.Equal("Server restarts in 30 s", notice._botText.text);
 	}
 
 	[Fact]

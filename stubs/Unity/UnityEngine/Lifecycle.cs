@@ -63,7 +63,7 @@ namespace UnityEngine
 			}
 			if (typeof(Transform).IsAssignableFrom(type))
 				return type == typeof(RectTransform) ? ToRectTransform(go) : go.m_transform;
-			var c = (Component)Activator.CreateInstance(type, true);
+			var c = Construct(type);
 			c.m_go = go;
 			go.components.Add(c);
 			if (c is MonoBehaviour mb)
@@ -74,6 +74,28 @@ namespace UnityEngine
 			}
 			return c;
 		}
+
+		[ThreadStatic] internal static bool constructing;
+
+		// A script is made as the engine makes it: its engine part apart from its constructor, which runs with the calls
+		// the engine refuses there (Random) throwing; that is logged and the script stays as far as its constructor got.
+		static Component Construct(Type type)
+		{
+			var c = (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+			constructing = c is MonoBehaviour;
+			try { Ctor(type).Invoke(c, BindingFlags.DoNotWrapExceptions, null, null, null); }
+			catch (UnityException e)
+			{
+				Debug.LogException(e);
+				var engine = type;
+				while (engine.Assembly != StandIn) engine = engine.BaseType;
+				Ctor(engine).Invoke(c, null);
+			}
+			finally { constructing = false; }
+			return c;
+		}
+
+		static ConstructorInfo Ctor(Type t) => t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 
 		static RectTransform ToRectTransform(GameObject go)
 		{
@@ -311,7 +333,7 @@ namespace UnityEngine
 			foreach (var c in src.components)
 			{
 				if (c is Transform || c.destroyed) continue;
-				var nc = (Component)Activator.CreateInstance(c.GetType(), true);
+				var nc = Construct(c.GetType());
 				nc.m_go = go;
 				go.components.Add(nc);
 				map[c] = nc;
@@ -372,5 +394,10 @@ namespace UnityEngine
 	public class MissingReferenceException : Exception
 	{
 		public MissingReferenceException(string message) : base(message) { }
+	}
+
+	public class UnityException : Exception
+	{
+		public UnityException(string message) : base(message) { }
 	}
 }

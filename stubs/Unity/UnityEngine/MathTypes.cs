@@ -134,15 +134,23 @@ namespace UnityEngine
 	{
 		static System.Random rng = new System.Random();
 
+		// the engine refuses them while it constructs a script
+		static void Allowed(string name)
+		{
+			if (Lifecycle.constructing)
+				throw new UnityException(name + " is not allowed to be called from a MonoBehaviour constructor (or instance field initializer), call it in Awake or Start instead.");
+		}
+
 		// max excluded for ints
 		public static int Range(int min, int max)
 		{
+			Allowed("RandomRangeInt");
 			if (min == max) return min;
 			return min < max ? rng.Next(min, max) : rng.Next(max + 1, min + 1);
 		}
 		// both ends included for floats
 		public static float Range(float min, float max) => min + (max - min) * value;
-		public static float value => (float)(rng.Next() / (double)(int.MaxValue - 1));
+		public static float value { get { Allowed("GetValue"); return (float)(rng.Next() / (double)(int.MaxValue - 1)); } }
 	}
 
 	public struct Color : IEquatable<Color>
