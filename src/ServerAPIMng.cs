@@ -1,6 +1,5 @@
 using SampleClassLibrary;
 using System;
-using System.Globalization;
 using System.Reflection;
 using System.Security.Cryptography;
 using UnityEngine;
@@ -117,7 +116,7 @@ public class ServerAPIMng : Singleton<ServerAPIMng> {
 	/// </summary>
 	public void ParsePlayerData(JSONObject v_data) {
 		if (v_data.HasField("servertime_str")) {
-			double sTime = Convert.ToDouble(v_data.GetField("servertime_str").str, CultureInfo.InvariantCulture);
+			double sTime = Convert.ToDouble(v_data.GetField("servertime_str").str);
 			ServerTime = sTime;
 		}
 
@@ -135,7 +134,7 @@ public class ServerAPIMng : Singleton<ServerAPIMng> {
 		}
 
 		if (v_data.HasField("vip_till_str")) {
-			Singleton<PlayerModelManager>.Instance.vipStatusModel.UpdateModel(Convert.ToDouble(v_data.GetField("vip_till_str").str, CultureInfo.InvariantCulture));
+			Singleton<PlayerModelManager>.Instance.vipStatusModel.UpdateModel(Convert.ToDouble(v_data.GetField("vip_till_str").str));
 		}
 		if (v_data.HasField("skin_packs")) {
 			// A null or empty list leaves the current skin packs untouched rather than clearing

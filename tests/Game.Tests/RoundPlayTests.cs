@@ -156,10 +156,14 @@ public class RoundPlayTests
 			.OrderBy(b => (b.Model.Position - F.PlayerMicrobes[0].Model.Position).sqrMagnitude).First();
 		// on the diamond, which the room eats under a cell: without a hat the client says it is not available and the room keeps it
 		var me = F.PlayerMicrobes[0].Model;
-		Assert.True(Chase(() => diamond.Model.Position, () => hero.RoundDiamonds.GetValue() > 0 || (me.Position - diamond.Model.Position).magnitude < me.Size / 2, 900));
-		Assert.Equal(hat, Chase(() => diamond.Model.Position, () => hero.RoundDiamonds.GetValue() > 0, 60));
-		Assert.Equal(hat, Run(() => !GameObjectFactory._bonusBehaviours.ContainsValue(diamond), 30));
-		Assert.Contains($"_textDiamonds='{(hat ? 1 : 0)}'", game.Labels<ScoreController>());
+		uint id = GameObjectFactory._bonusBehaviours.First(b => b.Value == diamond).Key;
+		bool Gone() => !GameObjectFactory._bonusBehaviours.ContainsKey(id);
+		// (with a hat another diamond may be eaten on the way, one that spawns under the cell)
+		Assert.True(Chase(() => diamond.Model.Position, () => Gone() || (me.Position - diamond.Model.Position).magnitude < me.Size / 2, 900));
+		Assert.Equal(hat, Chase(() => diamond.Model.Position, Gone, 60));
+		Assert.Equal(hat, Run(() => hero.RoundDiamonds.GetValue() > 0, 30));
+		Run(() => false, 2);
+		Assert.Contains($"_textDiamonds='{hero.RoundDiamonds.GetValue()}'", game.Labels<ScoreController>());
 		if (!hat) Assert.Contains("Booster not available", game.Labels<InGameNotificationWindow>());
 	}
 

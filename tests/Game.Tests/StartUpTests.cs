@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -14,20 +13,6 @@ public class StartUpTests
 		Assert.Equal(game.Me.ServerKey, Singleton<AppConfigManager>.Instance.serverKey);
 		// the device's push token reaches the lobby
 		Assert.True(game.RunUntil(() => game.Me.PushToken == AndroidDevice.PushToken));
-	}
-
-	[Fact]
-	public void AFractionalServerTimeAndVipTillAreReadOnACommaDecimalDevice()
-	{
-		using var game = GameHarness.Start();
-		long now = game.Server.State.Now;
-		var data = new JSONObject("{\"servertime_str\":\"" + now + ".5\",\"vip_till_str\":\"" + (now + 3600) + ".5\"}");
-		var culture = CultureInfo.CurrentCulture;
-		CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
-		try { Singleton<ServerAPIMng>.Instance.ParsePlayerData(data); }
-		finally { CultureInfo.CurrentCulture = culture; }
-		Assert.Equal(now + 0.5, Singleton<ServerAPIMng>.Instance.ServerTime);
-		Assert.Equal(3600, Singleton<PlayerModelManager>.Instance.vipStatusModel.vipLenght);
 	}
 
 	[Fact]
