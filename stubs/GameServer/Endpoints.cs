@@ -67,8 +67,8 @@ namespace GameServer
 			});
 		}
 
-		/// <summary>The client's AES.Encrypt output back to its JSON, with the game's own AES.Decrypt (zero padding stripped).</summary>
-		static string Decrypt(string data) => AES.Decrypt(data).TrimEnd('\0');
+		/// <summary>The client's AES.Encrypt output back to its JSON, with the game's own AES.Decrypt.</summary>
+		static string Decrypt(string data) => AES.Decrypt(data);
 
 		static JObject Ok(JObject more = null)
 		{

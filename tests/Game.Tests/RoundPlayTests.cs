@@ -244,25 +244,12 @@ public class RoundPlayTests
 		Assert.True(game.RunUntil(() => !panel.GetComponentsInChildren<BoosterVisualItem>().Any(b => b.Type == 27), 400));
 	}
 
-	// a room frame: its length, code and body
-	static byte[] Frame(byte code, Action<System.IO.BinaryWriter> body)
-	{
-		var m = new System.IO.MemoryStream();
-		var w = new System.IO.BinaryWriter(m);
-		w.Write(0u);
-		w.Write(code);
-		body(w);
-		var bytes = m.ToArray();
-		BitConverter.GetBytes((uint)(bytes.Length - 4)).CopyTo(bytes, 0);
-		return bytes;
-	}
-
 	[Fact]
 	public void ABoosterPartlyRunOutCountsDownOnlyTheTimeItHasLeft()
 	{
 		using var game = StartRound();
 		// 70: the shield, 200 ticks (10 s) long with 20 (1 s) left, as the room tells it to one joining late
-		Singleton<ServerSyncManager>.Instance.OnMessage(Frame(70, w => { w.Write(27u); w.Write(200u); w.Write(20u); }));
+		Singleton<ServerSyncManager>.Instance.OnMessage(GameServer.Room.Arena.Frame(70, w => { w.Write(27u); w.Write(200u); w.Write(20u); }));
 		var item = Singleton<BoosterPanelController>.Instance.GetComponentsInChildren<BoosterVisualItem>().Single(b => b.Type == 27);
 		Assert.InRange(item._time, 0.5, 1.0);
 	}
@@ -275,7 +262,7 @@ public class RoundPlayTests
 		var eaten = GameObjectFactory._foodBehaviours.Keys.First();
 		const uint queued = 0xFFFF0001;
 		// 16: no score, nothing eaten, one food, then the remove list
-		byte[] Region(params uint[] removed) => Frame(16, w =>
+		byte[] Region(params uint[] removed) => GameServer.Room.Arena.Frame(16, w =>
 		{
 			w.Write(new byte[9]);
 			w.Write(queued); w.Write((short)0); w.Write((short)0); w.Write((short)10); w.Write(new byte[5]); w.Write((ushort)0);

@@ -600,7 +600,7 @@ namespace GameServer.Room
 		}
 
 		/// <summary>A server frame: u32 length (code + payload), the code, the payload; little-endian.</summary>
-		static byte[] Frame(byte code, Action<BinaryWriter> body)
+		internal static byte[] Frame(byte code, Action<BinaryWriter> body)
 		{
 			var ms = new MemoryStream();
 			using (var w = new BinaryWriter(ms))
