@@ -190,7 +190,9 @@ public class RoundEndTests
 		{
 			RoomServer.Drop();
 			Assert.True(game.RunUntil(() => room.currentConnectionState == ConnectionState.ConnectionLost, 60));
-			Assert.True(game.RunUntil(() => room.currentConnectionState == ConnectionState.Connected, 150), "drop " + drop + ": " + room.currentConnectionState);
+			// the socket opens in real time, however long a loaded machine takes; a lost count ends Disconnected
+			game.RunUntil(() => room.currentConnectionState == ConnectionState.Connected || room.currentConnectionState == ConnectionState.Disconnected, 3000);
+			Assert.True(room.currentConnectionState == ConnectionState.Connected, "drop " + drop + ": " + room.currentConnectionState);
 		}
 	}
 
