@@ -53,8 +53,9 @@ namespace GameServer
 				var call = new Call { S = s };
 				if (r.HasFormContentType)
 					foreach (var kv in await r.ReadFormAsync()) call.F[kv.Key] = kv.Value.ToString();
+				// "data": the client's AES.Encrypt output, read back with the game's own AES.Decrypt
 				if (call.F.TryGetValue("data", out var data))
-					foreach (var kv in JObject.Parse(Decrypt(data))) call.F[kv.Key] = kv.Value.ToString();
+					foreach (var kv in JObject.Parse(AES.Decrypt(data))) call.F[kv.Key] = kv.Value.ToString();
 				object answer;
 				lock (s.Lock)
 				{
@@ -66,9 +67,6 @@ namespace GameServer
 				return Results.Text(answer as string ?? JsonConvert.SerializeObject(answer), "application/json");
 			});
 		}
-
-		/// <summary>The client's AES.Encrypt output back to its JSON, with the game's own AES.Decrypt.</summary>
-		static string Decrypt(string data) => AES.Decrypt(data);
 
 		static JObject Ok(JObject more = null)
 		{
