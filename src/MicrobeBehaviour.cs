@@ -9,17 +9,17 @@ public class MicrobeBehaviour : TransformableBehaviour
     Dictionary<byte, int> _activeBonusesData;
 
     /// <summary>
-    /// Boost type 3 in Boosts1 marks an invisible cell; a null list means no boosts.
+    /// Boost type 3 in Boosts marks an invisible cell; a null list means no boosts.
     /// </summary>
     public bool IsInvisible
     {
         get
         {
-            if (Model.Boosts1 != null)
+            if (Model.Boosts != null)
             {
-                for (int i = 0; i < Model.Boosts1.Count; i++)
+                for (int i = 0; i < Model.Boosts.Count; i++)
                 {
-                    if (Model.Boosts1[i] == 3)
+                    if (Model.Boosts[i] == 3)
                     {
                         return true;
                     }
@@ -33,11 +33,11 @@ public class MicrobeBehaviour : TransformableBehaviour
     {
         get
         {
-            if (Model.Boosts1 != null)
+            if (Model.Boosts != null)
             {
-                for (int i = 0; i < Model.Boosts1.Count; i++)
+                for (int i = 0; i < Model.Boosts.Count; i++)
                 {
-                    if (BonusConfigMng.Instance.IsTypeIsMask(Model.Boosts1[i]))
+                    if (BonusConfigMng.Instance.IsTypeIsMask(Model.Boosts[i]))
                     {
                         return true;
                     }
@@ -51,11 +51,11 @@ public class MicrobeBehaviour : TransformableBehaviour
     {
         get
         {
-            if (Model.Boosts1 != null)
+            if (Model.Boosts != null)
             {
-                for (int i = 0; i < Model.Boosts1.Count; i++)
+                for (int i = 0; i < Model.Boosts.Count; i++)
                 {
-                    if (BonusConfigMng.Instance.IsTypeIsOverlay(Model.Boosts1[i]))
+                    if (BonusConfigMng.Instance.IsTypeIsOverlay(Model.Boosts[i]))
                     {
                         return true;
                     }
@@ -71,13 +71,13 @@ public class MicrobeBehaviour : TransformableBehaviour
     /// </summary>
     public void GetOverlayMaterial(Action<Material> c_)
     {
-        if (Model.Boosts1 != null)
+        if (Model.Boosts != null)
         {
-            for (int i = 0; i < Model.Boosts1.Count; i++)
+            for (int i = 0; i < Model.Boosts.Count; i++)
             {
-                if (BonusConfigMng.Instance.IsTypeIsOverlay(Model.Boosts1[i]))
+                if (BonusConfigMng.Instance.IsTypeIsOverlay(Model.Boosts[i]))
                 {
-                    var url = BonusConfigMng.GetBonusConfig(Model.Boosts1[i]).overlay;
+                    var url = BonusConfigMng.GetBonusConfig(Model.Boosts[i]).overlay;
                     MicrobeSkinManager.Instance.GetRemoteOverlayMaterial(url, m =>
                     {
                         if (m != null)

@@ -43,7 +43,7 @@ public class Model : MonoBehaviour
     }
   }
 
-  public List<int> Boosts1
+  public List<int> Boosts
   {
     get
     {
@@ -246,7 +246,7 @@ public class Model : MonoBehaviour
   {
     // Only boosts go through the setter; the other fields are written directly, so no skin, name
     // or angle refresh happens.
-    this.Boosts1 = (List<int>) null;
+    this.Boosts = (List<int>) null;
     this._avatarColorIndex = 0;
     this._integerIdentity = 0;
     this._stringIdentity = string.Empty;

@@ -896,7 +896,7 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
                         microBehaviour = ObjectFactory.CreateMicrobe((int)id, isHero, avatarType, !isOwned);
                         microBehaviour.Owner = battlePlayerModel;
                     }
-                    microBehaviour.Model.Boosts1 = boosts;
+                    microBehaviour.Model.Boosts = boosts;
                     microBehaviour.Model.IntegerIdentity = avatarType;
                     microBehaviour.SetColorIndex(colorIndex);
                     microBehaviour.SetupInvulnerable(isInvulnerable);

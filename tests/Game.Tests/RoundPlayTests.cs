@@ -239,7 +239,7 @@ public class RoundPlayTests
 		Assert.True(Run(() => panel.GetComponentsInChildren<BoosterVisualItem>().Any(b => b.Type == 27), 30));
 		Assert.Equal("#0", slot._textCount.text);
 		Assert.Equal(0, game.Me.Items[27]);
-		Assert.True(Run(() => F.PlayerMicrobes[0].Model.Boosts1.Contains(27), 30));
+		Assert.True(Run(() => F.PlayerMicrobes[0].Model.Boosts.Contains(27), 30));
 		// the shield lasts 10 s (inventory config): its icon goes when the count-down ends
 		Assert.True(game.RunUntil(() => !panel.GetComponentsInChildren<BoosterVisualItem>().Any(b => b.Type == 27), 400));
 	}
