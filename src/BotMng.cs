@@ -54,7 +54,7 @@ public class BotMng : Singleton<BotMng>
                 case State.play:
                     // Waits 1 to 5 seconds between actions, aiming at a random screen point.
                     _nextHandleTime = Random.Range(1.0f, 5.0f);
-                    BotInputVector = new Vector2(Random.Range(0.0f, (float)Screen.width), Random.Range(0.0f, (float)Screen.height));
+                    BotInputVector = new Vector2(Random.Range(0.0f, Screen.width), Random.Range(0.0f, Screen.height));
 
                     // The integer range excludes 2, so divide and eject each fire with even odds,
                     // independently.

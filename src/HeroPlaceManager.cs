@@ -22,12 +22,12 @@ public class HeroPlaceManager
     }
     set
     {
-      if ((int) value < 99)
+      if (value < 99)
         this._heroPlace = value;
       else
-        this._heroPlace = (short) 99;
+        this._heroPlace = 99;
       // Best only moves down: a best of 5 with a place of 12 stays 5.
-      if ((int) this.BestPlace <= (int) this._heroPlace)
+      if (this.BestPlace <= this._heroPlace)
         return;
       this.BestPlace = this._heroPlace;
     }
@@ -35,7 +35,7 @@ public class HeroPlaceManager
 
   public void ResetBestPlace()
   {
-    this.BestPlace = (short) 99;
-    this.HeroPlace = (short) 99;
+    this.BestPlace = 99;
+    this.HeroPlace = 99;
   }
 }

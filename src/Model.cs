@@ -56,7 +56,7 @@ public class Model : MonoBehaviour
       this._boosts = value;
       // Boosts may be set before a Visual exists, but any Visual present must be a VisualCircle or
       // the cast throws.
-      if (!(bool) ((Object) this._visual))
+      if (!this._visual)
         return;
       ((VisualCircle) this._visual).UpdateBoosterData(true);
     }
@@ -100,13 +100,13 @@ public class Model : MonoBehaviour
     }
     set
     {
-      if ((double) value == (double) this._size)
+      if (value == this._size)
         return;
       this._size = value;
       // Zero or negative sizes are logged and replaced by 1, keeping Mass positive.
-      if ((double) this._size <= 0.0)
+      if (this._size <= 0f)
       {
-        Debug.LogWarning((object) ("Trying to set size = " + (object) this._size));
+        Debug.LogWarning("Trying to set size = " + this._size);
         this._size = 1f;
       }
       // Mass is size squared over 100; size 50 gives mass 25.
@@ -182,7 +182,7 @@ public class Model : MonoBehaviour
     {
       bool flag = false;
       // Changes under 0.0001 still get stored but don't redraw the bullet angle.
-      if ((double) System.Math.Abs(this._floatIdentity - value) > 9.99999974737875E-05)
+      if (System.Math.Abs(this._floatIdentity - value) > 9.99999974737875E-05)
         flag = true;
       this._floatIdentity = value;
       if (!flag || !this.IsBullet())
@@ -229,13 +229,13 @@ public class Model : MonoBehaviour
   public void OnCreate()
   {
     // Written to the field, not the setter, so no booster refresh runs on a reused object.
-    this._boosts = (List<int>) null;
+    this._boosts = null;
     this.Visual.OnCreate();
   }
 
   public void Destroy()
   {
-    this._boosts = (List<int>) null;
+    this._boosts = null;
     // The Visual tears down before Behavior and before the object is recycled.
     this.Visual.OnDestroy();
     this.Behavior.OnDestroy();
@@ -246,7 +246,7 @@ public class Model : MonoBehaviour
   {
     // Only boosts go through the setter; the other fields are written directly, so no skin, name
     // or angle refresh happens.
-    this.Boosts = (List<int>) null;
+    this.Boosts = null;
     this._avatarColorIndex = 0;
     this._integerIdentity = 0;
     this._stringIdentity = string.Empty;

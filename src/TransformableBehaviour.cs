@@ -106,9 +106,9 @@ public abstract class TransformableBehaviour : Behavior
         {
             // A positive id is looked up as a microbe; zero or negative as a spike.
             if (data.CreatorId.Value > 0)
-                creator = GameObjectFactory.Instance.GetMicrobe(data.CreatorId.Value) as TransformableBehaviour;
+                creator = GameObjectFactory.Instance.GetMicrobe(data.CreatorId.Value);
             else
-                creator = GameObjectFactory.Instance.GetSpike(data.CreatorId.Value) as TransformableBehaviour;
+                creator = GameObjectFactory.Instance.GetSpike(data.CreatorId.Value);
 
             HasCreator = true;
         }

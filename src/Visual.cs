@@ -77,7 +77,7 @@ public class Visual : MonoBehaviour
         return;
       for (int index = 0; index < this._collisionWallList.Count; ++index)
       {
-        if ((UnityEngine.Object) this._collisionWallList[index] == (UnityEngine.Object) model_)
+        if (this._collisionWallList[index] == model_)
           return;
       }
       // Walls also go in the general list so OnDestroy notifies them.
@@ -99,7 +99,7 @@ public class Visual : MonoBehaviour
         return;
       for (int index = 0; index < this._collisionWallList.Count; ++index)
       {
-        if ((UnityEngine.Object) this._collisionWallList[index] == (UnityEngine.Object) model_)
+        if (this._collisionWallList[index] == model_)
         {
           this._collisionList.Remove(model_);
           this._collisionWallList.Remove(model_);

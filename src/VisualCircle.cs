@@ -825,7 +825,7 @@ public class VisualCircle : Visual
                         _scoreFont.fontSize = _size;
                     }
 
-                    int mass = (int)Mathf.Round((float)_model.Mass);
+                    int mass = (int)Mathf.Round(_model.Mass);
                     _scoreFont.text = mass.ToString();
                 }
             }
