@@ -26,8 +26,7 @@ public class BonusBehavior : Behavior
     
     public bool IsDiamond()
     {
-        //31 is diamond bonus type
-        return Type == 31;
+        return Type == (long)BonusType.diamond;
     }
 
     public override void MoveToTargetAndDestoroySelf(TransformableBehaviour target)

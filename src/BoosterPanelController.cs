@@ -47,7 +47,7 @@ public class BoosterPanelController : Singleton<BoosterPanelController>
     public void PlayAnimationInfo(MicrobeBehaviour.ActiveBonus bonus)
     {
         // Types 7 and 32 get no pickup sound, but the info popup can still show for them.
-        if (bonus.Type != 7 && bonus.Type != 32)
+        if (bonus.Type != (long)BonusType.BoostTurbo && bonus.Type != 32)
         {
             SoundMng.OnPlayerEatBonus();
         }
@@ -68,7 +68,7 @@ public class BoosterPanelController : Singleton<BoosterPanelController>
     {
         switch (t)
         {
-            case 7 :
+            case (long)BonusType.BoostTurbo :
             {
                 Singleton<TurboButtonController>.Instance.HandleStop(timeLeft);
             }
@@ -99,7 +99,7 @@ public class BoosterPanelController : Singleton<BoosterPanelController>
         // Type 7 returns here, so it never gets an entry in _items.
         switch (bonus.Type)
         {
-            case 7 :
+            case (long)BonusType.BoostTurbo :
             {
                 Singleton<TurboButtonController>.Instance.SetupBooster(bonus);
             }

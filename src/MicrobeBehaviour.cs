@@ -19,7 +19,7 @@ public class MicrobeBehaviour : TransformableBehaviour
             {
                 for (int i = 0; i < Model.Boosts.Count; i++)
                 {
-                    if (Model.Boosts[i] == 3)
+                    if (Model.Boosts[i] == (int)BonusType.invisible)
                     {
                         return true;
                     }

@@ -24,9 +24,9 @@ public class MicrobeSkinManager : Singleton<MicrobeSkinManager>
     private void Start()
     {
         this.smilesSpritesPool = new List<Sprite>();
-        for (int i = 1; i <= 9; i++)
+        for (int i = 1; i <= MAX_SMILES_COUNT; i++)
         {
-            this.smilesSpritesPool.Add(FromNGUIAtlasUtils.GetSpriteFromNguiAtlas(this.smileAtlasContainer, "communication_smile_" + i));
+            this.smilesSpritesPool.Add(FromNGUIAtlasUtils.GetSpriteFromNguiAtlas(this.smileAtlasContainer, SMILE_ATLAS_PREFIX + i));
         }
     }
 
@@ -72,7 +72,7 @@ public class MicrobeSkinManager : Singleton<MicrobeSkinManager>
     {
         // Smileys are numbered 1 to 9 and stored from index 0, so out-of-range requests snap to
         // the first or last sprite.
-        index = Mathf.Clamp(index, 1, 9);
+        index = Mathf.Clamp(index, 1, MAX_SMILES_COUNT);
         return this.smilesSpritesPool[index - 1];
     }
 

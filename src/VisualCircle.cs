@@ -364,8 +364,8 @@ public class VisualCircle : Visual
         float tempAngle = 0f;
         for (int i = 0; i < vectorsNum; i++)
         {
-            float tempX = Mathf.Sin (0.017453292f * tempAngle) * GetMeshRadius (_bodyRadius);
-            float tempY = Mathf.Cos (0.017453292f * tempAngle) * GetMeshRadius (_bodyRadius);
+            float tempX = Mathf.Sin (Mathf.Deg2Rad * tempAngle) * GetMeshRadius (_bodyRadius);
+            float tempY = Mathf.Cos (Mathf.Deg2Rad * tempAngle) * GetMeshRadius (_bodyRadius);
             _nodePositionsOriginal [i] = new Vector3 (tempX, tempY, 0f);
 
             _nodePositionsUpdated [i] = new Vector3 (tempX, tempY, 0f);
