@@ -89,10 +89,8 @@ public class JoystickManager : Singleton <JoystickManager>
 
 		bool GetIsTapped ()
 		{
-				bool result = false;
-				result = Input.touchCount == 1;
 				// Exactly one touch that did not land on a TouchableUI counts as joystick input.
-				return !TouchableUI.Touched && result;
+				return Input.touchCount == 1 && !TouchableUI.Touched;
 		}
 
 		void SetupVisibility (bool v)

@@ -52,8 +52,6 @@ public class VisualSprite : Visual
     public override void OnPositionChanged()
     {
         transform.position = new Vector3(_model.Position.x, _model.Position.y, _zOffset);
-
-        var currentIndex = GetColorIndex();
     }
     #endregion
 
