@@ -275,9 +275,9 @@ public class GeometryCore : MonoBehaviour
     {
         // The difference is taken relative to the mean of the two values. Example: 90 and 110 give
         // 20/100*100 = 20. Equal values sum to zero give NaN.
-        double PoluRaznost = (V1 + V2) / 2;
-        double Raznost = Mathf.Abs(V1 - V2);
-        return Convert.ToSingle(Raznost / PoluRaznost * 100);
+        double average = (V1 + V2) / 2;
+        double difference = Mathf.Abs(V1 - V2);
+        return Convert.ToSingle(difference / average * 100);
     }
 
     #endregion
