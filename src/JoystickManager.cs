@@ -26,7 +26,7 @@ public class JoystickManager : Singleton <JoystickManager>
 
 		void LateUpdate ()
 		{
-				// While the life cycle is in Start, input is ignored and the first-tap flag is
+				// While the life cycle is in the lobby, input is ignored and the first-tap flag is
 				// cleared.
 				if (LifeCycleManager.Instance.State == LifeCycleManager.GameState.gameLobby) {
 						_isFirstTaped = false;
