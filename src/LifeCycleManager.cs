@@ -29,10 +29,10 @@ public class LifeCycleManager : Singleton<LifeCycleManager>
             return;
         }
 
-        var tvSettings = new StartRoundBustRoomsTask(roomId);
-        tvSettings.AddOnComplete(OnGameStartingCompleted);
-        tvSettings.AddOnFail(OnGameStartingFailed);
-        tvSettings.Launch();
+        var task = new StartRoundBustRoomsTask(roomId);
+        task.AddOnComplete(OnGameStartingCompleted);
+        task.AddOnFail(OnGameStartingFailed);
+        task.Launch();
     }
 
     public void TryFinishRound()

@@ -547,10 +547,10 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
             byte slotIndex = rawData[offset++];
             int bonusId = (int)BitConverter.ToUInt32(rawData, offset);
             offset += 4;
-            int tr1 = rawData[offset++];
+            int amount = rawData[offset++];
             int tr2 = rawData[offset++];
             int tr3 = rawData[offset++];
-            data.Add(new BattleInventorySetupItem(slotIndex, bonusId, tr1));
+            data.Add(new BattleInventorySetupItem(slotIndex, bonusId, amount));
         }
         Singleton<BonusSlotController>.Instance.UpdateSlots(data);
     }
@@ -714,8 +714,8 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
                     }
                     else
                     {
-                        BulletBehavior spike = ObjectFactory.GetBullet((int)eatenId);
-                        if (spike != null)
+                        BulletBehavior bullet = ObjectFactory.GetBullet((int)eatenId);
+                        if (bullet != null)
                         {
                             ObjectFactory.DestroyBullet((int)eatenId, (int)eaterId);
                         }
