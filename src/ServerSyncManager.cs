@@ -79,7 +79,7 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
         StartState = StartStatus.gameFinished;
         noMicrobesTime = 0.0f;
         if (OnFinishGameEvent != null)
-            OnFinishGameEvent((object)null);
+            OnFinishGameEvent(null);
     }
 #endregion UpdateEvents
 
@@ -387,7 +387,7 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
         if (OnConnectedEvent != null)
         {
             DiagnosticLog("OnConnectedEvent: " + OnConnectedEvent);
-            OnConnectedEvent((object)null);
+            OnConnectedEvent(null);
         }
         if(GameConfig.Instance.NeedRoomSize())
         {
@@ -402,7 +402,7 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
         _heroMicrobesId.Clear();
         if (OnDisconnectedEvent != null)
         {
-            OnDisconnectedEvent((object)null);
+            OnDisconnectedEvent(null);
         }
         ResetGame(true);
     }
@@ -632,8 +632,8 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
         // is non-negative.
         SyncCounter++;
 
-        ushort scores = (ushort)BitConverter.ToUInt16(data, offset);
-        Singleton<PlayerModelManager>.Instance.scoreModel.UpdateScore((int)scores);
+        ushort scores = BitConverter.ToUInt16(data, offset);
+        Singleton<PlayerModelManager>.Instance.scoreModel.UpdateScore(scores);
         offset += 2;
 
         Hero _hero = Singleton<Hero>.Instance;
@@ -641,19 +641,19 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
         offset += 2;
         _hero.OnUpdateGameRoundExperience(experience);
 
-        byte money = (byte)data[offset];
+        byte money = data[offset];
         offset++;
         _hero.OnUpdateGameRoundMoney(money);
 
-        byte diamonds = (byte)data[offset];
+        byte diamonds = data[offset];
         offset++;
         _hero.OnUpdateGameRoundDiamonds(diamonds);
 
-        byte chips = (byte)data[offset];
+        byte chips = data[offset];
         offset++;
         _hero.OnUpdateGameRoundChips(chips);
 
-        ushort eatenIds = (ushort)BitConverter.ToUInt16(data, offset);
+        ushort eatenIds = BitConverter.ToUInt16(data, offset);
         offset += 2;
 
         // Each eaten record is eaterId then eatenId, 8 bytes. The eaten id is checked against
@@ -661,9 +661,9 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
         // spike.
         for (int i = 0; i < eatenIds; i++)
         {
-            uint eaterId = (uint)BitConverter.ToUInt32(data, offset);
+            uint eaterId = BitConverter.ToUInt32(data, offset);
             offset += 4;
-            uint eatenId = (uint)BitConverter.ToUInt32(data, offset);
+            uint eatenId = BitConverter.ToUInt32(data, offset);
             offset += 4;
             FoodBehaviour food = ObjectFactory.GetFood(eatenId);
             if (food != null)
@@ -702,7 +702,7 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
                                     MicrobeBehaviour.ActiveBonus activeBonus = new MicrobeBehaviour.ActiveBonus((uint)type, TimeManager.Timestamp);
                                     activeBonus.DurationInMilliseconds = 10;
                                     Singleton<BoosterPanelController>.Instance.SetupBonus(activeBonus);
-                                    Singleton<BoosterPanelController>.Instance.StopBonus((long)type, 0);
+                                    Singleton<BoosterPanelController>.Instance.StopBonus(type, 0);
                                 }
                             }
                         }
@@ -817,7 +817,7 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
                     // ended by a zero unit.
                     while (true)
                     {
-                        UInt16 value = (UInt16)BitConverter.ToUInt16(data, offset);
+                        UInt16 value = BitConverter.ToUInt16(data, offset);
                         offset += 2;
                         if (value == 0)
                             break;
@@ -825,16 +825,14 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
                     }
                     while (true)
                     {
-                        UInt16 value = (UInt16)BitConverter.ToUInt16(data, offset);
+                        UInt16 value = BitConverter.ToUInt16(data, offset);
                         offset += 2;
                         if (value == 0)
                             break;
                         str.Append((char)value);
                         
                     }
-                    string s1 = str.ToString();
-        
-                    battlePlayerModel.name = s1;
+                    battlePlayerModel.name = str.ToString();
                     battlePlayerModel.clan = strClan.ToString();
                     battlePlayerModel.playerId = currentOwner;
                     // Remove first so a slot reused in a later update overwrites the old owner
@@ -861,9 +859,9 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
             // offset aligned.
             if (!isOwned)
             {
-                int nextSizeTemp = (int)data[offset];
+                int nextSizeTemp = data[offset];
                 offset += 1;
-                int nextTypeTemp = (int)data[offset];
+                int nextTypeTemp = data[offset];
                 offset += 1;
             }
             // Size decides the path: 20 and up is a spike or player cell, below 20 is food, a
@@ -965,11 +963,11 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
         // Remove list: a uint32 count, then that many uint32 ids. Each id is checked against our
         // own cells first, then destroyed or dequeued from food, bonus, bullet, microbe and spike,
         // stopping at the first that matches.
-        UInt32 removeListLength = (UInt32)BitConverter.ToUInt32(data, offset);
+        UInt32 removeListLength = BitConverter.ToUInt32(data, offset);
         offset += 4;
         for (int i = 0; i < removeListLength; i++)
         {
-            UInt32 removeId = (UInt32)BitConverter.ToUInt32(data, offset);
+            UInt32 removeId = BitConverter.ToUInt32(data, offset);
             offset += 4;
             {
                 bool rem = _heroMicrobesId.Remove(removeId);
@@ -1034,7 +1032,7 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
             offset += 4;
             while (true)
             {
-                UInt16 value = (UInt16)BitConverter.ToUInt16(data, offset);
+                UInt16 value = BitConverter.ToUInt16(data, offset);
                 offset += 2;
                 if (value == 0)
                     break;
@@ -1046,7 +1044,7 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
             offset++;
             offset += 4;
             offset += 4;
-            UInt16 boostsC = (UInt16)BitConverter.ToUInt16(data, offset);
+            UInt16 boostsC = BitConverter.ToUInt16(data, offset);
             offset += 2;
             names[i] = string.Format("{0} [{1}]", playerName, boostsC);
             // An entry matches us when its user id is one of our cell ids; the place is 1-based.
@@ -1095,7 +1093,7 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
                     result = rawData[offset];
                     return sizeof(Byte);
                 case 2:
-                    result = (int)BitConverter.ToUInt16(rawData, offset);
+                    result = BitConverter.ToUInt16(rawData, offset);
                     return sizeof(UInt16);
                 case 3:
                     result = (int)BitConverter.ToUInt32(rawData, offset);
@@ -1105,10 +1103,10 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
                     result = rawData[offset];
                     return sizeof(byte);
                 case 5:
-                    result = (int)BitConverter.ToInt16(rawData, offset);
+                    result = BitConverter.ToInt16(rawData, offset);
                     return sizeof(short);
                 case 6:
-                    result = (int)BitConverter.ToInt32(rawData, offset);
+                    result = BitConverter.ToInt32(rawData, offset);
                     return sizeof(Int32);
 
                 case 7:
