@@ -569,8 +569,8 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
         // 60 ticks, or 3000 ms, before now, with a duration of 5000 ms.
         MicrobeBehaviour.ActiveBonus activeBonus = new MicrobeBehaviour.ActiveBonus(id, TimeManager.Timestamp - (int)((len - current) * 50));
         activeBonus.DurationInMilliseconds = (int)(len * 50);
-        // Id 7 also sets the turbo time, from the current tick value.
-        if(id == 7)
+        // The turbo boost also sets the turbo time, from the current tick value.
+        if(id == BonusConfigMng.TurboType)
         {
             MicrobeBehaviour.ActiveBonus.SetTurboTimeInMilliseconds((int)current * 50);
         }
@@ -695,7 +695,7 @@ public class ServerSyncManager : Singleton<ServerSyncManager>
                             {
                                 long type = bonusBeh.Type;
                                 if (type == 0x2000000
-                                 || type == 32
+                                 || type == BonusConfigMng.CoinType
                                  || type == 16
                                     )
                                 {
