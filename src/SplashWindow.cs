@@ -46,7 +46,7 @@ public class SplashWindow : BaseWindow {
     h = (int)h;
 
     var ar = w / h;
-    var mAr = (float)1920.0f / 1080.0f;
+    var mAr = 1920.0f / 1080.0f;
 
     if (ar >= mAr) {
       bg.width = (int)(w * 1.1f);

@@ -116,7 +116,7 @@ public class UIManager : Singleton<UIManager> {
             int i = 0;
 
             for( ; i < this.opendedPopups.Count; i++ ) {
-                if( ((object)this.opendedPopups[i]).GetType() == typeof(T) ) break;
+                if( this.opendedPopups[i].GetType() == typeof(T) ) break;
             }
 
             if( i != this.opendedPopups.Count ) {
