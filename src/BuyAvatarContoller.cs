@@ -101,7 +101,7 @@ public class BuyAvatarContoller : Singleton<BuyAvatarContoller>
 
 	private const float _iWinActiveTimeout = 0.3f;
 
-	private float _iWinActiveTimeRemaining = 0.3f;
+	private float _iWinActiveTimeRemaining = _iWinActiveTimeout;
 
 	private bool _iWinActiveActive = true;
 

@@ -103,7 +103,7 @@ public class InGameNotificationWindow : BaseWindow
 		}
 		// With autoHide false the timer is 9999 seconds, so the pop-up stays up until a later call
 		// hides it, e.g. hideSlowInternet.
-		_timer = ((!autoHide) ? 9999f : 4f);
+		_timer = ((!autoHide) ? 9999f : _showingTime);
 	}
 
 	private void ConfigurateNotification(InGameNotificationWindowOpenArgs args)

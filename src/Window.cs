@@ -147,7 +147,7 @@ public class Window<T> : MonoBehaviour where T : MonoBehaviour {
         while (t <= tmax)
         {
             t += step;
-            float delta = from_ + (to_ - from_) * t / 0.3f;
+            float delta = from_ + (to_ - from_) * t / tmax;
             FogObject.transform.localScale = new Vector3(delta, delta, 1);
             FogObject.GetComponent<UIPanel>().alpha = delta;
             yield return new WaitForFixedUpdate();
