@@ -70,11 +70,11 @@ public class InventoryAvatarsTab : BaseWindowTab
 			var itemPack = scrollItemPrefab.Spawn(scrollContent.transform);
 			itemPack.transform.localScale = Vector3.one;
 			
-			var itemWidth = Singleton<DefinitionsManager>.Instance.avatarsDefinition.avatarsPacks[list2[i]];
+			var packDef = Singleton<DefinitionsManager>.Instance.avatarsDefinition.avatarsPacks[list2[i]];
 			
 			// Width grows by one column per 4 avatars, rounded up; e.g. base 100, column 80 and 9
 			// avatars give 100 + 80*3 = 340.
-			int width = this.itemBasewidth + this.itemWidth * Mathf.CeilToInt(itemWidth.avatarsInPack.Count / 4f);
+			int width = this.itemBasewidth + this.itemWidth * Mathf.CeilToInt(packDef.avatarsInPack.Count / 4f);
 			
 			// Item centres are placed so the previous half-width, the gap and the current
 			// half-width sit between them; e.g. after a 340 item at x 170 with gap 20, a 200 item
