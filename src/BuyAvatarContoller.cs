@@ -19,16 +19,16 @@ public class BuyAvatarContoller : Singleton<BuyAvatarContoller>
 
 	private void OnShow()
 	{
-		int num = 0;
+		int index = 0;
 		foreach (AvatarManager.AvatarInfo avatar in _pack.Avatars)
 		{
 			// Only the first five avatars fill the five image slots.
-			if (num < 5)
+			if (index < 5)
 			{
-				_avatars[num].material.SetTexture("_BaseTex", avatar.Texture);
-				_avatars[num].color = avatar.DefaultColor;
+				_avatars[index].material.SetTexture("_BaseTex", avatar.Texture);
+				_avatars[index].color = avatar.DefaultColor;
 			}
-			num++;
+			index++;
 		}
 		LangStorage.Translate(_pack.Name, delegate(string v)
 		{
