@@ -65,13 +65,13 @@ public class InventoryBoostersTab : BaseWindowTab {
         // One reusable cell per page position; cells beyond the current page's items are hidden,
         // not destroyed.
         for (int i = 0; i < _onPage; i++) {
-            GameObject newSlot = GameObject.Instantiate(inventoryWindowBoosterPrefab) as GameObject;
-            newSlot.name = i.ToString();
-            newSlot.transform.parent = this.boostersGrid.transform;
+            GameObject newBooster = GameObject.Instantiate(inventoryWindowBoosterPrefab) as GameObject;
+            newBooster.name = i.ToString();
+            newBooster.transform.parent = this.boostersGrid.transform;
 
-            InventoryWindowBooster slot = newSlot.GetComponent<InventoryWindowBooster>();
-            slot.Init(this);
-            Boosters.Add(slot);
+            InventoryWindowBooster booster = newBooster.GetComponent<InventoryWindowBooster>();
+            booster.Init(this);
+            Boosters.Add(booster);
         }
 
         this.boostersGrid.Reposition();
