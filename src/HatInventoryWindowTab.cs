@@ -49,11 +49,11 @@ public class HatInventoryWindowTab : BaseWindowTab
 	
 	protected override void OnHideTab()
 	{
-		foreach (var v5 in _scrollItems)
+		foreach (var item in _scrollItems)
 		{
 			// Items go back to the pool and the list is cleared, so each show rebuilds them with
 			// no duplicates.
-			v5.Recycle();
+			item.Recycle();
 		}
 		_scrollItems.Clear();
 	}
@@ -85,11 +85,11 @@ public class HatInventoryWindowTab : BaseWindowTab
 					var go = _scrollItemPrefab.Spawn(_scrollContent.transform);
 					go.transform.localScale = new Vector3(1,1,1);
 
-					var avatarIcon = go.GetComponent<HatWindowItem>();
+					var hatItem = go.GetComponent<HatWindowItem>();
 
-					avatarIcon.Setup(Singleton<DefinitionsManager>.Instance.hatsDefinitions.hats[list[i]], this);
+					hatItem.Setup(Singleton<DefinitionsManager>.Instance.hatsDefinitions.hats[list[i]], this);
 
-					_scrollItems.Add(avatarIcon);
+					_scrollItems.Add(hatItem);
 			}
 		}
 
