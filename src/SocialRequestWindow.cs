@@ -212,8 +212,8 @@ public class SocialRequestWindow : BaseWindow {
         return _friends.Count - (page * ONPAGE);
     }
     private void StartServerRequest () {
-        // The cast relies on invite being 0, so any other type is sent as "request".
-        NativeManager.vkGetRequestFriends ( ( int )_type == 0 ? "invite" : "request", OnVkGetRequestFriends );
+        // Any type other than invite is sent as "request".
+        NativeManager.vkGetRequestFriends ( _type == RequestType.invite ? "invite" : "request", OnVkGetRequestFriends );
     }
 
     private void OnVkGetRequestFriends ( bool result, string json ) {
@@ -291,7 +291,7 @@ public class SocialRequestWindow : BaseWindow {
         CheckScrollState ();
         int offset = _currentPage * ONPAGE;
         for ( int i = 0; i < nextPageOffset; i++ ) {
-            GameObject item = _prefabItem.Spawn( ( int)_type == 0 ?  _itemGridInvite.transform : _itemGridRequest.transform );
+            GameObject item = _prefabItem.Spawn( _type == RequestType.invite ?  _itemGridInvite.transform : _itemGridRequest.transform );
             item.transform.localScale = new Vector3 ( 1f, 1f, 1f );
             SocialRequestWindowItem itemComponent = item.GetComponent<SocialRequestWindowItem> ();
             itemComponent.Setup(_type, _friends[ offset + i ], IncrementProgressRequest);
@@ -332,7 +332,7 @@ public class SocialRequestWindow : BaseWindow {
             }
         }
 
-        if ( (int)_type == 0 )
+        if ( _type == RequestType.invite )
         {
             FriendInviteModel tmp = PlayerModelManager.Instance.friendInviteModel;
             for ( int i = 0; i < tmp.reward.Count; i++ ) {
@@ -377,7 +377,7 @@ public class SocialRequestWindow : BaseWindow {
         SetupScroll (   );
     }
     private void SetLoadingVisible ( bool v ) {
-        NGUITools.SetActive ( _loadingInvite, ( ( int )_type == 0 ) && v );
+        NGUITools.SetActive ( _loadingInvite, ( _type == RequestType.invite ) && v );
         NGUITools.SetActive ( _loadingRequest, ( _type == RequestType.request ) && v );
     }
     private void Update () {
