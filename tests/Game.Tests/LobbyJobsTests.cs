@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The lobby's own jobs, as a user reaches them from the lobby screen.</summary>
+/// <summary>The lobby's own features, as a user reaches them from the lobby screen.</summary>
 public class LobbyJobsTests
 {
 	// the lobby screen with the daily award closed

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 8: VK sign-in and bonus, profile, invites, requests, gifts, the "connect VK" prompt, achievements.</summary>
+/// <summary>VK sign-in and bonus, profile, invites, requests, gifts, the "connect VK" prompt, achievements.</summary>
 public class SocialJobsTests
 {
 	// as in a fresh process: the friend counters the free coins window refreshes are static
@@ -201,7 +201,7 @@ public class SocialJobsTests
 		Assert.Equal(100, Social.Reported[0].Value);
 	}
 
-	// ---- the rules and error paths these jobs rest on ----
+	// ---- the rules and error paths these features rest on ----
 
 	[Fact]
 	public void FailedVkSignInGoesOnToTheLobbyUnpaid()
