@@ -3,10 +3,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>VK sign-in and bonus, profile, invites, requests, gifts, the "connect VK" prompt, achievements.</summary>
-public class SocialJobsTests
+public class SocialTests
 {
 	// as in a fresh process: the friend counters the free coins window refreshes are static
-	public SocialJobsTests() => SocialManager.FriendsRequestCountInvites = SocialManager.FriendsRequestCountRequest = 0;
+	public SocialTests() => SocialManager.FriendsRequestCountInvites = SocialManager.FriendsRequestCountRequest = 0;
 
 	static AppRemoteConfig Remote => Singleton<AppConfigManager>.Instance.remoteConfig;
 

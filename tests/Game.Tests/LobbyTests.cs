@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The lobby's own features, as a user reaches them from the lobby screen.</summary>
-public class LobbyJobsTests
+public class LobbyTests
 {
 	// the lobby screen with the daily award closed
 	static GameHarness Lobby()
