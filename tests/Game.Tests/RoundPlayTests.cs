@@ -124,8 +124,8 @@ public class RoundPlayTests
 		using var game = StartRound(big: true);
 		PlayerProfile.UseJoystick = false;
 		var hero = Singleton<Hero>.Instance;
-		Run(() => GameObjectFactory._bonusBehaviours.Values.Any(b => b.Type == 32), 100);
-		Assert.True(Chase(() => GameObjectFactory._bonusBehaviours.Values.Where(b => b.Type == 32)
+		Run(() => GameObjectFactory._bonusBehaviours.Values.Any(b => b.Type == BonusConfigMng.CoinType), 100);
+		Assert.True(Chase(() => GameObjectFactory._bonusBehaviours.Values.Where(b => b.Type == BonusConfigMng.CoinType)
 			.OrderBy(b => (b.Model.Position - F.PlayerMicrobes[0].Model.Position).sqrMagnitude).First().Model.Position, () => hero.RoundMoney.GetValue() > 0, 300));
 		Run(() => false, 2);
 		Assert.Contains($"_textCoins='{hero.RoundMoney.GetValue()}'", game.Labels<ScoreController>());
@@ -236,12 +236,12 @@ public class RoundPlayTests
 		Assert.True(Run(() => slot._textCount.text == "#1", 30));
 		game.Click(slot.name);
 		var panel = Singleton<BoosterPanelController>.Instance;
-		Assert.True(Run(() => panel.GetComponentsInChildren<BoosterVisualItem>().Any(b => b.Type == 27), 30));
+		Assert.True(Run(() => panel.GetComponentsInChildren<BoosterVisualItem>().Any(b => b.Type == BonusConfigMng.ShildType), 30));
 		Assert.Equal("#0", slot._textCount.text);
 		Assert.Equal(0, game.Me.Items[27]);
 		Assert.True(Run(() => F.PlayerMicrobes[0].Model.Boosts1.Contains(27), 30));
 		// the shield lasts 10 s (inventory config): its icon goes when the count-down ends
-		Assert.True(game.RunUntil(() => !panel.GetComponentsInChildren<BoosterVisualItem>().Any(b => b.Type == 27), 400));
+		Assert.True(game.RunUntil(() => !panel.GetComponentsInChildren<BoosterVisualItem>().Any(b => b.Type == BonusConfigMng.ShildType), 400));
 	}
 
 	[Fact]
@@ -250,7 +250,7 @@ public class RoundPlayTests
 		using var game = StartRound();
 		// 70: the shield, 200 ticks (10 s) long with 20 (1 s) left, as the room tells it to one joining late
 		Singleton<ServerSyncManager>.Instance.OnMessage(GameServer.Room.Arena.Frame(70, w => { w.Write(27u); w.Write(200u); w.Write(20u); }));
-		var item = Singleton<BoosterPanelController>.Instance.GetComponentsInChildren<BoosterVisualItem>().Single(b => b.Type == 27);
+		var item = Singleton<BoosterPanelController>.Instance.GetComponentsInChildren<BoosterVisualItem>().Single(b => b.Type == BonusConfigMng.ShildType);
 		Assert.InRange(item._time, 0.5, 1.0);
 	}
 
