@@ -193,7 +193,7 @@ public class SocialTests
 			return Singleton<LifeCycleManager>.Instance.State == LifeCycleManager.GameState.gameRound;
 		}, 300, 1f / 30, 30), Player.UiView.Describe());
 		// a round of a minute (frames of Time.maximumDeltaTime), stopped from its controls
-		Player.SceneBuilder.RunUntil(() => false, 185, 1f / 3);
+		Player.SceneBuilder.RunUntil(() => false, 185, Time.maximumDeltaTime);
 		game.Click("stopButton");
 		game.Click("_btnYes");
 		Assert.True(game.RunUntil(() => Social.Reported.Count > 0), Player.UiView.Describe());
