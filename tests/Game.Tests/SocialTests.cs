@@ -2,11 +2,11 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 8: VK sign-in and bonus, profile, invites, requests, gifts, the "connect VK" prompt, achievements.</summary>
-public class SocialJobsTests
+/// <summary>VK sign-in and bonus, profile, invites, requests, gifts, the "connect VK" prompt, achievements.</summary>
+public class SocialTests
 {
 	// as in a fresh process: the friend counters the free coins window refreshes are static
-	public SocialJobsTests() => SocialManager.FriendsRequestCountInvites = SocialManager.FriendsRequestCountRequest = 0;
+	public SocialTests() => SocialManager.FriendsRequestCountInvites = SocialManager.FriendsRequestCountRequest = 0;
 
 	static AppRemoteConfig Remote => Singleton<AppConfigManager>.Instance.remoteConfig;
 
@@ -193,7 +193,7 @@ public class SocialJobsTests
 			return Singleton<LifeCycleManager>.Instance.State == LifeCycleManager.GameState.gameRound;
 		}, 300, 1f / 30, 30), Player.UiView.Describe());
 		// a round of a minute (frames of Time.maximumDeltaTime), stopped from its controls
-		Player.SceneBuilder.RunUntil(() => false, 185, 1f / 3);
+		Player.SceneBuilder.RunUntil(() => false, 185, Time.maximumDeltaTime);
 		game.Click("stopButton");
 		game.Click("_btnYes");
 		Assert.True(game.RunUntil(() => Social.Reported.Count > 0), Player.UiView.Describe());
@@ -201,7 +201,7 @@ public class SocialJobsTests
 		Assert.Equal(100, Social.Reported[0].Value);
 	}
 
-	// ---- the rules and error paths these jobs rest on ----
+	// ---- the rules and error paths these features rest on ----
 
 	[Fact]
 	public void FailedVkSignInGoesOnToTheLobbyUnpaid()

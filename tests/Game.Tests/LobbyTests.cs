@@ -4,8 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The lobby's own jobs, as a user reaches them from the lobby screen.</summary>
-public class LobbyJobsTests
+/// <summary>The lobby's own features, as a user reaches them from the lobby screen.</summary>
+public class LobbyTests
 {
 	// the lobby screen with the daily award closed
 	static GameHarness Lobby()
